@@ -1,0 +1,8 @@
+namespace VLCPlugin
+{
+    public class Constants
+    {
+        static public string Identifier = "VLCPlugin";
+        static public bool DefaultActive = true;
+    }
+}

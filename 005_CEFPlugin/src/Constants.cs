@@ -1,0 +1,8 @@
+namespace CEFPlugin
+{
+    public class Constants
+    {
+        public static string Identifier = "CEFPlugin";
+        public static bool DefaultActive = true;
+    }
+}

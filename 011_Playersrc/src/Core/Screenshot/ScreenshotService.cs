@@ -1,0 +1,23 @@
+using System.IO;
+using System.Drawing;
+using System.Drawing.Imaging;
+using Player.src.Managers;
+
+namespace Player.src.Core.Screenshot
+{
+    public class ScreenshotService
+    {
+        public static void TakeScreenshot(FileInfo destination)
+        {
+            int width = PlayerConf.DisplaySettings.Width;
+            int height = PlayerConf.DisplaySettings.Height;
+            //create a new bitmap.
+            Bitmap bmpScreenshot = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+
+            // Create a graphics object from the bitmap.
+            Graphics gfxScreenshot = Graphics.FromImage(bmpScreenshot);
+            gfxScreenshot.CopyFromScreen(PlayerConf.DisplaySettings.X, PlayerConf.DisplaySettings.Y, 0, 0, new Size(width, height), CopyPixelOperation.SourceCopy);
+            bmpScreenshot.Save(destination.FullName, ImageFormat.Png);
+        }
+    }
+}

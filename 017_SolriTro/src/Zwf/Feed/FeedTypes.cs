@@ -1,0 +1,9 @@
+namespace SolriTro.Zwf.Feed
+{
+    public enum FeedTypes
+    {
+        Unknown,
+        Rss,
+        Podcast
+    }
+}

@@ -1,0 +1,7 @@
+namespace SolriTro.Zwf
+{
+    public class ZwfConstants
+    {
+        public static readonly string SettingsFileName = "settings.xml";
+    }
+}

@@ -1,0 +1,9 @@
+namespace LorvoDex.Entities
+{
+    public enum FitModes
+    {
+        Meet,
+        Fill,
+        Crop
+    }
+}

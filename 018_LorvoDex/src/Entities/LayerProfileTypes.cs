@@ -1,0 +1,12 @@
+namespace LorvoDex.Entities
+{
+    public enum LayerProfileTypes
+    {
+        Unknown,
+        Primary,
+        Rss,
+        None,
+        Background,
+        Dependent
+    }
+}

@@ -1,0 +1,8 @@
+namespace LorvoDex.Interfaces
+{
+    public interface IItemDTO
+    {
+        int ID { get; set; }
+        string Name { get; set; }
+    }    
+}

@@ -1,0 +1,7 @@
+namespace LorvoDex.Server
+{
+    public interface IConversionEntry
+    {
+        ConversionEntryStatus Status { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using LorvoDex;
+
+namespace Valvavel.Contracts.Server {
+	public interface IServerRole : IRole {
+		IValvavelServices Services {
+			get;
+		}
+		string SystemAccountUserToken { get; }
+	}
+}

@@ -1,0 +1,12 @@
+/*
+ * Maps each FOLDERS value to a directory on disk for the player to use.
+ */
+using System.IO;
+
+namespace LORSADEX.Configuration
+{
+    public interface IDirectorySettings
+    {
+        DirectoryInfo GetFolder(FOLDERS folder);
+    }
+}

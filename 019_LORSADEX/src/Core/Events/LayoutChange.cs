@@ -1,0 +1,8 @@
+/*
+ * Defines the handler type for ICoordinator.LayoutChangeEvent, which receives the sender and
+ * LayoutChangeEventArgs.
+ */
+namespace LORSADEX.Core.Events
+{
+    public delegate void LayoutChange(object sender, LayoutChangeEventArgs args);
+}

@@ -1,0 +1,13 @@
+/*
+ * Marker attribute, allowed only on properties, that tags values for debug printing.
+ */
+using System;
+
+namespace LORSADEX.Definitions.Debug
+{
+    [AttributeUsage(AttributeTargets.Property)]
+    public class PrintToDebug : Attribute
+    {
+        public PrintToDebug() {}
+    }
+}

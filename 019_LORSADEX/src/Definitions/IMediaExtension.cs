@@ -1,0 +1,10 @@
+/*
+ * Exposes a single read-only file extension string.
+ */
+namespace LORSADEX.Definitions
+{
+    public interface IMediaExtension
+    {
+        string Extension { get; }
+    }
+}

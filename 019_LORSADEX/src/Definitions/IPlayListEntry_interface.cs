@@ -1,0 +1,19 @@
+namespace LORSADEX.Definitions
+{
+    using System.Windows.Forms;
+
+    public interface IPlayerActivityHook
+    {
+        event KeyPress KeyPressEvent;
+
+        event OnMouseActivity OnMouseActivityEvent;
+
+        event OnlineStatusChange OnlineStatusChangeEvent;
+    }
+
+    public interface IPlayerState
+    {
+        string Name { get; }
+        bool Active { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LORSADEX.IPComm
+{
+    public interface IMediatorObject
+    {
+        void RegisterNewPlayer(string name);
+    }
+}

@@ -1,0 +1,87 @@
+/*
+ * Forwards player-name announcements from one shared instance to every subscribed listener, each
+ * on its own asynchronous call. Subscriptions live in one delegate field that is updated without
+ * locks. RegisterNewPlayer starts one call per listener, and EndRegisterInvoke completes each call
+ * as it finishes.
+ */
+using System;
+using System.Runtime.Remoting.Messaging;
+using LORSADEX.IPComm.Events;
+
+namespace LORSADEX.IPComm
+{
+    public class IpcMediatorObject : MarshalByRefObject, IMediatorObject
+    {
+      private static IpcMediatorObject instance;
+      private LORSADEX.IPComm.Events.RegisterPlayer registerPlayerHandler;
+
+      public event LORSADEX.IPComm.Events.RegisterPlayer RegisterPlayerEvent
+      {
+        add
+        {
+          LORSADEX.IPComm.Events.RegisterPlayer registerPlayer1 = this.registerPlayerHandler;
+          LORSADEX.IPComm.Events.RegisterPlayer registerPlayer2;
+          // The combined list is published only if the field still holds the snapshot it was built
+          // from. Otherwise CompareExchange returns the newer value and the loop retries with it,
+          // so a concurrent subscription is never lost.
+          do
+          {
+            registerPlayer2 = registerPlayer1;
+            LORSADEX.IPComm.Events.RegisterPlayer registerPlayer3 = (LORSADEX.IPComm.Events.RegisterPlayer) Delegate.Combine(registerPlayer2, value);
+            registerPlayer1 = System.Threading.Interlocked.CompareExchange<LORSADEX.IPComm.Events.RegisterPlayer>(ref this.registerPlayerHandler, registerPlayer3, registerPlayer2);
+          }
+          while (registerPlayer1 != registerPlayer2);
+        }
+        remove
+        {
+          LORSADEX.IPComm.Events.RegisterPlayer registerPlayer1 = this.registerPlayerHandler;
+          LORSADEX.IPComm.Events.RegisterPlayer registerPlayer2;
+          // This is the same retry loop as add. Removing a delegate that was never added leaves
+          // the list unchanged.
+          do
+          {
+            registerPlayer2 = registerPlayer1;
+            LORSADEX.IPComm.Events.RegisterPlayer registerPlayer3 = (LORSADEX.IPComm.Events.RegisterPlayer) Delegate.Remove(registerPlayer2, value);
+            registerPlayer1 = System.Threading.Interlocked.CompareExchange<LORSADEX.IPComm.Events.RegisterPlayer>(ref this.registerPlayerHandler, registerPlayer3, registerPlayer2);
+          }
+          while (registerPlayer1 != registerPlayer2);
+        }
+      }
+
+      private IpcMediatorObject()
+      {
+      }
+
+      public static IpcMediatorObject Instance
+      {
+        get
+        {
+          if (IpcMediatorObject.instance == null)
+            IpcMediatorObject.instance = new IpcMediatorObject();
+          return IpcMediatorObject.instance;
+        }
+      }
+
+      public void RegisterNewPlayer(string name)
+      {
+        // Reading the field once keeps a concurrent unsubscribe from making it null between the
+        // check and the loop.
+        LORSADEX.IPComm.Events.RegisterPlayer handler = this.registerPlayerHandler;
+        if (handler == null)
+          return;
+        // BeginInvoke accepts only single-target delegates, so each listener is started separately
+        // with its own event args.
+        foreach (LORSADEX.IPComm.Events.RegisterPlayer registerPlayer in handler.GetInvocationList())
+          registerPlayer.BeginInvoke(this, new RegisterPlayerEventArgs(name), new AsyncCallback(this.EndRegisterInvoke), null);
+      }
+
+      /// <summary>
+      /// Recovers the delegate that was started and calls EndInvoke, which finishes the call and
+      /// rethrows any exception the listener threw.
+      /// </summary>
+      private void EndRegisterInvoke(IAsyncResult result)
+      {
+        ((LORSADEX.IPComm.Events.RegisterPlayer) ((AsyncResult) result).AsyncDelegate).EndInvoke(result);
+      }
+    }
+}

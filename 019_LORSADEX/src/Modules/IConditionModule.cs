@@ -1,0 +1,9 @@
+namespace LORSADEX.Modules
+{
+    using LORSADEX.Definitions;
+
+    public interface IConditionModule
+    {
+        bool CheckCondition(IPlayListEntry entry);
+    }
+}

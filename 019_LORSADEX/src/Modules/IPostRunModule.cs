@@ -1,0 +1,9 @@
+using LORSADEX.Definitions;
+
+namespace LORSADEX.Modules
+{
+    public interface IPostRunModule
+    {
+        void PostRunModule(IPlayListEntry entry);
+    }
+}

@@ -1,0 +1,7 @@
+namespace LORSADEX.Modules
+{
+    public interface IStateModule
+    {
+        bool StateChanged { get; }
+    }
+}
