@@ -80,7 +80,8 @@ namespace SolriTro.Configuration
                 // The access rule is applied both before and after the write, so it is on the file
                 // as saved.
                 CheckFile(conf.FilePath);
-                conf.Save();
+                // Full mode: a Modified save drops the sections that did not change since the last save
+                conf.Save(ConfigurationSaveMode.Full);
                 CheckFile(conf.FilePath);
             }
         }
@@ -176,7 +177,7 @@ namespace SolriTro.Configuration
             {
                 // Create new
                 conf = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-                conf.SaveAs(configFile.FullName);
+                conf.SaveAs(configFile.FullName, ConfigurationSaveMode.Full);
                 // FileInfo caches its state; without Refresh, Exists would stay false and the
                 // mapped configuration below would not be opened.
                 configFile.Refresh();

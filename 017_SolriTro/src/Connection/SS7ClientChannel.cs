@@ -43,6 +43,12 @@ namespace SolriTro.Connection
 
         protected override ServiceEndpoint CreateDescription()
         {
+            // Some runtimes call this from the base constructor, before conf is set; the
+            // constructor's InitializeEndpoint then builds the real endpoint.
+            if (conf == null)
+            {
+                return base.CreateDescription();
+            }
             if (conf.ServerConnectionSection.UseCustomProxy)
             {
                 log.Info("Setup custom proxy settings for connection. Using address " + conf.ServerConnectionSection.ProxyAddress + " with bypass on local set to " + conf.ServerConnectionSection.ProxyBypassOnLocal);

@@ -22,13 +22,13 @@ namespace SolriTro.Zwf
             if (f.Exists)
             {
                 string[] lines = File.ReadAllLines(f.FullName);
-                SmartValues = lines.Select(l => l.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries))
+                SmartValues = lines.Select(l => l.Split(new char[] { '=' }, 2, StringSplitOptions.RemoveEmptyEntries))
                                    .Distinct()
                                    .ToDictionary(a => a[0], a => a.Length > 1 ? a[1] : "");
             }
         }
 
-        public FileInfo GetStartupFile(bool fallback)
+        public virtual FileInfo GetStartupFile(bool fallback)
         {
             FileInfo startupFile = new FileInfo(Path.Combine(TempDir.FullName, "index.html"));
             XmlNode startupNode = null;

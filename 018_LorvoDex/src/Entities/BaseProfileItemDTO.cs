@@ -35,4 +35,12 @@ namespace LorvoDex.Entities
         public SiteProfileItemDTO(int id) : base(id) { }
         public SiteProfileItemDTO(int id, string name, string description, bool isDefault, BaseItemDTO baseItem) : base(id, name, description, isDefault, baseItem) { }
     }
+
+    [DataContract]
+    public class PlayerProfileItemDTO : BaseProfileItemDTO
+    {
+        public PlayerProfileItemDTO() : base() { }
+        public PlayerProfileItemDTO(int id) : base(id) { }
+        public PlayerProfileItemDTO(int id, string name, string description, bool isDefault, BaseItemDTO baseItem) : base(id, name, description, isDefault, baseItem) { }
+    }
 }

@@ -5,9 +5,22 @@ using LorvoDex.Interfaces;
 
 namespace LorvoDex.Entities
 {
+    /// <summary>
+    /// The base class for other media types
+    /// </summary>
     [KnownType(typeof (TickerTextMediaItemDTO))]
     [KnownType(typeof (VideoMediaItemDTO))]
     [KnownType(typeof (SoundMediaItemDTO))]
+    [KnownType(typeof(BackgroundMediaItemDTO))]
+    [KnownType(typeof(FlashMediaItemDTO))]
+    [KnownType(typeof(HtmlWidgetMediaItemDTO))]
+    [KnownType(typeof(ImageMediaItemDTO))]
+    [KnownType(typeof(PdfMediaItemDTO))]
+    [KnownType(typeof(UrlMediaItemDTO))]
+    [KnownType(typeof(VideoStreamMediaItemDTO))]
+    [KnownType(typeof(FolderMediaItemDTO))]
+    [KnownType(typeof(Office2007MediaItemDTO))]
+    [KnownType(typeof(RssMediaItemDTO))]
     [DataContract]
     public class MediaItemDTO : IDetailDTO
     {

@@ -123,7 +123,7 @@ namespace LORSADEX.Configuration
 
 					foreach (ConfigBaseSection section in Sections)
 					{
-						foreach (SettingElement element in section.Settings)
+						foreach (SolriTro.Configuration.SettingElement element in section.Settings)
 						{
 							if (SettingsFilter.Contains(element.Name))
 							{

@@ -9,10 +9,8 @@ using System;
 using SolriTro.Zwf;
 
 using LORSADEX.Configuration;
-using LORSADEX.Core.Managers.Configuration;
 using LORSADEX.Definitions;
 using LORSADEX.IPComm;
-using LORSADEX.Log;
 using LorvoDex.Entities;
 
 namespace LORSADEX.Definitions

@@ -8,8 +8,7 @@ namespace LORSADEX.Definitions
 {
     using System;
 
-    using LORSADEX.Log;
-
+    
     using System.Xml.Serialization;
 
     using Definitions.Debug;

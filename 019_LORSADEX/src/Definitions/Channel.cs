@@ -2,7 +2,6 @@
  * Serializable pair of a numeric id and a name that identifies a channel; the parameterless
  * constructor leaves the id at 0 and the name null, and both can be set later.
  */
-using LORSADEX.Log;
 using LorvoDex.Entities;
 
 namespace LORSADEX.Definitions

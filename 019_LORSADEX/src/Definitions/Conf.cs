@@ -9,8 +9,7 @@ namespace LORSADEX.Definitions
     using System;
     using System.Collections.Generic;
     using LORSADEX.Core;
-    using LORSADEX.Log;
-    using System.Xml;
+        using System.Xml;
     using Newtonsoft.Json;
 
     [Serializable()]

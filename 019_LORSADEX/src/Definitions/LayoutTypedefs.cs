@@ -7,16 +7,13 @@ using System.ServiceModel;
 using System.Runtime.Serialization;
 using System.IO;
 using System.Drawing;
-using ValvaVelMedia;
 using SolriTro;
 using LORSADEX.Core;
-using ValvaVelPlayerSDK;
 using Newtonsoft.Json;
 using LorvoDex.Entities;
 using log4net;
 using LorvoDex;
 using LORSADEX.Definitions.Debug;
-using Log = SolriTro.DebugTrace;
 
 namespace LORSADEX.Definitions
 {

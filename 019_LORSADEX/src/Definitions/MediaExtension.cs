@@ -5,7 +5,6 @@
  */
 using System;
 
-using LORSADEX.Log;
 using LORSADEX.Plugins;
 using LORSADEX.IPComm;
 using LorvoDex.Entities;

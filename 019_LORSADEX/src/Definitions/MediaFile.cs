@@ -12,7 +12,6 @@ using System.Xml;
 using System.Collections.Generic;
 
 using LORSADEX.IPComm;
-using LORSADEX.Log;
 using System.Runtime.Serialization.Formatters.Binary;
 
 using LORSADEX.Definitions.Debug;

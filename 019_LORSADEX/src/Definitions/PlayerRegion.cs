@@ -486,7 +486,7 @@ namespace LORSADEX.Definitions
                 hideTimeout = DateTime.MinValue;
                 isTriggered = newTriggerState;
             }
-            if (isTriggered && TriggerAction == TriggerActions.HIDE)
+            if (isTriggered && TriggerAction == TriggerActions.Hide)
             {
                 if (hideTimeout == DateTime.MinValue)
                 {
@@ -497,7 +497,7 @@ namespace LORSADEX.Definitions
                     return false;
                 }
             }
-            else if (!isTriggered && TriggerAction == TriggerActions.SHOW)
+            else if (!isTriggered && TriggerAction == TriggerActions.Show)
             {
                 if (hideTimeout == DateTime.MinValue)
                 {

@@ -7,7 +7,6 @@
  * viewer reports INIT_DONE, because that is when each is read.
  */
 using LORSADEX.IPComm.Events;
-using LORSADEX.Log;
 using LorvoDex.Entities;
 using LORSADEX.Plugins;
 
@@ -18,8 +17,7 @@ namespace LORSADEX.IPComm
     using System.Runtime.Remoting;
     using System.Threading;
 
-    using LORSADEX.IPComm.Remoting.IPChannel;
-    using LORSADEX.IPComm;
+        using LORSADEX.IPComm;
     using LORSADEX.Definitions;
     using LORSADEX.Core;
 
@@ -77,11 +75,11 @@ namespace LORSADEX.IPComm
             }
             else
             {
-                // Defaults: black background, AutoFit, fully opaque, 1280×720 as both the region
+                // Defaults: black background, Meet, fully opaque, 1280×720 as both the region
                 // size and the screen size, placed at 0,0, with no transparency colour.
                 initMessage.ViewerSettings = new LORSADEX.Definitions.RegionDisplaySettings();
                 initMessage.ViewerSettings.BackColor = System.Drawing.Color.Black;
-                initMessage.ViewerSettings.FitMode = LorvoDex.Entities.FitModes.AutoFit;
+                initMessage.ViewerSettings.FitMode = LorvoDex.Entities.FitModes.Meet;
                 initMessage.ViewerSettings.Height = 720;
                 initMessage.ViewerSettings.Opacity = 1d;
                 initMessage.ViewerSettings.ScreenHeight = 720;

@@ -1,6 +1,6 @@
 using log4net;
 using LORSADEX.Definitions;
-using LORSADEX.Definitions.Conf;
+using static LORSADEX.Definitions.Conf;
 using LORSADEX.IPComm;
 using System;
 using System.Collections.Generic;

@@ -78,7 +78,7 @@ namespace SolriTro.Export.Import
 
             foreach (FolderDetailDTO folder in folders.Values)
             {
-                items.Add(new ImportContentDTO(folder.BaseDetail.Identifier, folder.Name, TreeViewItemTypes.Folder));
+                items.Add(new ImportContentDTO(folder.BaseDetail.Identifier, folder.Name, TreeViewItemTypes.MediaLibraryFolder));
             }
 
             foreach (UserDetailDTO user in users.Values)
@@ -88,7 +88,7 @@ namespace SolriTro.Export.Import
 
             foreach (MediaItemDTO mediaItem in mediaItems.Values)
             {
-                items.Add(new ImportContentDTO(mediaItem.BaseDetail.Identifier, mediaItem.Name, TreeViewItemTypes.Resource));
+                items.Add(new ImportContentDTO(mediaItem.BaseDetail.Identifier, mediaItem.Name, TreeViewItemTypes.MediaItem));
             }
             
             foreach (LayerDetailDTO layer in layers.Values)
@@ -98,7 +98,7 @@ namespace SolriTro.Export.Import
 
             foreach (ScreenLayoutDetailDTO screenLayout in screenLayouts.Values)
             {
-                items.Add(new ImportContentDTO(screenLayout.BaseDetail.Identifier, screenLayout.Name, TreeViewItemTypes.ScreenLayout));
+                items.Add(new ImportContentDTO(screenLayout.BaseDetail.Identifier, screenLayout.Name, TreeViewItemTypes.Template));
             }
 
             foreach (BookingDTO booking in bookings.Values)
@@ -361,7 +361,7 @@ namespace SolriTro.Export.Import
                 using (System.IO.Stream stream = new MemoryStream(imgBytes))
                 {
                     res = ImportConfiguration.FileServices.AddMediaItem(
-                        new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.MENU_BOARD_CREATION, stream));
+                        new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.URL, stream));
                 }
             }
             else if (mi.MediaType.MediaCode == "RSS")
@@ -370,7 +370,7 @@ namespace SolriTro.Export.Import
                 using (System.IO.Stream stream = new MemoryStream(imgBytes))
                 {
                     res = ImportConfiguration.FileServices.AddMediaItem(
-                        new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.GENERAL_CONTENT_PLAYER, stream));
+                        new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.RSS, stream));
                 }
             }
             else if (mi.MediaType.MediaCode == "VIDEO_STREAMING")
@@ -379,7 +379,7 @@ namespace SolriTro.Export.Import
                 using (System.IO.Stream stream = new MemoryStream(imgBytes))
                 {
                     res = ImportConfiguration.FileServices.AddMediaItem(
-                        new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.SIMPLE_VIDEO_PLAYER, stream));
+                        new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.VIDEO_STREAM, stream));
                 }
             }
             else
@@ -397,7 +397,7 @@ namespace SolriTro.Export.Import
                     using (Stream stream = info.OpenRead())
                     {
                         res = ImportConfiguration.FileServices.AddMediaItem(
-                            new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.MULTIZONE_EDITOR, stream));
+                            new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.LOCAL_FILE, stream));
                     }
                 }
                 else

@@ -5,4 +5,8 @@
 namespace LORSADEX.Core.Events
 {
     public delegate void LayoutChange(object sender, LayoutChangeEventArgs args);
+
+    public class LayoutChangeEventArgs : System.EventArgs
+    {
+    }
 }

@@ -5,4 +5,8 @@
 namespace LORSADEX.Core.Events
 {
     public delegate void StateChange(object sender, StateChangeEventArgs args);
+
+    public class StateChangeEventArgs : System.EventArgs
+    {
+    }
 }

@@ -6,8 +6,8 @@ using System;
 namespace LORSADEX.Definitions.Debug
 {
     [AttributeUsage(AttributeTargets.Property)]
-    public class PrintToDebug : Attribute
+    public class PrintToDebugAttribute : Attribute
     {
-        public PrintToDebug() {}
+        public PrintToDebugAttribute() {}
     }
 }

@@ -1,0 +1,6 @@
+namespace SolriTro.Zwf.SxmlDocument
+{
+    public class ZWFUserData
+    {
+    }
+}
