@@ -3,20 +3,14 @@ using System.Collections.Generic;
 using LORSADEX.Configuration;
 using LORSADEX.Core;
 using LORSADEX.Definitions;
-using LORSADEX.Enums;
 using System.IO;
 using System.Diagnostics;
 using System.Drawing;
 using System.Security.Cryptography;
 using System.Xml.XPath;
-using LORSADEX.DataModel;
 using System.Web;
-using Player.src.Plugins;
 using LORSADEX.Plugins;
 using Valvavel.Contracts.Server;
-using LorvoDex.SignedEntities;
-using Valvavel.SS5WAPI.Plugin.Interfaces;
-using LORSADEX.MediaTypes;
 using System.Drawing.Drawing2D;
 using LorvoDex.Entities;
 using System.Drawing.Imaging;
@@ -76,7 +70,7 @@ namespace Player.src.Core
         private List<IMediaFile> ConvertImage(IMediaFile source, IConvertInfo cInfo, IRegionDisplaySettings displaySettings)
         {
             log.Debug("Conv for source" + source.FileURL);
-            FileInfo fInfo = new FileInfo(Path.Combine(_conf.DirectorySettings.GetFolder(FOLDERS.CACHED).FullName, source.Identifier + "-" + displaySettings.Width + "x" + displaySettings.Height + "m" + displaySettings.FitMode.ToString() + ".png"));
+            FileInfo fInfo = new FileInfo(Path.Combine(_conf.DirectorySettings.GetFolder(FOLDERS.ConvCache).FullName, source.Identifier + "-" + displaySettings.Width + "x" + displaySettings.Height + "m" + displaySettings.FitMode.ToString() + ".png"));
             if (!fInfo.Exists)
             {
                 Convert(new FileInfo(source.FileURL), fInfo, ImageFormat.Png, displaySettings.Width, displaySettings.Height, 100, 0, displaySettings.FitMode);
@@ -167,7 +161,7 @@ namespace Player.src.Core
                         var shared_y = 0;
                         switch (fit_option)
                         {
-                            case FitModes.MEET:
+                            case FitModes.Meet:
                                 log.Debug("Use fit options MEET for image transformation");
                                 var proportion_width = (double)originalWidth;
                                 var proportion_height = (double)originalHeight;
@@ -183,7 +177,7 @@ namespace Player.src.Core
                                 Final_Height = int.Parse(Math.Round(proportion_height, 0).ToString());
                                 break;
 
-                            case FitModes.CROP:
+                            case FitModes.Crop:
                                 log.Debug("Use fit options CROP for image transformation");
                                 var mediaAspectRatio = (double)maxWidth / maxHeight;
                                 proportion_width = (double)originalWidth;
@@ -204,7 +198,7 @@ namespace Player.src.Core
 
                                 break;
 
-                            case FitModes.FILL:
+                            case FitModes.Fill:
                             default:
                                 log.Debug("Use fit options FILL for image transformation");
                                 break;

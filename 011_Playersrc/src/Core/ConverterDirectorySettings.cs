@@ -39,5 +39,23 @@ using Valvavel.Contracts.Server;
                 get;
                 set;
             }
+
+            public DirectoryInfo ToolsFolder
+            {
+                get;
+                set;
+            }
+
+            public string LocalWwwTemplatesUrl
+            {
+                get;
+                set;
+            }
+
+            public string LocalWwwMediaUrl
+            {
+                get;
+                set;
+            }
         }
     }

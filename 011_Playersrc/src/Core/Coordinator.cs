@@ -69,11 +69,11 @@ namespace Player.src.Core
             {
                 if (Managers.ScreenSaverActive == true)
                 {
-                    SendStatus(PlayerStatus.ScreenSaverOn);
+                    SendStatus(PlayerStatus.Standby);
                 }
                 else
                 {
-                    SendStatus(PlayerStatus.OK);
+                    SendStatus(PlayerStatus.Playing);
                 }
                 screensaverActive = Managers.ScreenSaverActive;
             }
@@ -84,6 +84,11 @@ namespace Player.src.Core
         /// </summary>
         protected override void MuteWindows()
         {
+            // SendMessageW is in user32, which only Windows has
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return;
+            }
             if (PlayerMuteOS == false && PlayerConfiguration.Instance.PlayerSettings.Mute == true)
             {
                 // Mute
@@ -225,7 +230,7 @@ namespace Player.src.Core
 			try
 			{
 				log.Info("Create a screenshot and send it to server");
-				FileInfo screenshotFile = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.TEMP).FullName, Guid.NewGuid().ToString().Substring(0, 5) + "_screenshot.png"));
+				FileInfo screenshotFile = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.Temp).FullName, Guid.NewGuid().ToString().Substring(0, 5) + "_screenshot.png"));
 				log.Debug("Path to screenshot file: " + screenshotFile.FullName);
                 ScreenshotService.TakeScreenshot(screenshotFile);
 
@@ -235,7 +240,7 @@ namespace Player.src.Core
 					mediaItemList = connection.FileServices.AddMediaItem(new UploadStreamMessage(
                         connection.UserToken, 
                         screenshotFile.Name, 
-                        MediaBookingModules.Player, 
+                        MediaBookingModules.SCREENSHOT, 
                         fs.BaseStream)).mediaItemDTOs;
                 }
 
@@ -269,7 +274,7 @@ namespace Player.src.Core
                 if (!runAsScreensaver)
                 {
                     log.Info("Sending command to restart computer");
-                    SendStatus(PlayerStatus.OsRestart);
+                    SendStatus(PlayerStatus.ComputerRestarting);
                     GuardianConnection.PlayerGuardianServicesInstance.RestartComputer();
                 }
 			}
@@ -286,7 +291,7 @@ namespace Player.src.Core
                 if (!runAsScreensaver)
                 {
                     log.Info("Sending command to shutdown computer");
-                    SendStatus(PlayerStatus.OsShutdown);
+                    SendStatus(PlayerStatus.ComputerShuttingdown);
                     GuardianConnection.PlayerGuardianServicesInstance.ShutdownComputer();
                 }
 			}
@@ -303,7 +308,7 @@ namespace Player.src.Core
                 if (firstAcceptTimeForUpgrade <= DateTime.Now)
                 {
                     isUpgrading = true;
-                    SendStatus(PlayerStatus.Upgrade);
+                    SendStatus(PlayerStatus.Upgrading);
                     ThreadPool.QueueUserWorkItem(UpgradeJob);
                     return true;
                 }
@@ -346,7 +351,7 @@ namespace Player.src.Core
 				}
 
 				log.Info("Upgrading Valvavel Player to version " + playerVersion.Version);
-				FileInfo msiFile = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.TEMP).FullName, Guid.NewGuid().ToString() + ".msi"));
+				FileInfo msiFile = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.Temp).FullName, Guid.NewGuid().ToString() + ".msi"));
 
 				DownloadResponseMessage msg = connection.FileServices.DownloadMediaItem(new DownloadStreamMessage(connection.UserToken, playerVersion.MediaIdentifier));
 				using (FileStream fileStream = new FileStream(msiFile.FullName, FileMode.Create, FileAccess.Write))
@@ -413,7 +418,7 @@ namespace Player.src.Core
 		public override void Restart()
 		{
 			log.Info("Calling Valvavel Player Guardian, asking for a restart");
-			SendStatus(PlayerStatus.PlayerRestart);
+			SendStatus(PlayerStatus.PlayerRestarting);
 
             if (!runAsScreensaver)
             {
@@ -433,17 +438,17 @@ namespace Player.src.Core
 				}
 				else if (isUpgrading)
 				{
-					return PLAYER_STATUS.Upgrade;
+					return PLAYER_STATUS.START_UPGRADE;
 				}
 				else if (isMakingScreenshot)
 				{
-					return PLAYER_STATUS.OsRestart;
+					return PLAYER_STATUS.CREATE_SNAPSHOT;
 				}
 				else if (Managers.FileManager.IsDownloading() &&
 					rMode != RUN_MODE.SCREEN_OFF &&
                     rMode != RUN_MODE.SLIDESHOW_PAUSE)
 				{
-					return PLAYER_STATUS.Download;
+					return PLAYER_STATUS.DOWNLOAD;
 				}
 				else
 				{
@@ -468,8 +473,8 @@ namespace Player.src.Core
 					{
 						lookAhead = new TimeSpan(2,0,0,0);
 					}
-                    log.Debug("Send status " + PlayerStatus.RequestPlaylist + " to server");
-					SendStatus(PlayerStatus.RequestPlaylist);
+                    log.Debug("Send status " + PlayerStatus.AskingForPlaylist + " to server");
+					SendStatus(PlayerStatus.AskingForPlaylist);
 
                     log.Debug("Get playlist from server with lookahead of " + lookAhead.ToString());
 					connection.StartCall();
@@ -539,8 +544,8 @@ namespace Player.src.Core
 				if (connection.Status.OK)
 				{
 					// Get new player settings from server
-					log.Debug("Send status " + PlayerStatus.RequestSettings + " to server");
-					SendStatus(PlayerStatus.RequestSettings);
+					log.Debug("Send status " + PlayerStatus.UpdatedPlayerSettings + " to server");
+					SendStatus(PlayerStatus.UpdatedPlayerSettings);
 					log.Debug("Get player settings from server");
 					connection.StartCall();
 					player = connection.PlayerServices.GetPlayer(connection.UserToken, PlayerConfiguration.Instance.PlayerSettings.Identifier);
@@ -718,7 +723,7 @@ namespace Player.src.Core
 			SystemPropertiesDTO sp = updatedPlayer.SystemProperties;
 
             DriveInfo[] drives = DriveInfo.GetDrives();
-            DirectoryInfo infoFolder = PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.PLAYER);
+            DirectoryInfo infoFolder = PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.Root);
 			foreach (DriveInfo drive in drives)
 			{
                 if (infoFolder.Root.FullName == (drive.RootDirectory.FullName))
@@ -734,7 +739,7 @@ namespace Player.src.Core
 			log.Debug("Load player settings from disk cache");
 			PlayerDTO player = null;
 			DataContractSerializer ser = new DataContractSerializer(typeof(PlayerDTO));
-			FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.APPDATA).FullName, "Player.xml"));
+			FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.ConfCache).FullName, "Player.xml"));
 			if (fi.Exists)
 			{
 				XmlReader reader = XmlReader.Create(fi.FullName);
@@ -749,7 +754,7 @@ namespace Player.src.Core
 			log.Debug("Load triggers from disk cache");
 			List<TriggerItemDTO> triggers = null;
 			DataContractSerializer ser = new DataContractSerializer(typeof(List<TriggerItemDTO>));
-			FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.APPDATA).FullName, "Triggers.xml"));
+			FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.ConfCache).FullName, "Triggers.xml"));
 			if (fi.Exists)
 			{
 				XmlReader reader = XmlReader.Create(fi.FullName);
@@ -764,7 +769,7 @@ namespace Player.src.Core
 			log.Debug("Load playlist from disk cache");
 			List<PlaylistSegmentDTO> segments = null;
 			DataContractSerializer ser = new DataContractSerializer(typeof(List<PlaylistSegmentDTO>));
-			FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.APPDATA).FullName, "Playlist.xml"));
+			FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.ConfCache).FullName, "Playlist.xml"));
 			if (fi.Exists)
 			{
 				XmlReader reader = XmlReader.Create(fi.FullName);
@@ -797,7 +802,7 @@ namespace Player.src.Core
 					DataContractSerializer ser = new DataContractSerializer(typeof(PlayerDTO));
 					XmlWriterSettings settings = new XmlWriterSettings();
 					settings.Indent = true;
-					FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.APPDATA).FullName, "Player.xml"));
+					FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.ConfCache).FullName, "Player.xml"));
 
                     if (fi.Exists)
                     {
@@ -828,7 +833,7 @@ namespace Player.src.Core
 					DataContractSerializer ser = new DataContractSerializer(typeof(List<TriggerItemDTO>));
 					XmlWriterSettings settings = new XmlWriterSettings();
 					settings.Indent = true;
-					FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.APPDATA).FullName, "Triggers.xml"));
+					FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.ConfCache).FullName, "Triggers.xml"));
                     if (fi.Exists)
                     {
                         fi.Delete();
@@ -858,7 +863,7 @@ namespace Player.src.Core
 					DataContractSerializer ser = new DataContractSerializer(typeof(List<PlaylistSegmentDTO>));
 					XmlWriterSettings settings = new XmlWriterSettings();
 					settings.Indent = true;
-					FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.APPDATA).FullName, "Playlist.xml"));
+					FileInfo fi = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.ConfCache).FullName, "Playlist.xml"));
                     if (fi.Exists)
                     {
                         fi.Delete();

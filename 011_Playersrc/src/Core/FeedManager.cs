@@ -8,7 +8,6 @@ using log4net;
 using LORSADEX.Core;
 using LORSADEX.Definitions;
 using LORSADEX.Configuration;
-using SolriTro.Rss;
 using SolriTro.Tools;
 using SolriTro.Zwf;
 
@@ -36,8 +35,8 @@ namespace Player.src.Core
 		public void Start()
 		{
 			log.Debug("Start FeedManager thread");
-			tempDir =LORSADEX.Core.Managers.Configuration.DirectorySettings.GetFolder(FOLDERS.Temporary);
-			dataDir = LORSADEX.Core.Managers.Configuration.DirectorySettings.GetFolder(FOLDERS.Data).FullName;
+			tempDir =LORSADEX.Core.Managers.Configuration.DirectorySettings.GetFolder(FOLDERS.Temp);
+			dataDir = LORSADEX.Core.Managers.Configuration.DirectorySettings.GetFolder(FOLDERS.ConfCache).FullName;
 			runThread = new Thread(new ThreadStart(MaintainProcess));
 			runThread.Start();
 		}
@@ -133,11 +132,11 @@ namespace Player.src.Core
 							                                     tempFile, 
 							                                     tempDir, 
 							                                     feed.LastUpdated, 
-							                                     Managers.PlayerConf.FeedManagerSettings.AuthenticationLevel,
-							                                     Managers.PlayerConf.FeedManagerSettings.Credentials,
-							                                     Managers.PlayerConf.FeedManagerSettings.RequestTimeout, 
-							                                     Managers.PlayerConf.FeedManagerSettings.ForceNoCache,
-							                                     Managers.PlayerConf.FeedManagerSettings.RssUserAgent);
+							                                     Managers.Configuration.FeedManagerSettings.AuthenticationLevel,
+							                                     Managers.Configuration.FeedManagerSettings.Credentials,
+							                                     Managers.Configuration.FeedManagerSettings.RequestTimeout, 
+							                                     Managers.Configuration.FeedManagerSettings.ForceNoCache,
+							                                     Managers.Configuration.FeedManagerSettings.RssUserAgent);
 							tempFile.Refresh();
 							
 							if (!success)
@@ -318,18 +317,18 @@ namespace Player.src.Core
 				string url = uri.OriginalString;
 				if (url.Contains("{"))
 				{
-					url = url.Replace("{IPAddress}", HttpUtility.UrlEncode(Managers.PlayerConf.PlayerSettings.IPAddress.ToString()));
-					url = url.Replace("{Identifier}", HttpUtility.UrlEncode(Managers.PlayerConf.PlayerSettings.Identifier));
-					url = url.Replace("{Name}", HttpUtility.UrlEncode(Managers.PlayerConf.PlayerSettings.Name));
-					url = url.Replace("{MacAddress}", HttpUtility.UrlEncode(Managers.PlayerConf.PlayerSettings.MacAddress));
-					url = url.Replace("{Version}", HttpUtility.UrlEncode(Managers.PlayerConf.PlayerSettings.Version));
-					url = url.Replace("{OsVersion}", HttpUtility.UrlEncode(Managers.PlayerConf.PlayerSettings.OsVersion));
+					url = url.Replace("{IPAddress}", HttpUtility.UrlEncode(Managers.Configuration.PlayerSettings.IPAddress.ToString()));
+					url = url.Replace("{Identifier}", HttpUtility.UrlEncode(Managers.Configuration.PlayerSettings.Identifier));
+					url = url.Replace("{Name}", HttpUtility.UrlEncode(Managers.Configuration.PlayerSettings.Name));
+					url = url.Replace("{MacAddress}", HttpUtility.UrlEncode(Managers.Configuration.PlayerSettings.MacAddress));
+					url = url.Replace("{Version}", HttpUtility.UrlEncode(Managers.Configuration.PlayerSettings.Version));
+					url = url.Replace("{OsVersion}", HttpUtility.UrlEncode(Managers.Configuration.PlayerSettings.OsVersion));
 					url = url.Replace("{UserToken}", Coordinator.Instance.GetUserToken());
 					
 					if (url.Contains("UserData")) {
-						url = url.Replace("{UserData1}", HttpUtility.UrlEncode(Managers.PlayerConf.PlayerSettings.UserData1));
-						url = url.Replace("{UserData2}", HttpUtility.UrlEncode(Managers.PlayerConf.PlayerSettings.UserData2));
-						url = url.Replace("{UserData3}", HttpUtility.UrlEncode(Managers.PlayerConf.PlayerSettings.UserData3));
+						url = url.Replace("{UserData1}", HttpUtility.UrlEncode(Managers.Configuration.PlayerSettings.UserData1));
+						url = url.Replace("{UserData2}", HttpUtility.UrlEncode(Managers.Configuration.PlayerSettings.UserData2));
+						url = url.Replace("{UserData3}", HttpUtility.UrlEncode(Managers.Configuration.PlayerSettings.UserData3));
 					}
 				
 					return new Uri(url);
@@ -373,7 +372,7 @@ namespace Player.src.Core
 							} 
 							else 
 							{
-								f.RefreshTime = new TimeSpan(0, 0, int.Parse(LORSADEX.Core.Managers.Configuration.ConfigSettings[CONFIG_PARAMS.FeedRefreshInterval]));
+								f.RefreshTime = new TimeSpan(0, 0, int.Parse(LORSADEX.Core.Managers.Configuration.ConfigSettings[CONFIG_PARAMS.Feed_Refresh]));
 							}
 							log.Debug("Refresh interval set to " + f.RefreshTime);
 							f.LocalFile = new FileInfo(Path.Combine(dataDir, feed.Name));
@@ -397,5 +396,26 @@ namespace Player.src.Core
 			}
 			return true;
 		}		
+	}
+
+	class FeedEntry
+	{
+		public string Identifier { get; set; }
+
+		public IFeed Feed { get; set; }
+
+		public SolriTro.Zwf.Feed.FeedTypes FeedType { get; set; }
+
+		public FileInfo LocalFile { get; set; }
+
+		public DateTime ValidFrom { get; set; }
+
+		public DateTime ValidTo { get; set; }
+
+		public DateTime LastSynch { get; set; }
+
+		public DateTime LastUpdated { get; set; }
+
+		public TimeSpan RefreshTime { get; set; }
 	}
 }

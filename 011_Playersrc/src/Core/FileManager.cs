@@ -213,7 +213,7 @@ namespace Player.src.Core
             {
                 foreach (FileEntry fEntry in entries)
                 {
-                    if (fEntry.Status == Status.UNKNOWN)
+                    if (fEntry.Status == Status.UNKNOWN || fEntry.Status == Status.MISSING)
                     {
                         fEntry.Status = Status.PENDING_DOWNLOAD;
                         downloadQueue.Add(fEntry);
@@ -236,14 +236,14 @@ namespace Player.src.Core
                 List<FileEntry> remove = new List<FileEntry>();
                 foreach (FileEntry fEntry in currentDownloads.Values)
                 {
-                    if (fEntry.Status == Status.OK || fEntry.Status == Status.ABORT || fEntry.Status == Status.UNKNOWN || fEntry.Status == Status.PENDING_DOWNLOAD)
+                    if (fEntry.Status == Status.OK || fEntry.Status == Status.ABORT || fEntry.Status == Status.UNKNOWN || fEntry.Status == Status.MISSING || fEntry.Status == Status.PENDING_DOWNLOAD)
                     {
                         if (log.IsDebugEnabled && fEntry.FileInfo != null)
                         {
                             log.Debug("Remove " + fEntry.FileInfo.Name + " from download list");
                         }
                         remove.Add(fEntry);
-                        if (fEntry.Status == Status.UNKNOWN)
+                        if (fEntry.Status == Status.UNKNOWN || fEntry.Status == Status.MISSING)
                         {
                             if (fEntry.FileInfo != null)
                             {
@@ -297,7 +297,7 @@ namespace Player.src.Core
             long bytesRead = 0;
             Status status = Status.DOWNLOADING;
             DownloadResponseMessage downloadResponse = null;
-            FileInfo tmpFile = new FileInfo(Path.Combine(conf.DirectorySettings.GetFolder(FOLDERS.MEDIA).FullName,Guid.NewGuid().ToString() +".tmp"));
+            FileInfo tmpFile = new FileInfo(Path.Combine(conf.DirectorySettings.GetFolder(FOLDERS.Media).FullName,Guid.NewGuid().ToString() +".tmp"));
 
             try
             {
@@ -464,7 +464,7 @@ namespace Player.src.Core
         {
             try
             {
-                DirectoryInfo tempDir = conf.DirectorySettings.GetFolder(FOLDERS.TEMP);
+                DirectoryInfo tempDir = conf.DirectorySettings.GetFolder(FOLDERS.Temp);
                 this.CleanDirectory(tempDir, false, DateTime.MaxValue);
             }
             catch (Exception e)
@@ -540,7 +540,7 @@ namespace Player.src.Core
                             currentMidFiles.Add(fe.FileInfo.FullName, fe.FileInfo);
                         }
                     }
-                    foreach (FileInfo fi in conf.DirectorySettings.GetFolder(FOLDERS.MEDIA).GetFiles())
+                    foreach (FileInfo fi in conf.DirectorySettings.GetFolder(FOLDERS.Media).GetFiles())
                     {
                         if (!currentMidFiles.ContainsKey(fi.FullName))
                         {
@@ -559,7 +559,7 @@ namespace Player.src.Core
                         log.Info("Delete " + stfi.Name + " and check convcache for converted files to delete");
                         String namePart = stfi.Name.Substring(0, stfi.Name.IndexOf(stfi.Extension)) + "_";
 
-                        foreach (FileInfo cfi in conf.DirectorySettings.GetFolder(FOLDERS.CONVCACHE).GetFiles(namePart + "*.*"))
+                        foreach (FileInfo cfi in conf.DirectorySettings.GetFolder(FOLDERS.ConvCache).GetFiles(namePart + "*.*"))
                         {
 
                             log.Debug("Delete " + cfi.Name);
@@ -572,7 +572,7 @@ namespace Player.src.Core
 
                 log.Info("Clear temp folder");
                 log.Debug("Clean all files and folders in temp that are older than " + (DateTime.Now.Subtract(conf.PlayerSettings.TempFileKeepTime)));
-                DirectoryInfo tempDir = conf.DirectorySettings.GetFolder(FOLDERS.TEMP);
+                DirectoryInfo tempDir = conf.DirectorySettings.GetFolder(FOLDERS.Temp);
                 this.CleanDirectory(tempDir, false, DateTime.Now.Subtract(conf.PlayerSettings.TempFileKeepTime));
 
                 //do not clean more often than make sense with TempFiles or 0.5 minutes
@@ -622,7 +622,7 @@ namespace Player.src.Core
                 return;
             }
 
-            this.FileInfo = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.MEDIA).FullName, this.Identifier.ToString()+ this.MediaFile.Extension));
+            this.FileInfo = new FileInfo(Path.Combine(PlayerConfiguration.Instance.DirectorySettings.GetFolder(FOLDERS.Media).FullName, this.Identifier.ToString()+ this.MediaFile.Extension));
             if (this.FileInfo.Exists && this.FileInfo.Length == this.MediaFile.Size)
             {
                 if (log.IsDebugEnabled)

@@ -69,7 +69,7 @@ namespace Player.src.Core
 				ds.BackColor = Color.Black;
 				ds.Opacity = 0;
 				ds.TransparencyColor = Color.Empty;
-				ds.FitMode = FitModes.Stretch;
+				ds.FitMode = FitModes.Fill;
 			}
 			ds.Configuration = Conf.StaticLoad(LORSADEX.Core.Managers.Configuration.ToXml(true));
 			layout.DisplaySettings = ds;
@@ -100,7 +100,7 @@ namespace Player.src.Core
 					int w = GetValue(screenLayer.RenderProperties.Width, screenWidth);
 					int h = GetValue(screenLayer.RenderProperties.Height, screenHeight);
 					
-					REGION_TYPES type = REGION_TYPES.MAIN;
+					REGION_TYPES type = REGION_TYPES.Primary;
 					try 
 					{
 						if (screenLayer.LayerProfile != null) 
@@ -108,12 +108,12 @@ namespace Player.src.Core
 							if (screenLayer.LayerProfile.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.FullScreen)
 							{
 								hasFullScreenLayer = true;
-								type = REGION_TYPES.FULLSCREEN;
+								type = REGION_TYPES.Primary;
 							} else if (screenLayer.LayerProfile.IsMaster) {
 								hasMasterLayer = true;
-								type = REGION_TYPES.MAIN;
+								type = REGION_TYPES.Primary;
 							} else {
-								type = REGION_TYPES.OTHER;
+								type = REGION_TYPES.Dependent;
 							}
 						}
 					} catch (Exception e) 
@@ -159,7 +159,7 @@ namespace Player.src.Core
 				//ensure screen has correct class attribute (main or other)
 				if (hasMasterLayer == false) 
 				{
-					layout.Regions.ToList().FindAll(a => a.RegionType != REGION_TYPES.FULLSCREEN).ForEach(a => a.RegionType = REGION_TYPES.MAIN);
+					layout.Regions.ToList().FindAll(a => a.RegionType != REGION_TYPES.Background).ForEach(a => a.RegionType = REGION_TYPES.Primary);
 				}
 				
 				//create background region
@@ -170,7 +170,7 @@ namespace Player.src.Core
 					regSettings.Opacity = double.Parse(screen.RenderProperties.Opacity.ToString())/100;
 					regSettings.TransparencyColor = GetColor(screen.RenderProperties.Transparency, Color.Empty);
 					regSettings.Configuration = Conf.StaticLoad(LORSADEX.Core.Managers.Configuration.ToXml(true));
-					regSettings.FitMode = FitModes.Stretch;
+					regSettings.FitMode = FitModes.Fill;
 					regSettings.X = PlayerConfiguration.Instance.DisplaySettings.X + screenX;
 					regSettings.Y = PlayerConfiguration.Instance.DisplaySettings.Y + screenY;
 					regSettings.Width = screenWidth;
@@ -186,7 +186,7 @@ namespace Player.src.Core
 					                                                   screen.Name + "(" + screen.ID + "):BCK(" + regSettings.BackColor.ToString() + ")",
 					                                                   "BCK",
 					                                                   comment,
-					                                                   REGION_TYPES.FULLSCREEN,
+					                                                   REGION_TYPES.Background,
 					                                                   regSettings);
 					background.SetupBackgroundRegion(PlayerConfiguration.Instance.PlayerSettings.PlayListLookAhead);
 					layout.AddRegion(background);

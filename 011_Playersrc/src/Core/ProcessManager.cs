@@ -1,5 +1,4 @@
 using Player.src.Definitions;
-using Player.src.Utils;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -8,12 +7,11 @@ using LORSADEX.IPComm;
 using LORSADEX.IPComm.Events;
 using log4net;
 using LORSADEX;
-using Player.src.Managers;
 using LORSADEX.Configuration;
 
 namespace Player.src.Core
 {
-    public class ProcessManager
+    public class ProcessManager : LORSADEX.Core.IProcessManager
     {
         private ILog log;
 
@@ -147,7 +145,7 @@ namespace Player.src.Core
 
         private void IpcServer_MessageEvent(object sender, ClientEventArgs args)
         {
-            if (args.MessageType == EVENT_TYPE.TICKER)
+            if (args.MessageType == EVENT_TYPE.TICK)
             {
                 //The ticker can sometimes go up and down because it is emulated.
                 // Don´t spam the view.

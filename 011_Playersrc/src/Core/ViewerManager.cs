@@ -13,7 +13,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using Player.src.Managers;
 
 namespace Player.src.Core
 {
@@ -54,8 +53,8 @@ namespace Player.src.Core
         public bool LoadViewers(string filter)
         {
             log.Debug("Load Viewers");
-            log.Info("Viewer directory: " + conf.DirectorySettings.GetFolder(FOLDERS.VIEWERS).FullName);
-            IO.DirectoryInfo viewerDir = conf.DirectorySettings.GetFolder(FOLDERS.VIEWERS);
+            log.Info("Viewer directory: " + conf.DirectorySettings.GetFolder(FOLDERS.Viewers).FullName);
+            IO.DirectoryInfo viewerDir = conf.DirectorySettings.GetFolder(FOLDERS.Viewers);
             IO.FileInfo[] dlls = null;
             if (filter == null || filter.Length == 0)
             {
@@ -153,11 +152,11 @@ namespace Player.src.Core
 
                                     log.Debug("Set working directory");
                                     // The viewer should not depend on the root folder. Export settings for working folder
-                                    string workingDir = conf.DirectorySettings.GetFolder(FOLDERS.ROOT).FullName;
+                                    string workingDir = conf.DirectorySettings.GetFolder(FOLDERS.Root).FullName;
                                     IO.DirectoryInfo workingDirInfo = null;
                                     try
                                     {
-                                        workingDirInfo = conf.DirectorySettings.GetFolder(FOLDERS.ROOT);
+                                        workingDirInfo = conf.DirectorySettings.GetFolder(FOLDERS.Root);
                                     }
                                     catch
                                     {
@@ -324,17 +323,17 @@ namespace Player.src.Core
 
         public IViewerPluginHandler GetHandlerByMediaType(string mediaType)
         {
-            return GetHandlerByIdentifier(mediaType.ToString(), SUPPORTED_MEDIA_IDENTIFIER.MEDIA_TYPE);
+            return GetHandlerByIdentifier(mediaType.ToString(), SUPPORTED_MEDIA_IDENTIFIER.MediaType);
         }
 
         public IViewerPluginHandler GetHandlerByFileType(string fileType)
         {
-            return GetHandlerByIdentifier(fileType, SUPPORTED_MEDIA_IDENTIFIER.FILE_TYPE);
+            return GetHandlerByIdentifier(fileType, SUPPORTED_MEDIA_IDENTIFIER.FileType);
         }
 
         public IViewerPluginHandler GetHandlerByViewerType(string viewerType)
         {
-            return GetHandlerByIdentifier(viewerType, SUPPORTED_MEDIA_IDENTIFIER.VIEWER_TYPE);
+            return GetHandlerByIdentifier(viewerType, SUPPORTED_MEDIA_IDENTIFIER.ViewerType);
         }
 
         public IViewerPluginHandler GetHandlerByPlayListEntry(IPlayListEntry entry)
@@ -359,13 +358,13 @@ namespace Player.src.Core
             {
                 switch (identifierType)
                 {
-                    case SUPPORTED_MEDIA_IDENTIFIER.FILE_TYPE:
+                    case SUPPORTED_MEDIA_IDENTIFIER.FileType:
                         if (identifier.Equals(m.FileType, StringComparison.CurrentCultureIgnoreCase))
                         {
                             mList.Add(m);
                         }
                         break;
-                    case SUPPORTED_MEDIA_IDENTIFIER.MEDIA_TYPE:
+                    case SUPPORTED_MEDIA_IDENTIFIER.MediaType:
                         if (identifier == m.MediaType)
                         {
                             //Prioritize for wildcard
@@ -375,7 +374,7 @@ namespace Player.src.Core
                             }
                         }
                         break;
-                    case SUPPORTED_MEDIA_IDENTIFIER.VIEWER_TYPE:
+                    case SUPPORTED_MEDIA_IDENTIFIER.ViewerType:
                         if (identifier.Equals(m.Viewer, StringComparison.CurrentCultureIgnoreCase))
                         {
                             mList.Add(m);
@@ -425,7 +424,7 @@ namespace Player.src.Core
             IViewerPluginHandler ph = null;
             switch (identifierType)
             {
-                case SUPPORTED_MEDIA_IDENTIFIER.FILE_TYPE:
+                case SUPPORTED_MEDIA_IDENTIFIER.FileType:
                     List<PluginMapping> mappings = new List<PluginMapping>();
                     foreach (PluginMapping m in pluginMappings)
                     {
@@ -455,7 +454,7 @@ namespace Player.src.Core
                         }
                     }
                     break;
-                case SUPPORTED_MEDIA_IDENTIFIER.MEDIA_TYPE:
+                case SUPPORTED_MEDIA_IDENTIFIER.MediaType:
                     string mediaType = supportedMedia[0].MediaType;
                     string viewerPlugin = null;
                     if (pluginMappings.Count == 0)
@@ -485,7 +484,7 @@ namespace Player.src.Core
                         }
                     }
                     break;
-                case SUPPORTED_MEDIA_IDENTIFIER.VIEWER_TYPE:
+                case SUPPORTED_MEDIA_IDENTIFIER.ViewerType:
                     break;
                 default:
                     ph = (IViewerPluginHandler)handlers[supportedMedia[0].Viewer];

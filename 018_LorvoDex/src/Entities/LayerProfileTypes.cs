@@ -7,6 +7,7 @@ namespace LorvoDex.Entities
         Rss,
         None,
         Background,
-        Dependent
+        Dependent,
+        FullScreen
     }
 }

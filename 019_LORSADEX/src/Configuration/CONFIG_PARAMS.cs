@@ -10,5 +10,7 @@ namespace LORSADEX.Configuration
         /// Time between refresh on feed items
         /// </summary>
         Feed_Refresh,
+        IntervalResize,
+        IntervalResizePermanante,
     }
 }

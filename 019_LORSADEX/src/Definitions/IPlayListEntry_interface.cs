@@ -9,6 +9,8 @@ namespace LORSADEX.Definitions
         event OnMouseActivity OnMouseActivityEvent;
 
         event OnlineStatusChange OnlineStatusChangeEvent;
+
+        void OnlineStatusChange(bool isOnline);
     }
 
     public interface IPlayerState

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Player.src.Managers;
+using LORSADEX.Core;
 
 namespace Player.src.Core.Screenshot
 {
@@ -9,14 +9,14 @@ namespace Player.src.Core.Screenshot
     {
         public static void TakeScreenshot(FileInfo destination)
         {
-            int width = PlayerConf.DisplaySettings.Width;
-            int height = PlayerConf.DisplaySettings.Height;
+            int width = Managers.Configuration.DisplaySettings.Width;
+            int height = Managers.Configuration.DisplaySettings.Height;
             //create a new bitmap.
             Bitmap bmpScreenshot = new Bitmap(width, height, PixelFormat.Format32bppArgb);
 
             // Create a graphics object from the bitmap.
             Graphics gfxScreenshot = Graphics.FromImage(bmpScreenshot);
-            gfxScreenshot.CopyFromScreen(PlayerConf.DisplaySettings.X, PlayerConf.DisplaySettings.Y, 0, 0, new Size(width, height), CopyPixelOperation.SourceCopy);
+            gfxScreenshot.CopyFromScreen(Managers.Configuration.DisplaySettings.X, Managers.Configuration.DisplaySettings.Y, 0, 0, new Size(width, height), CopyPixelOperation.SourceCopy);
             bmpScreenshot.Save(destination.FullName, ImageFormat.Png);
         }
     }

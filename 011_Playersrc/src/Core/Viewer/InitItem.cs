@@ -1,4 +1,3 @@
-using LORSADEX.Core.Managers;
 using LORSADEX.Definitions;
 using LORSADEX.Plugins;
 using System;
