@@ -1,0 +1,136 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using CentralServer;
+using Xunit;
+
+namespace Tests.Player
+{
+    /// <summary>
+    /// Runs Player.exe as a user would, against the stand-in central server hosted here on the port the
+    /// player's default config names, with a copy of its sample data and a fresh player data folder.
+    /// An existing player data folder is moved aside and brought back.
+    /// </summary>
+    public class PlayerRun : IDisposable
+    {
+        public static readonly string Company = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Valvavel AB");
+        public static readonly string Folder = Path.Combine(Company, "Valvavel Player");
+        private static readonly string Backup = Company + ".tests-backup";
+        private static readonly string Sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "CentralServer", "sample");
+
+        public readonly string Data = Path.Combine(Path.GetTempPath(), "central-" + Guid.NewGuid());
+        private CentralServerHost server;
+        private Process player;
+
+        public PlayerRun(Action<XElement> editData = null)
+        {
+            if (Directory.Exists(Company))
+            {
+                Directory.Move(Company, Backup);
+            }
+            Directory.CreateDirectory(Folder);
+            foreach (string file in Directory.GetFiles(Sample, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(Data, file.Substring(Sample.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            XElement central = XElement.Load(Path.Combine(Data, "central.xml"));
+            editData?.Invoke(central);
+            central.Save(Path.Combine(Data, "central.xml"));
+            StartServer();
+        }
+
+        public void StartServer()
+        {
+            server = new CentralServerHost();
+            server.Start(Data, 8090);
+        }
+
+        public void StopServer()
+        {
+            server.Stop();
+        }
+
+        public void EditData(Action<XElement> edit)
+        {
+            XElement central = XElement.Load(Path.Combine(Data, "central.xml"));
+            edit(central);
+            central.Save(Path.Combine(Data, "central.xml"));
+        }
+
+        public void StartPlayer(string args = "")
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe") + "\" " + args);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            player = Process.Start(start);
+            player.OutputDataReceived += (s, e) => { };
+            player.BeginOutputReadLine();
+        }
+
+        public void StopPlayer()
+        {
+            if (player != null && !player.HasExited)
+            {
+                player.Kill();
+                player.WaitForExit();
+            }
+        }
+
+        public string Log
+        {
+            get
+            {
+                string file = Path.Combine(Folder, "logs", "player.log");
+                if (!File.Exists(file))
+                {
+                    return "";
+                }
+                using (StreamReader reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+        }
+
+        public string Config
+        {
+            get { return File.ReadAllText(Path.Combine(Folder, "player9.9.config")); }
+        }
+
+        /// <summary>
+        /// The files the server stored under state/ that match the pattern
+        /// </summary>
+        public string[] State(string folder, string pattern)
+        {
+            string path = Path.Combine(Data, "state", folder);
+            return Directory.Exists(path) ? Directory.GetFiles(path, pattern) : new string[0];
+        }
+
+        public static void WaitFor(Func<bool> condition, string what, int seconds = 40)
+        {
+            DateTime until = DateTime.Now.AddSeconds(seconds);
+            while (!condition() && DateTime.Now < until)
+            {
+                Thread.Sleep(250);
+            }
+            Assert.True(condition(), "Timed out waiting for: " + what);
+        }
+
+        public void Dispose()
+        {
+            StopPlayer();
+            StopServer();
+            Directory.Delete(Company, true);
+            if (Directory.Exists(Backup))
+            {
+                Directory.Move(Backup, Company);
+            }
+            Directory.Delete(Data, true);
+        }
+    }
+}
