@@ -312,10 +312,10 @@ namespace ImageViewer
                 files = new List<IMediaFile>();
                 serverCon.SendMessage("IMG: Load: Filter out all non image files");
                 TimeSpan dur = TimeSpan.Zero;
-                // Layered mode is chosen only when the first media file is an image, the region
-                // has no solid back colour and its opacity is at least 1. If any of these fails,
-                // the PictureBox mode is used.
-                runTransparent = entry.MediaFiles[0].MediaType == "IMAGE";
+                // Layered mode is chosen only on Windows (it needs user32 and gdi32), when the
+                // first media file is an image, the region has no solid back colour and its
+                // opacity is at least 1. If any of these fails, the PictureBox mode is used.
+                runTransparent = entry.MediaFiles[0].MediaType == "IMAGE" && Environment.OSVersion.Platform == PlatformID.Win32NT;
                 if (regionDisplaySettings.BackColor != Color.Empty && regionDisplaySettings.BackColor != Color.Transparent)
                 {
                     runTransparent = false;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels.Ipc;
@@ -55,8 +56,9 @@ namespace LORSADEX.IPComm
             //get client connection for us to call the services
 
             
-            cChannel = new IpcClientChannel();
-            System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(cChannel, true);
+            //each channel needs its own name (Mono names both "unix" by default); Mono cannot secure an IPC channel
+            cChannel = new IpcClientChannel(new Hashtable { { "name", "client" + name } }, null);
+            System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(cChannel, false);
 
             
 
@@ -66,7 +68,7 @@ namespace LORSADEX.IPComm
             //setup our server channel
 
             //IPC support
-            sChannel = new IpcServerChannel(name);
+            sChannel = new IpcServerChannel(name, name);
 
             ChannelServices.RegisterChannel(sChannel, false);
 

@@ -76,7 +76,8 @@ namespace LORSADEX.IPComm
             else
             {
                 // Defaults: black background, Meet, fully opaque, 1280×720 as both the region
-                // size and the screen size, placed at 0,0, with no transparency colour.
+                // size and the screen size, placed at 0,0, with no transparency colour and an
+                // empty configuration (viewers read keys such as ShowCursor from it).
                 initMessage.ViewerSettings = new LORSADEX.Definitions.RegionDisplaySettings();
                 initMessage.ViewerSettings.BackColor = System.Drawing.Color.Black;
                 initMessage.ViewerSettings.FitMode = LorvoDex.Entities.FitModes.Meet;
@@ -90,6 +91,7 @@ namespace LORSADEX.IPComm
                 initMessage.ViewerSettings.Width = 1280;
                 initMessage.ViewerSettings.X =0;
                 initMessage.ViewerSettings.Y=0;
+                initMessage.ViewerSettings.Configuration = new LORSADEX.Definitions.Conf();
                 
             }
             

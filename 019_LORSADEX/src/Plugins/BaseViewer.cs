@@ -78,9 +78,9 @@ namespace LORSADEX.Plugins
             Clean();
 
             this.ResumeLayout(true);
-            this.Visible = true;
-
+            // Created first: Mono raises Shown (and so Connect, which starts it) inside Visible = true
             runThread = new Thread(d_work);
+            this.Visible = true;
         }
 
         protected override CreateParams CreateParams

@@ -403,7 +403,6 @@ namespace LORSADEX.Plugins
         protected virtual void Exit()
         {
             CleanTemp();
-            viewer.CloseWindow();
         }
 
         private void CleanTemp()

@@ -32,7 +32,9 @@ namespace LORSADEX.Plugins
         {
             rem = remote;
             id = remote.GetProcessId();
-            handle = FindWindowByCaption(IntPtr.Zero, id.ToString());
+            // FindWindow is in user32, which only Windows has
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                handle = FindWindowByCaption(IntPtr.Zero, id.ToString());
             type = rem.GetViewerType();
             Created = DateTime.Now;
             RunCount = 0;
