@@ -3,9 +3,12 @@ using System.IO;
 using System.Reflection;
 using log4net;
 using LORSADEX.Core;
+using LORSADEX.IPComm;
 using Player.Properties;
 using Player.src.Configuration;
 using Player.src.Core;
+using Player.src.Core.Statistic;
+using Player.src.Definitions;
 using SolriTro.Connection;
 
 namespace Player
@@ -71,18 +74,35 @@ namespace Player
             Managers.ConvertManager = convertManager;
             ProcessManager processManager = new ProcessManager();
             Managers.ProcessManager = processManager;
-            Managers.PlayListManager = new PlayListManager();
+            IpcServer ipcServer = new IpcServer(Constants.IpcChannel_Name);
+            ViewerManager viewerManager = new ViewerManager(conf, ipcServer);
+            Managers.ViewerManager = viewerManager;
+            Managers.TriggerManager = new TriggerManager();
+            ModuleManager moduleManager = new ModuleManager();
+            Managers.ModuleManager = moduleManager;
+            PlayListManager playListManager = new PlayListManager(ipcServer, new StatisticManager(conf));
+            Managers.PlayListManager = playListManager;
 
             FileManager.Instance.Start();
             Managers.FeedManager.Start();
             convertManager.Start();
             processManager.Start();
+            viewerManager.LoadViewers();
+            viewerManager.StartViewerHandlers();
+            Managers.TriggerManager.Start();
+            moduleManager.LoadModules(conf, Managers.pHook);
+            moduleManager.StartModules();
 
             ICoordinator coordinator = Coordinator.Instance;
             coordinator.Init(runAsScreensaver, connection, conf);
             coordinator.Start();
             coordinator.Run();
 
+            playListManager.Stop();
+            moduleManager.StopModules();
+            viewerManager.StopViewerHandlers();
+            Managers.TriggerManager.Stop();
+            ipcServer.Stop();
             Managers.FeedManager.Stop();
             FileManager.Instance.Stop();
             convertManager.Stop();

@@ -19,7 +19,10 @@ namespace Tests.Player
         public static readonly string Company = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Valvavel AB");
         public static readonly string Folder = Path.Combine(Company, "Valvavel Player");
         private static readonly string Backup = Company + ".tests-backup";
-        private static readonly string Sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "CentralServer", "sample");
+        private static readonly string Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..");
+        private static readonly string Sample = Path.Combine(Root, "stubs", "CentralServer", "sample");
+        // The player's folder as the build lays it out, with its plug-ins, modules and viewers
+        public static readonly string Installed = Path.GetFullPath(Path.Combine(Root, "011_Playersrc", "bin", "Debug"));
 
         public readonly string Data = Path.Combine(Path.GetTempPath(), "central-" + Guid.NewGuid());
         private CentralServerHost server;
@@ -64,7 +67,7 @@ namespace Tests.Player
 
         public void StartPlayer(string args = "")
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe") + "\" " + args);
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Installed, "Player.exe") + "\" " + args);
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             player = Process.Start(start);

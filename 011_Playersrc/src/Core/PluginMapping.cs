@@ -11,7 +11,7 @@ namespace Player.src.Core
         public PluginMapping(String key, String value)
         {
             plugin = value;
-            mType = key.Substring(7, key.Length-9);
+            mType = key.Substring(7, key.LastIndexOf("-") - 7);
             fileExtension = key.Substring(key.LastIndexOf("-")+1);
         }
 

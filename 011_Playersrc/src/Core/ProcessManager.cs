@@ -35,6 +35,8 @@ namespace Player.src.Core
         public void Start()
         {
             log.Debug("Start ProcessManager thread");
+            runThread = new Thread(MaintainProcess);
+            runThread.Start();
         }
 
         public void Stop()
@@ -156,8 +158,15 @@ namespace Player.src.Core
             }
         }
 
+        /// <summary>
+        /// Kills the process with that id if it still runs after the process timeout
+        /// </summary>
         public void VerifyExit(string name)
         {
+            lock (verifyDeleteQueue)
+            {
+                verifyDeleteQueue.Enqueue(new KeyValuePair<string, DateTime>(name, DateTime.Now.Add(LORSADEX.Core.Managers.Configuration.PlayerSettings.ProcessTimeOut)));
+            }
         }
     }
 }

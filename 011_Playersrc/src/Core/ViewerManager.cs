@@ -63,7 +63,7 @@ namespace Player.src.Core
             else
             {
                 dlls = new IO.FileInfo[1];
-                dlls[0] = new IO.FileInfo(viewerDir.FullName + "\\" + filter + ".dll");
+                dlls[0] = new IO.FileInfo(IO.Path.Combine(viewerDir.FullName, filter + ".dll"));
             }
             Type pluginType = typeof(IViewerPluginHandler);
             foreach (IO.FileInfo file in dlls)
@@ -428,7 +428,7 @@ namespace Player.src.Core
                     List<PluginMapping> mappings = new List<PluginMapping>();
                     foreach (PluginMapping m in pluginMappings)
                     {
-                        if (m.FileExtension == identifier)
+                        if (identifier.Equals(m.FileExtension, StringComparison.CurrentCultureIgnoreCase))
                         {
                             mappings.Add(m);
                         }
@@ -441,7 +441,7 @@ namespace Player.src.Core
 
                         foreach (ISupportedMedia m in supportedMedia)
                         {
-                            if (m.MediaType == mapping.MediaType && m.Viewer == mapping.Plugin && m.FileType == mapping.FileExtension)
+                            if (m.MediaType == mapping.MediaType && handlers[m.Viewer].AssemblyFileName == mapping.Plugin && mapping.FileExtension.Equals(m.FileType, StringComparison.CurrentCultureIgnoreCase))
                             {
                                 plugins.Add(m.Viewer);
                             }
@@ -476,7 +476,7 @@ namespace Player.src.Core
                     {
                         foreach (ISupportedMedia m in supportedMedia)
                         {
-                            if (m.Viewer == viewerPlugin)
+                            if (handlers[m.Viewer].AssemblyFileName == viewerPlugin)
                             {
                                 ph = (IViewerPluginHandler)handlers[m.Viewer];
                                 break;

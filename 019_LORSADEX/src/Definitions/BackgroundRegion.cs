@@ -70,8 +70,8 @@ namespace LORSADEX.Definitions
                 item.MediaExtension = ".png";
                 item.MediaType = "IMAGE";
                 item.MediaTypes.Add("IMAGE");
-                // PlayUntil holds the duration in ticks: one hour is 36,000,000,000.
-                item.PlayUntil = item.Duration.Ticks;
+                // PlayUntil holds the time, in ticks, until which the background plays: its segment's end.
+                item.PlayUntil = item.Segments[0].StopTime.Ticks;
 
                 // Added last, so if any step above throws, the catch only logs and the region is
                 // left with no entry.

@@ -193,6 +193,9 @@ namespace LORSADEX.Plugins
                                                     waitForShutdown = false;
                                                     shutdownTime = DateTime.MinValue;
                                                     break;
+                                                case COMMAND_TYPE.BRING_TO_FRONT:
+                                                    this.Invoke((MethodInvoker)delegate { BringToFront(); });
+                                                    break;
                                             }
                                         }
                                     }

@@ -20,6 +20,7 @@ namespace LORSADEX.Plugins
         TimeSpan Duration { get; }
         IViewerPluginHandler GetHandler();
         void Clean(Point position);
+        void BringToFront();
         string Identifier { get; }
     }
 }

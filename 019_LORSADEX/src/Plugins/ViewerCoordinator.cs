@@ -173,6 +173,9 @@ namespace LORSADEX.Plugins
                                             waitForShutdown = false;
                                             shutdownTime = DateTime.MinValue;
                                             break;
+                                        case COMMAND_TYPE.BRING_TO_FRONT:
+                                            viewer.BringToFront();
+                                            break;
                                     }
                                 }
                             }
