@@ -9,6 +9,7 @@ using System;
 using System.Configuration;
 using System.IO;
 using System.ServiceModel;
+using System.ServiceModel.Web;
 using System.Threading;
 using System.Xml;
 using LorvoDex.Services;
@@ -18,6 +19,7 @@ namespace CentralServer
     public class CentralServerHost
     {
         private ServiceHost host;
+        private WebServiceHost statistics;
 
         public void Start(string dataFolder, int port)
         {
@@ -31,6 +33,8 @@ namespace CentralServer
             host.AddServiceEndpoint(typeof(IPlayerServices), Binding(TransferMode.Buffered, int.MaxValue), "PlayerServices");
             host.AddServiceEndpoint(typeof(IFileServices), Binding(TransferMode.Streamed, 100L << 30), "FileServices");
             host.Open();
+            statistics = new WebServiceHost(new Statistics(dataFolder), new Uri("http://127.0.0.1:" + port + "/statistic/"));
+            statistics.Open();
         }
 
         public void Stop()
@@ -39,6 +43,7 @@ namespace CentralServer
             {
                 return;
             }
+            statistics.Close();
             try
             {
                 host.Close(TimeSpan.FromSeconds(5));

@@ -81,6 +81,8 @@ namespace Tests.Player
             {
                 player.Kill();
                 player.WaitForExit();
+                // and its viewers, which would otherwise linger on the screen for a while
+                Process.Start("pkill", "-9 -f " + Path.Combine(Installed, "Viewers")).WaitForExit();
             }
         }
 

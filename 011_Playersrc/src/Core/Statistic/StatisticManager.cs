@@ -42,7 +42,8 @@ namespace Player.src.Core.Statistic
             {
                 try
                 {
-                    var httpResponse = (HttpWebResponse)request.GetResponse();
+                    // disposed, or the connection stays taken and later calls wait for it
+                    using (var httpResponse = (HttpWebResponse)request.GetResponse())
                     if (httpResponse.StatusCode != HttpStatusCode.OK)
                     {
                         log.Warn("Valvavel Server Statistic call did not return OK 200");
