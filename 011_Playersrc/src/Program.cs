@@ -78,6 +78,8 @@ namespace Player
             ViewerManager viewerManager = new ViewerManager(conf, ipcServer);
             Managers.ViewerManager = viewerManager;
             Managers.TriggerManager = new TriggerManager();
+            PlayerActivityHook hook = new PlayerActivityHook();
+            Managers.pHook = hook;
             ModuleManager moduleManager = new ModuleManager();
             Managers.ModuleManager = moduleManager;
             PlayListManager playListManager = new PlayListManager(ipcServer, new StatisticManager(conf));
@@ -92,6 +94,7 @@ namespace Player
             Managers.TriggerManager.Start();
             moduleManager.LoadModules(conf, Managers.pHook);
             moduleManager.StartModules();
+            hook.Start();
 
             ICoordinator coordinator = Coordinator.Instance;
             coordinator.Init(runAsScreensaver, connection, conf);
@@ -100,6 +103,7 @@ namespace Player
 
             playListManager.Stop();
             moduleManager.StopModules();
+            hook.Stop();
             viewerManager.StopViewerHandlers();
             Managers.TriggerManager.Stop();
             ipcServer.Stop();

@@ -84,16 +84,25 @@ namespace Player.src
         }
 
         /// <summary>
-        /// The operating system's screen saver. Stand-in: where no screen saver setting can be set (an
-        /// X server without one), it only keeps the timeout the player asks for.
+        /// The operating system's screen saver: the X server's
         /// </summary>
         public static class ScreenSaver
         {
-            public static int Timeout { get; private set; }
+            [System.Runtime.InteropServices.DllImport("libX11.so.6")]
+            private static extern IntPtr XOpenDisplay(IntPtr name);
+
+            [System.Runtime.InteropServices.DllImport("libX11.so.6")]
+            private static extern int XSetScreenSaver(IntPtr display, int timeout, int interval, int preferBlanking, int allowExposures);
+
+            [System.Runtime.InteropServices.DllImport("libX11.so.6")]
+            private static extern int XCloseDisplay(IntPtr display);
 
             public static void SetScreenSaverTimeout(int seconds)
             {
-                Timeout = seconds;
+                IntPtr display = XOpenDisplay(IntPtr.Zero);
+                // DefaultBlanking, DefaultExposures
+                XSetScreenSaver(display, seconds, 0, 2, 2);
+                XCloseDisplay(display);
                 log.Debug("Screen saver timeout " + seconds + " s");
             }
         }

@@ -9,7 +9,6 @@ using SolriTro.Configuration;
 using log4net;
 
 using LORSADEX.Configuration;
-using LORSADEX.Core.Managers.Configuration;
 using LORSADEX.Definitions;
 using LORSADEX.Modules;
 namespace Screensaver
@@ -36,7 +35,7 @@ namespace Screensaver
         public override void Run()
         {
             // Get path to working directory
-            workingDir = DirectorySettings.GetFolder(FOLDERS.UPDATE);
+            workingDir = LORSADEX.Core.Managers.Configuration.DirectorySettings.GetFolder(FOLDERS.Root);
 
             // Create files if they doesn't exist
             CreateFile(Settings.GetValue("MonitorOff", "MonitorOFF.cmd"));
@@ -118,12 +117,8 @@ namespace Screensaver
             if (!fileInfo.Exists)
             {
                 fileInfo.Create().Dispose();
-                FileSecurity fileSecurity = File.GetAccessControl(fileInfo.FullName);
-                // Get group
-                SecurityIdentifier securityGroup = new SecurityIdentifier("BU");
-                FileSystemAccessRule rule = new FileSystemAccessRule(securityGroup, FileSystemRights.FullControl, AccessControlType.Allow);
-                fileSecurity.SetAccessRule(rule);
-                File.SetAccessControl(fileInfo.FullName, fileSecurity);
+                // Built-in Users get full control where the file system has access lists
+                SolriTro.Tools.Files.AllowAllUsersAccess(fileInfo);
             }
         }
 

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using SolriTro.Configuration;
 using LORSADEX.Definitions;
-using LORSADEX.Core.Managers;
+using static LORSADEX.Core.Managers;
 using LORSADEX.Modules;
 
 namespace TouchTrigger
@@ -46,7 +46,7 @@ namespace TouchTrigger
             }
         }
 
-        public string Name
+        public override string Name
         {
             get
             {

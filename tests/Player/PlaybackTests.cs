@@ -16,7 +16,7 @@ namespace Tests.Player
     [Collection("Player")]
     public class PlaybackTests
     {
-        private static string ColourAt(int x, int y)
+        internal static string ColourAt(int x, int y)
         {
             using (Bitmap pixel = new Bitmap(1, 1))
             using (Graphics screen = Graphics.FromImage(pixel))

@@ -70,9 +70,18 @@ namespace Tests.Player
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Installed, "Player.exe") + "\" " + args);
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
+            // The stand-in cmd.exe for the Screensaver module's scripts
+            start.EnvironmentVariables["PATH"] = Path.GetFullPath(Path.Combine(Root, "stubs", "cmd")) + ":" + start.EnvironmentVariables["PATH"];
+            // Input, so that the X screen saver starts counting anew
+            Input("mousemove_relative 1 1");
             player = Process.Start(start);
             player.OutputDataReceived += (s, e) => { };
             player.BeginOutputReadLine();
+        }
+
+        public static void Input(string xdotool)
+        {
+            Process.Start("xdotool", xdotool).WaitForExit();
         }
 
         public void StopPlayer()
