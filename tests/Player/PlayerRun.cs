@@ -30,7 +30,12 @@ namespace Tests.Player
 
         public PlayerRun(Action<XElement> editData = null)
         {
-            if (Directory.Exists(Company))
+            // A backup left by a run that died is kept; the folder beside it is that run's
+            if (Directory.Exists(Company) && Directory.Exists(Backup))
+            {
+                Directory.Delete(Company, true);
+            }
+            else if (Directory.Exists(Company))
             {
                 Directory.Move(Company, Backup);
             }
