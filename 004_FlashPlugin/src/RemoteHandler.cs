@@ -6,7 +6,6 @@ using System;
 using System.Xml;
 using LORSADEX;
 using LORSADEX.Plugins;
-using LORSADEX.Logging;
 
 namespace FlashPlugin
 {

@@ -5,8 +5,6 @@ using System.Xml;
 
 using LORSADEX.Plugins;
 
-using LORSADEX.Utilities;
-using System.Windows.Threading;
 using Microsoft.Win32;
 using LORSADEX;
 

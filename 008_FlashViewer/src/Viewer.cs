@@ -3,7 +3,7 @@
  * playback hooks of BaseViewer, sending a text line to the host connection at each step. LoadEntry
  * only records the first media file's duration and sets the mode, the movie itself is loaded in
  * StartPlayback, and WaitDone and PlayDone are polled to decide when each phase is over. The
- * shared state field reports each outcome, such as LOADED, START_FAILED or STOPPED, and Clean
+ * shared state field reports each outcome, such as LOAD_WAIT, PLAY_FAILED or PLAY_STOP, and Clean
  * resets the timing fields between entries. Calls that touch the control are moved onto its owning
  * thread with Invoke.
  */
@@ -123,7 +123,7 @@ namespace FlashViewer
                 catch
                 {
                 }
-                this.state = STATE.ERROR;
+                this.state = STATE.INIT_FAILED;
             }
         }
 
@@ -147,7 +147,7 @@ namespace FlashViewer
                 this.duration = mf.Duration;
                 this.serverCon.SendMessage("FLASH: Load: Duration" + mf.Duration);
 
-                this.state = STATE.LOADED;
+                this.state = STATE.LOAD_WAIT;
                 this.swfPlayer.Focus();
             }
             catch (Exception e)
@@ -191,12 +191,12 @@ namespace FlashViewer
                 // started.
                 this.StartTimer();
                 this.serverCon.SendMessage("FLASH: Play: Started!");
-                this.state = STATE.STARTED;
+                this.state = STATE.PLAY_START;
             }
             catch (Exception e)
             {
                 this.serverCon.SendMessage("FLASH: Play failed " + e.Message);
-                this.state = STATE.START_FAILED;
+                this.state = STATE.PLAY_FAILED;
             }
         }
 
@@ -216,8 +216,8 @@ namespace FlashViewer
             {
                 this.serverCon.SendMessage("FLASH: Stop: Failed: " + e.Message + e.StackTrace);
             }
-            // STOPPED is set even when Stop threw, so the host always sees the stop step finish.
-            this.state = STATE.STOPPED;
+            // PLAY_STOP is set even when Stop threw, so the host always sees the stop step finish.
+            this.state = STATE.PLAY_STOP;
         }
 
         private void ReadTotalFrames()
@@ -233,12 +233,11 @@ namespace FlashViewer
                 try
                 {
                     // The frame count is stored, then the movie is halted and rewound so it waits
-                    // on its first frame at LOADED.
+                    // on its first frame.
                     this.totalFrames = this.swfPlayer.TotalFrames;
                     this.swfPlayer.Stop();
                     this.swfPlayer.StopPlay();
                     this.swfPlayer.Rewind();
-                    this.state = STATE.LOADED;
                 }
                 catch (Exception e)
                 {
@@ -318,10 +317,10 @@ namespace FlashViewer
                 }
                 else if (DateTime.Now >= this.waitTime)
                 {
-                    // Frame data is read once the delay has passed, and this also sets the state
-                    // to LOADED or LOAD_FAILED.
+                    // Frame data is read once the delay has passed; a failure sets LOAD_FAILED, which
+                    // the load done must not overwrite.
                     this.ReadTotalFrames();
-                    return true;
+                    return this.state != STATE.LOAD_FAILED;
                 }
                 return false;
             }

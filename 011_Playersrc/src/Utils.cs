@@ -75,8 +75,8 @@ namespace Player.src
             }
             finally
             {
-                download.Refresh();
-                if (download.Exists)
+                // A partial download is removed (after MoveTo, download names the target)
+                if (File.Exists(download.FullName) && download.FullName != target.FullName)
                 {
                     download.Delete();
                 }

@@ -97,7 +97,7 @@ namespace RSSFlashViewer
                 base.Clean();
                 // Returns the viewer to the defaults a fresh entry expects: timed (static)
                 // playback with an opaque background.
-                this.type = FLASH_TYPE.STATIC;
+                this.type = FLASH_TYPE.MOVIE;
                 this.transparentBackgrund = false;
             }
             else
@@ -116,7 +116,7 @@ namespace RSSFlashViewer
         {
             // Wired to the form's Shown event, so the connection is opened only once the window
             // has been displayed.
-            Connect(Constants.Identifier);
+            Connect(RSSFlashPlugin.Constants.Identifier);
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace RSSFlashViewer
                     serverCon.SendMessage(ViewerType + ": Load: Item is file.");
 
                     // Errors while copying the local file are only logged: the load goes on and
-                    // still reaches state WAIT.
+                    // still reaches state LOAD_WAIT.
                     try
                     {
                         // Copy local file
@@ -298,7 +298,7 @@ namespace RSSFlashViewer
                 this.duration = mediaFile.Duration;
 
                 // Static type makes PlayDone end playback on the timer alone.
-                this.type = FLASH_TYPE.STATIC;
+                this.type = FLASH_TYPE.MOVIE;
                 // The movie is looked up relative to the working directory.
                 this.fInfo = new FileInfo("ticker.swf");
 
@@ -490,8 +490,8 @@ namespace RSSFlashViewer
                 }                
                 serverCon.SendMessage(ViewerType + ": Load: file loaded.");
 
-                // WAIT marks a finished load; the movie itself is loaded later, in StartPlayback.
-                this.state = LORSADEX.Plugins.STATE.WAIT;
+                // LOAD_WAIT ends the load after WaitDone; the movie itself is loaded later, in StartPlayback.
+                this.state = LORSADEX.Plugins.STATE.LOAD_WAIT;
 
                 this.swfPlayer.Focus();
 
@@ -515,7 +515,7 @@ namespace RSSFlashViewer
         protected override  void StopPlayback()
         {
 
-            // The state becomes STOPPED_PLAYBACK even when stopping the control throws.
+            // The state becomes PLAY_STOP even when stopping the control throws.
             try
             {
                 serverCon.SendMessage(ViewerType + ": Stop: Stopping playback");
@@ -526,7 +526,7 @@ namespace RSSFlashViewer
             {
                 serverCon.SendMessage(ViewerType + ": Stop: Failed: " + e.Message + e.StackTrace);
             }
-            this.state = STATE.STOPPED_PLAYBACK;
+            this.state = STATE.PLAY_STOP;
         }
 
         #endregion
@@ -543,7 +543,7 @@ namespace RSSFlashViewer
         {
             #region Start Playing
             // Relies on LoadEntry having set fInfo; if it is unset, LoadMovie throws and the state
-            // becomes PROGRESS_FAILED.
+            // becomes PLAY_FAILED.
             try
             {
                 this.SetOpacity();
@@ -560,12 +560,12 @@ namespace RSSFlashViewer
                 // not reduce the booked duration.
                 StartTimer();
                 serverCon.SendMessage(ViewerType + ": Play: Started!");
-                this.state = STATE.PLAYING;
+                this.state = STATE.PLAY_START;
             }
             catch (Exception e)
             {
                 serverCon.SendMessage(ViewerType + ": Play failed " + e.Message);
-                this.state = STATE.PROGRESS_FAILED;
+                this.state = STATE.PLAY_FAILED;
             }
 
             #endregion
@@ -633,13 +633,13 @@ namespace RSSFlashViewer
                 switch (this.type)
                 {
                     // Timed content ends once the clock reaches finishTime.
-                    case FLASH_TYPE.STATIC:
+                    case FLASH_TYPE.MOVIE:
                         if (DateTime.Now >= this.finishTime)
                             return true;
                         break;
                     // Dynamic content ends as soon as the movie stops playing, or at finishTime,
                     // whichever comes first.
-                    case FLASH_TYPE.DYNAMIC:
+                    case FLASH_TYPE.TIMELINE:
                         int dummy = this.swfPlayer.FrameNum;
 
                         if (!this.swfPlayer.Playing)
@@ -814,7 +814,7 @@ namespace RSSFlashViewer
         /// <summary>
         /// Media type to render
         /// </summary>
-        private FLASH_TYPE type = FLASH_TYPE.DYNAMIC;
+        private FLASH_TYPE type = FLASH_TYPE.TIMELINE;
         /// <summary>
         /// Finish time
         /// </summary>

@@ -15,7 +15,6 @@ using System.Windows.Forms;
 using LORSADEX.IPComm;
 using LORSADEX.Definitions;
 using LORSADEX.Plugins;
-using LORSADEX.API;
 using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
@@ -177,7 +176,11 @@ namespace VideoViewer
                 StringBuilder shortName = new StringBuilder((int)shortnameMax);
                 // The buffer holds at most 256 characters. A longer or failed short name leaves
                 // the builder unusable, and the existence check below then keeps the full path.
-                GetShortPathName(file, shortName, shortnameMax);
+                // Only Windows has kernel32; elsewhere the builder stays empty likewise.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    GetShortPathName(file, shortName, shortnameMax);
+                }
                 string shortPath = shortName.ToString();
                 shortName.Length = 0;
                 shortName = null;
@@ -368,13 +371,13 @@ namespace VideoViewer
                     serverCon.SendMessage("VIDEO: Load: Failed to read custom booking data " + ex.Message + ex.StackTrace);
                 }
 
-                state = STATE.Loaded;
+                state = STATE.LOAD_WAIT;
 
             }
             catch (Exception ex)
             {
                 serverCon.SendMessage("VIDEO: Load: Failed to read video info " + ex.Message + ex.StackTrace);
-                state = STATE.LoadFailed;
+                state = STATE.LOAD_FAILED;
             }
         }
 
@@ -394,7 +397,7 @@ namespace VideoViewer
             SetOpacity();
 
             // Change internal state
-            state = STATE.Playing;
+            state = STATE.PLAY_START;
 
             // Start playing
             axWindowsMediaPlayer1.Ctlcontrols.play();
@@ -412,7 +415,7 @@ namespace VideoViewer
             serverCon.SendMessage("VIDEO: Stop: Stop playback");
 
             // Change internal state
-            state = STATE.Stoping;
+            state = STATE.PLAY_STOP;
         }
 
         protected override void Stop()

@@ -155,7 +155,13 @@ namespace CentralServer
                 if (m != null)
                 {
                     TimeSpan duration = TimeSpan.FromSeconds(double.Parse(A(item, "duration", A(booking, "duration", "10")), Inv));
-                    MediaBookingElementDTO element = new MediaBookingElementDTO(false, duration, m) { ID = id };
+                    // The item's <param name value> children are the booking's properties
+                    MediaBookingElementSettingsDTO settings = new MediaBookingElementSettingsDTO(duration);
+                    foreach (XElement p in item.Elements("param"))
+                    {
+                        settings.SetValue(A(p, "name"), A(p, "value"));
+                    }
+                    MediaBookingElementDTO element = new MediaBookingElementDTO(m, settings) { ID = id };
                     yield return new MediaBookingDTO(id, m.Name, duration, new List<MediaBookingElementDTO> { element }, m.MediaType.Id, m.Size);
                 }
             }

@@ -94,9 +94,9 @@ namespace Tests.Player
             if (player != null && !player.HasExited)
             {
                 player.Kill();
-                player.WaitForExit();
-                // and its viewers, which would otherwise linger on the screen for a while
+                // and its viewers, which would otherwise linger on the screen for a while and hold its output open
                 Process.Start("pkill", "-9 -f " + Path.Combine(Installed, "Viewers")).WaitForExit();
+                player.WaitForExit();
             }
         }
 

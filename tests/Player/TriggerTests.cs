@@ -85,6 +85,8 @@ namespace Tests.Player
                 PlayerRun.WaitFor(() => File.Exists(monitor) && File.ReadAllText(monitor).Contains("off"), "MonitorOFF with the screen saver", 60);
                 PlayerRun.Input("mousemove_relative 5 5");
                 PlayerRun.WaitFor(() => File.ReadAllText(monitor).Contains("off\non"), "MonitorON after input");
+                // The X server keeps the two seconds: the next test's screen would go blank before its player sets its own
+                global::Player.src.Utils.ScreenSaver.SetScreenSaverTimeout(0);
             }
         }
 

@@ -10,6 +10,7 @@ namespace Player.src.Configuration
         {
             GetValue(CONFIG_PARAMS.IntervalResize.ToString(), "10");
             GetValue(CONFIG_PARAMS.IntervalResizePermanante.ToString(), "300");
+            GetValue(CONFIG_PARAMS.Feed_Refresh.ToString(), "300");
         }
 
         public string this[string name]

@@ -108,6 +108,7 @@ namespace Player.src.Core
 				file.LastWriteTime = item.ModifiedDate;
 				file.IsOriginal = item.IsOriginal;
 				file.Mute = element.Mute;
+				file.CustomBookingData = element.Settings;
 				file.FileTypes = FILE_TYPES.MEDIA;
 				// Items without a media file (e.g. URLs) are ready as they are, as in FileManager
 				file.Ready = item.Size == 0 || item.MediaType.MediaCode == "URL";

@@ -100,7 +100,9 @@ namespace SolriTro.Connection
 
             if (group == null)
             {
-                group = ServiceModelSectionGroup.GetSectionGroup(ConfigurationBase.Configuration);
+                // Read from a copy of the file: once loaded into the shared configuration, Mono's full
+                // saves of it write the WCF sections in a form it cannot read back
+                group = ServiceModelSectionGroup.GetSectionGroup(ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = ConfigurationBase.Configuration.FilePath }, ConfigurationUserLevel.None));
             }
 
             ChannelEndpointElement selectedEndpoint = null;

@@ -539,6 +539,7 @@ namespace LORSADEX.Plugins
                 try
                 {
                     this.opacity = regionDisplaySettings.Opacity;
+                    Bounds = new Rectangle(regionDisplaySettings.X, regionDisplaySettings.Y, regionDisplaySettings.Width, regionDisplaySettings.Height);
                     this.serverCon.SendMessage(ViewerType + ": DISPLAY: Back=" + regionDisplaySettings.BackColor.ToString() + " Transp=" + regionDisplaySettings.TransparencyColor.ToString() + " opacity=" + regionDisplaySettings.Opacity.ToString());
                     if (regionDisplaySettings.TransparencyColor != System.Drawing.Color.Empty)
                     {

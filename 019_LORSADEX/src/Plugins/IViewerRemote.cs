@@ -6,7 +6,7 @@ namespace LORSADEX.Plugins
 {
     public enum FLASH_TYPE
     {
-        MOVIE, TIMELINE
+        MOVIE, TIMELINE, UNDEFINED
     }
 
     public enum STATE

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml.Linq;
+using Xunit;
+
+namespace Tests.Player
+{
+    /// <summary>
+    /// Flash, RSS, video and sound bookings played by Player.exe through their plug-ins and viewers
+    /// (FlashViewer, RSSFlashViewer, VideoViewer), from a single booking on the left layer.
+    /// </summary>
+    [Collection("Player")]
+    public class MediaViewersTests
+    {
+        private static readonly string Media = Path.Combine(PlayerRun.Installed, "..", "..", "..", "tests", "Player", "media");
+
+        private static PlayerRun Run(int duration, params string[] media)
+        {
+            PlayerRun run = new PlayerRun(data =>
+            {
+                data.Elements("booking").Remove();
+                XElement booking = new XElement("booking", new XAttribute("id", 1), new XAttribute("layer", 1), new XAttribute("duration", duration));
+                foreach (string[] m in media.Select(a => a.Split('|')))
+                {
+                    data.Add(new XElement("media", new XAttribute("identifier", Path.GetFileNameWithoutExtension(m[1])), new XAttribute("name", m[2]), new XAttribute("file", "media/" + m[1]), new XAttribute("type", m[0])));
+                    booking.Add(new XElement("item", new XAttribute("media", Path.GetFileNameWithoutExtension(m[1]))));
+                }
+                data.Add(booking);
+                data.Element("player").Add(new XElement("setting", new XAttribute("name", "Feed_Refresh"), new XAttribute("value", "2")));
+            });
+            foreach (string f in Directory.GetFiles(Media))
+            {
+                File.Copy(f, Path.Combine(run.Data, "media", Path.GetFileName(f)));
+            }
+            File.WriteAllText(Path.Combine(run.Data, "media", "broken.swf"), "no movie");
+            File.WriteAllText(Path.Combine(run.Data, "media", "news.rss"), "feed");
+            return run;
+        }
+
+        /// <summary>The times the log says the media started playing</summary>
+        private static DateTime[] Plays(PlayerRun run, string media)
+        {
+            return Regex.Matches(run.Log, @"^(\S+ \S+) .* Play " + Regex.Escape(media) + @" in viewer \d+", RegexOptions.Multiline).Cast<Match>()
+                .Select(m => DateTime.Parse(m.Groups[1].Value.Replace(',', '.'))).ToArray();
+        }
+
+        [Fact]
+        public void FlashMoviePlaysForItsDurationAndABrokenOneFails()
+        {
+            using (PlayerRun run = Run(4, "FLASH|clip.swf|Clip", "FLASH|broken.swf|Broken"))
+            {
+                run.StartPlayer();
+                PlayerRun.WaitFor(() => Plays(run, "Clip").Length >= 2, "clip, broken, clip", 90);
+                DateTime clip = Plays(run, "Clip")[0], broken = Plays(run, "Broken")[0], again = Plays(run, "Clip")[1];
+                Assert.InRange((broken - clip).TotalSeconds, 4, 9);
+                // The movie that cannot load fails at once
+                Assert.InRange((again - broken).TotalSeconds, 0, 3.9);
+            }
+        }
+
+        [Fact]
+        public void RssFeedIsFetchedRefreshedStagedAndPlayed()
+        {
+            const string url = "http://127.0.0.1:8095/news.xml";
+            int plain = 0, conditional = 0;
+            HttpListener http = new HttpListener();
+            http.Prefixes.Add("http://127.0.0.1:8095/");
+            http.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext c = http.GetContext();
+                        if (c.Request.Headers["If-Modified-Since"] != null)
+                        {
+                            conditional++;
+                            c.Response.StatusCode = 304;
+                        }
+                        else
+                        {
+                            plain++;
+                            byte[] rss = Encoding.UTF8.GetBytes("<rss version=\"2.0\"><channel><title>News</title><item><title>First</title></item></channel></rss>");
+                            c.Response.OutputStream.Write(rss, 0, rss.Length);
+                        }
+                        c.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                using (PlayerRun run = Run(4, "RSS|news.rss|" + url))
+                {
+                    string temp = Path.Combine(PlayerRun.Folder, "temp");
+                    run.EditData(d => d.Element("booking").Element("item").Add(new XElement("param", new XAttribute("name", "NumEntries"), new XAttribute("value", "3"))));
+                    run.StartPlayer();
+                    PlayerRun.WaitFor(() => Directory.Exists(temp) && Directory.GetFiles(temp, "data.xml", SearchOption.AllDirectories)
+                        .Any(f => File.ReadAllText(f).Contains("url=\"feed.xml\" entries=\"3\"") && File.Exists(Path.Combine(Path.GetDirectoryName(f), "feed.xml"))), "the ticker staged", 90);
+                    PlayerRun.WaitFor(() => Plays(run, url).Length >= 2, "the ticker played twice", 90);
+                    Assert.InRange((Plays(run, url)[1] - Plays(run, url)[0]).TotalSeconds, 4, 9);
+                    PlayerRun.WaitFor(() => conditional >= 1, "a conditional refresh");
+                    Assert.Equal(1, plain);
+                    Assert.Contains("First", File.ReadAllText(Path.Combine(PlayerRun.Folder, "confcache", "news.rss")));
+                }
+            }
+            finally
+            {
+                http.Close();
+            }
+        }
+
+        [Fact]
+        public void VideoAndSoundPlayToTheirEndThroughVideoPlugin()
+        {
+            using (PlayerRun run = Run(30, "VIDEO|clip.mp4|Clip", "SOUND|tone.mp3|Tone"))
+            {
+                // VideoPlugin is off by default: listed and mapped in VLCPlugin's place, then a restart
+                string config = Path.Combine(PlayerRun.Folder, "player9.9.config");
+                // One viewer per item: VideoViewer plays only the first file of a looping video playlist
+                run.EditData(d => d.Element("player").Add(new XElement("setting", new XAttribute("name", "UseVideoOnlyOptimization"), new XAttribute("value", "False"))));
+                run.StartPlayer();
+                PlayerRun.WaitFor(() => run.Log.Contains("New playlist"), "the first start done");
+                run.StopPlayer();
+                File.WriteAllText(config, File.ReadAllText(config).Replace("VLCPlugin", "VideoPlugin"));
+                run.StartPlayer();
+                PlayerRun.WaitFor(() => Plays(run, "Clip").Length >= 2 && Plays(run, "Tone").Length >= 1, "video, sound, video", 90);
+                DateTime video = Plays(run, "Clip")[0], sound = Plays(run, "Tone")[0], again = Plays(run, "Clip")[1];
+                Assert.InRange((sound - video).TotalSeconds, 3, 8);
+                Assert.InRange((again - sound).TotalSeconds, 3, 8);
+            }
+        }
+    }
+}
