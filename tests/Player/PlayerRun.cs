@@ -94,9 +94,10 @@ namespace Tests.Player
             if (player != null && !player.HasExited)
             {
                 player.Kill();
-                // and its viewers, which would otherwise linger on the screen for a while and hold its output open
+                // Its viewers and WatchGuard hold its output open: only its exit is awaited
+                player.WaitForExit(10000);
+                // and its viewers, which would otherwise linger on the screen for a while
                 Process.Start("pkill", "-9 -f " + Path.Combine(Installed, "Viewers")).WaitForExit();
-                player.WaitForExit();
             }
         }
 
@@ -143,6 +144,8 @@ namespace Tests.Player
         public void Dispose()
         {
             StopPlayer();
+            // and the WatchGuard the player started
+            Process.Start("pkill", "-9 -f " + Path.Combine(Installed, "Guardian")).WaitForExit();
             StopServer();
             Directory.Delete(Company, true);
             if (Directory.Exists(Backup))

@@ -363,18 +363,20 @@ namespace Player.src.Core
 							byte[] buffer = new byte[4096];
 							int size = 0;
 							int num = 0;
+							DateTime keepAliveTime = DateTime.MinValue;
                             while ((num = msg.stream.Read(buffer, 0, 4096)) > 0)
                             {
                                 size += num;
                                 fileStream.Write(buffer, 0, num);
 
-                                //Update Guardian alive check, so Guardian is not killed while trying to download
+                                //Update Guardian alive check (every ten seconds), so Guardian is not killed while trying to download
                                 try
                                 {
                                     if (run && !GuardianConnection.Unregistering &&
-                                        !runAsScreensaver)
+                                        !runAsScreensaver && DateTime.Now > keepAliveTime)
                                     {
                                         GuardianConnection.PlayerGuardianServicesInstance.KeepAlive();
+                                        keepAliveTime = DateTime.Now.AddSeconds(10);
                                     }
                                 }
                                 catch (Exception)
@@ -407,12 +409,13 @@ namespace Player.src.Core
             catch (Exception ex)
 			{
 				log.Warn("Failed to execute upgrade. Will retry again in one minute:", ex);
+				success = false;
 			}
             finally
             {
                 connection.EndCall();
+                isUpgrading = success;
             }
-            isUpgrading = success;
 		}
 
 		public override void Restart()
@@ -420,12 +423,19 @@ namespace Player.src.Core
 			log.Info("Calling Valvavel Player Guardian, asking for a restart");
 			SendStatus(PlayerStatus.PlayerRestarting);
 
-            if (!runAsScreensaver)
+            try
             {
-                WatchGuardConnection.StartWatchGuardIfNotRunning();
+                if (!runAsScreensaver)
+                {
+                    WatchGuardConnection.StartWatchGuardIfNotRunning();
 
-                GuardianConnection.PlayerGuardianServicesInstance.RestartPlayer();
+                    GuardianConnection.PlayerGuardianServicesInstance.RestartPlayer();
+                }
             }
+			catch (Exception ex)
+			{
+				log.Error("Failed to restart the player with the following exception: " + ex);
+			}
 		}
 
 		public override PLAYER_STATUS Status

@@ -1,6 +1,6 @@
 /*
- * Hosts the guardian core as a Windows service and builds and starts it on a new thread, so
- * OnStart returns at once. StartServer sets the static core field, and OnStop reads it.
+ * Hosts the guardian core as a Windows service and starts it on a new thread, so OnStart returns
+ * at once. StartServer sets the static core field to the one core WCF serves, and OnStop reads it.
  */
 using System.ServiceProcess;
 using System.ServiceModel;
@@ -28,7 +28,7 @@ namespace GuardianService
 
         public static void StartServer()
         {
-            core = new GuardianCore();
+            core = RefObject;
             core.Start();
         }
 

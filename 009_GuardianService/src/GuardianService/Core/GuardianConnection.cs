@@ -1,5 +1,6 @@
 using System;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using GuardianService.Contract;
 using log4net;
 
@@ -18,6 +19,31 @@ namespace GuardianService.Core
         {
         }
 
+        /// <summary>
+        /// Named pipes do not work under Mono: there the guardian is reached over NetTcp on loopback.
+        /// The guardian hosts on the same address and binding.
+        /// </summary>
+        public static readonly bool NamedPipe = Type.GetType("Mono.Runtime") == null;
+
+        public static readonly string RemoteAddress = NamedPipe ? "net.pipe://localhost/PlayerGuardian" : "net.tcp://localhost:34910/PlayerGuardian";
+
+        public static Binding CreateBinding()
+        {
+            if (NamedPipe)
+            {
+                NetNamedPipeBinding pipe = new NetNamedPipeBinding();
+                pipe.MaxReceivedMessageSize = 1048576;
+                pipe.MaxBufferSize = 1048576;
+                pipe.ReaderQuotas.MaxStringContentLength = 65000;
+                return pipe;
+            }
+            NetTcpBinding tcp = new NetTcpBinding(SecurityMode.None);
+            tcp.MaxReceivedMessageSize = 1048576;
+            tcp.MaxBufferSize = 1048576;
+            tcp.ReaderQuotas.MaxStringContentLength = 65000;
+            return tcp;
+        }
+
         public static IPlayerGuardianServices PlayerGuardianServicesInstance
         {
             get
@@ -26,17 +52,11 @@ namespace GuardianService.Core
                 {
                     try
                     {
-                        var remoteAddress = "net.pipe://localhost/PlayerGuardian";
+                        var remoteAddress = RemoteAddress;
 
                         log.Info("Trying to connect to " + remoteAddress);
-                        NetNamedPipeBinding binding = new NetNamedPipeBinding();
-                        binding.MaxReceivedMessageSize = 1048576;
-                        binding.MaxBufferSize = 1048576;
-                        binding.MaxReceivedMessageSize = 1048576;
-                        binding.ReaderQuotas.MaxStringContentLength = 65000;
-
                         ChannelFactory<IPlayerGuardianServices> serviceProxy = 
-                            new ChannelFactory<IPlayerGuardianServices>(binding, new EndpointAddress(remoteAddress));                            
+                            new ChannelFactory<IPlayerGuardianServices>(CreateBinding(), new EndpointAddress(remoteAddress));                            
                         serviceProxy.Open();
                         serviceProxy.Faulted += serviceProxy_Faulted;
                         _playerGuardianServicesInstance = serviceProxy.CreateChannel();

@@ -33,7 +33,7 @@ namespace WatchGuard.Core
 
                 try
                 {
-                    exist = Process.GetProcessesByName("WatchGuard").Length > 0;
+                    exist = FindProcesses("WatchGuard").Count > 0;
                 }
                 catch { }
 
@@ -61,6 +61,28 @@ namespace WatchGuard.Core
             }
         }
 
+
+        /// <summary>
+        /// The running processes of the program name. A managed exe started by mono is named after mono, so
+        /// there its command line is matched.
+        /// </summary>
+        public static List<Process> FindProcesses(string name)
+        {
+            List<Process> found = new List<Process>(Process.GetProcessesByName(name));
+            foreach (Process process in Process.GetProcesses())
+            {
+                try
+                {
+                    if (process.ProcessName.StartsWith("mono") &&
+                        Array.Exists(File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0'), a => Path.GetFileName(a) == name + ".exe"))
+                    {
+                        found.Add(process);
+                    }
+                }
+                catch { }
+            }
+            return found;
+        }
 
         public static IPlayerWatchGuardServices PlayerWatchGuardServicesInstance 
         {
