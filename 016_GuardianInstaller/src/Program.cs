@@ -250,7 +250,7 @@ namespace GuardianInstaller
         private static void StopWatchGuard()
         {
             log.Info("Stopping the WatchGuard...");
-            Process[] proccesses = Process.GetProcessesByName("WatchGuard");
+            List<Process> proccesses = WatchGuard.Core.WatchGuardConnection.FindProcesses("WatchGuard");
             foreach(var proc in proccesses)
             {
                 log.Info("Trying to kill WatchGuard process...");
@@ -288,8 +288,9 @@ namespace GuardianInstaller
             List<String> dependencies = new List<String>();
             dependencies.Add("log4net.dll");
             dependencies.Add("LorvoDex.dll");
-            dependencies.Add("C5.dll");
             dependencies.Add("Quartz.dll");
+            dependencies.Add("Common.Logging.dll");
+            dependencies.Add("Common.Logging.Core.dll");
             dependencies.Add("GuardianContracts.dll");
             foreach (var dependency in dependencies)
             {

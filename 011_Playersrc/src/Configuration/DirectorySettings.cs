@@ -226,18 +226,22 @@ namespace Player.src.Configuration
         public DirectoryInfo GetFolder(FOLDERS folder)
         {
 
-            if (!resolvedFolders.ContainsKey(folder))
+            // The player's threads ask for folders at the same time while it starts
+            lock (resolvedFolders)
             {
-                string element = folder.ToString();
+                if (!resolvedFolders.ContainsKey(folder))
+                {
+                    string element = folder.ToString();
 
-                PropertyInfo pInf = typeof(DirectorySettings).GetProperty(element);
+                    PropertyInfo pInf = typeof(DirectorySettings).GetProperty(element);
 
-                String value = (string)pInf.GetValue(this, null);
+                    String value = (string)pInf.GetValue(this, null);
 
-                resolvedFolders.Add(folder, new DirectoryInfo(CreateDir(this.Root, value)));
+                    resolvedFolders.Add(folder, new DirectoryInfo(CreateDir(this.Root, value)));
+                }
+
+                return resolvedFolders[folder];
             }
-
-            return resolvedFolders[folder];
 
         }
 
