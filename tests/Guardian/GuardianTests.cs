@@ -118,4 +118,86 @@ namespace Tests.Guardian
             run?.Dispose();
         }
     }
+
+    /// <summary>
+    /// Runs GuardianInstaller.exe as a user would, from a copy of its folder (the player's folder).
+    /// </summary>
+    [Collection("Player")]
+    public class GuardianInstallerTests : IDisposable
+    {
+        private const string Service = "Valvavel Player Guardian";
+        private static readonly string Built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "016_GuardianInstaller", "bin", "Debug"));
+        private static readonly string Lock = Path.Combine(Path.GetTempPath(), Service + ".lock");
+
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid());
+        private string Guardian => Path.Combine(folder, "Guardian");
+
+        public GuardianInstallerTests()
+        {
+            Directory.CreateDirectory(folder);
+            foreach (string file in Directory.GetFiles(Built))
+            {
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            }
+        }
+
+        private void Install(string args = "")
+        {
+            Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "GuardianInstaller.exe") + "\" " + args) { UseShellExecute = false }).WaitForExit();
+        }
+
+        private static string Serving()
+        {
+            GuardianConnection.Clear();
+            PlayerRun.WaitFor(() => { try { GuardianConnection.PlayerGuardianServicesInstance.KeepAlive(); return true; } catch { return false; } }, "the guardian serving");
+            return File.ReadAllText(Lock);
+        }
+
+        [Fact]
+        public void InstallsAndStartsTheGuardianOnce()
+        {
+            Install();
+            string pid = Serving();
+            Assert.True(File.Exists(Path.Combine(Guardian, "WatchGuard.exe")) && File.Exists(Path.Combine(Guardian, "Common.Logging.Core.dll")));
+            Install();
+            Assert.Equal(pid, Serving());
+        }
+
+        [Fact]
+        public void UpgradeReplacesTheRunningGuardian()
+        {
+            Install();
+            string pid = Serving();
+            Install("/s");
+            Assert.NotEqual(pid, Serving());
+            Assert.Single(Directory.GetFiles(Guardian, "WatchGuard-*.old"));
+        }
+
+        [Fact]
+        public void UninstallStopsGuardianAndWatchGuardAndKeepsThePlayersCmdFiles()
+        {
+            Install();
+            Serving();
+            File.WriteAllText(Path.Combine(Guardian, "MonitorON.cmd"), "");
+            Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Guardian, "WatchGuard.exe") + "\"") { UseShellExecute = false });
+            PlayerRun.WaitFor(() => WatchGuardConnection.FindProcesses("WatchGuard").Count == 1, "WatchGuard running");
+            Install("/u");
+            Assert.False(File.Exists(Lock) || ServiceTools.ServiceInstaller.ServiceIsInstalled(Service));
+            Assert.Empty(WatchGuardConnection.FindProcesses("WatchGuard"));
+            Assert.Equal(new[] { "MonitorON.cmd" }, Directory.GetFiles(Guardian).Select(Path.GetFileName));
+        }
+
+        public void Dispose()
+        {
+            foreach (Process process in WatchGuardConnection.FindProcesses("WatchGuard"))
+            {
+                process.Kill();
+                process.WaitForExit();
+            }
+            ServiceTools.ServiceInstaller.StopService(Service);
+            ServiceTools.ServiceInstaller.Uninstall(Service);
+            GuardianConnection.Clear();
+            Directory.Delete(folder, true);
+        }
+    }
 }
