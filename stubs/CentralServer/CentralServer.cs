@@ -1,7 +1,8 @@
 /*
  * Stand-in for the central server (which is not in the project). Hosts ICoreServices,
- * IPlayerServices and IFileServices over BasicHttp on 127.0.0.1:<port>, at /CoreServices,
- * /PlayerServices and /FileServices (streamed), answering from a data folder (see DataFolder).
+ * IPlayerServices, IFileServices, IPublisherServices and IPublisherAdminServices over BasicHttp on
+ * 127.0.0.1:<port>, at /CoreServices, /PlayerServices, /FileServices (streamed), /PublisherServices
+ * and /PublisherAdminServices, answering from a data folder (see DataFolder).
  * Usage: mono CentralServer.exe [dataFolder] [port]; the defaults come from the appSettings
  * DataFolder (relative to the exe folder) and Port. It runs until the process is killed.
  */
@@ -32,6 +33,8 @@ namespace CentralServer
             host.AddServiceEndpoint(typeof(ICoreServices), Binding(TransferMode.Buffered, int.MaxValue), "CoreServices");
             host.AddServiceEndpoint(typeof(IPlayerServices), Binding(TransferMode.Buffered, int.MaxValue), "PlayerServices");
             host.AddServiceEndpoint(typeof(IFileServices), Binding(TransferMode.Streamed, 100L << 30), "FileServices");
+            host.AddServiceEndpoint(typeof(IPublisherServices), Binding(TransferMode.Buffered, int.MaxValue), "PublisherServices");
+            host.AddServiceEndpoint(typeof(IPublisherAdminServices), Binding(TransferMode.Buffered, int.MaxValue), "PublisherAdminServices");
             host.Open();
             statistics = new WebServiceHost(new Statistics(dataFolder), new Uri("http://127.0.0.1:" + port + "/statistic/"));
             statistics.Open();

@@ -1,10 +1,12 @@
 /*
  * Stand-in for the central server (which is not in the project): the service class behind all
- * three endpoints. Serves the operations the player calls; any user may log in and gets a token,
- * and every other served call needs a token handed out here. The rest throw NotSupportedException.
+ * endpoints (the publisher ones are in PublisherServices.cs). Serves the operations the player
+ * calls; any user may log in and gets a token, and every other served call needs a token handed
+ * out here. The rest throw NotSupportedException.
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.ServiceModel;
 using LorvoDex.Entities;
@@ -15,7 +17,7 @@ namespace CentralServer
 {
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple,
         IncludeExceptionDetailInFaults = true, AddressFilterMode = AddressFilterMode.Any)]
-    public class CentralServices : ICoreServices, IPlayerServices, IFileServices
+    public partial class CentralServices : ICoreServices, IPlayerServices, IFileServices
     {
         private readonly DataFolder data;
         private readonly HashSet<string> tokens = new HashSet<string>();
@@ -69,11 +71,11 @@ namespace CentralServer
         public ServerStatusDTO GetServerStatus(string userToken) => throw new NotSupportedException();
         public string GetDatabaseVersion(string userToken) => throw new NotSupportedException();
         public List<PlayerTypeDTO> GetAllPlayerTypes(string userToken) => throw new NotSupportedException();
-        public List<PlayerTypeDTO> GetPlayerTypes(string userToken, string module) => throw new NotSupportedException();
-        public List<ScreenTypeDTO> GetScreenTypes(string userToken) => throw new NotSupportedException();
+        public List<PlayerTypeDTO> GetPlayerTypes(string userToken, string module) => Run(userToken, module, () => data.Stored<PlayerDetailDTO>().Where(p => p.Type != null && p.Type.Module == module).GroupBy(p => p.Type.TypeCode).Select(g => g.First().Type).ToList());
+        public List<ScreenTypeDTO> GetScreenTypes(string userToken) => Run(userToken, "", () => data.Stored<ScreenLayoutDetailDTO>().Where(s => s.ScreenType != null).GroupBy(s => s.ScreenType.TypeCode).Select(g => g.First().ScreenType).ToList());
         public List<ScreenTypeDTO> GetScreenTypesByPlayerType(string userToken, PlayerTypeDTO playerType) => throw new NotSupportedException();
         public List<PlayerTypeDTO> GetPlayerTypesByScreenType(string userToken, ScreenTypeDTO screenType) => throw new NotSupportedException();
-        public BaseSettings GetServerSettings(string userToken) => throw new NotSupportedException();
+        public BaseSettings GetServerSettings(string userToken) => Run(userToken, "", () => data.Settings());
         public BaseSettings GetUserSettings(string userToken) => throw new NotSupportedException();
         public string GetSiteThemeName(string userToken, int siteId) => throw new NotSupportedException();
         public ResultDTO SendResetPasswordEmail(string email) => throw new NotSupportedException();

@@ -1,9 +1,9 @@
 /*
  * Stand-in for the central server (which is not in the project): the data behind it. central.xml
  * in the data folder (hand-edited, re-read on every call) describes players, media, bookings,
- * triggers and the latest player version; what players send is kept under state/; a file dropped
- * into commands/ asks for a player event. The README section "Stand-in central server" describes
- * the format.
+ * triggers and the latest player version; what players send is kept under state/, and so is what
+ * the importers save (state/<Type>s.xml); a file dropped into commands/ asks for a player event.
+ * The README section "Stand-in central server" describes the format.
  */
 using System;
 using System.Collections.Generic;
@@ -262,6 +262,102 @@ namespace CentralServer
                 new XAttribute("created", s.CreateDate.ToString("s")), new XAttribute("media", s.MediaItem?.BaseDetail?.Identifier ?? "")));
             list.Save(file);
             return new ResultDTO();
+        }
+
+        // What the importers save: one list per type in state/<Type>s.xml; a new item gets the next ID and, lacking one, an identifier
+        public List<T> Stored<T>() where T : class => Load<List<T>>(Path.Combine(state, typeof(T).Name + "s.xml")) ?? new List<T>();
+
+        public SaveResultDTO Save<T>(T dto) where T : class
+        {
+            dynamic d = dto;
+            List<T> all = Stored<T>();
+            d.ID = d.ID > 0 ? d.ID : all.Select(x => (int)((dynamic)x).ID).DefaultIfEmpty().Max() + 1;
+            d.BaseDetail = d.BaseDetail ?? new BaseDetailDTO();
+            d.BaseDetail.Identifier = d.BaseDetail.Identifier ?? Guid.NewGuid().ToString("N");
+            all.RemoveAll(x => ((dynamic)x).ID == d.ID);
+            all.Add(dto);
+            Save(Path.Combine(state, typeof(T).Name + "s.xml"), all);
+            return new SaveResultDTO(true, d.ID, d.BaseDetail.Identifier);
+        }
+
+        public T Get<T>(int id) where T : class => Stored<T>().FirstOrDefault(x => ((dynamic)x).ID == id);
+
+        public ResultDTO Delete<T>(int id) where T : class
+        {
+            List<T> all = Stored<T>();
+            all.RemoveAll(x => ((dynamic)x).ID == id);
+            Save(Path.Combine(state, typeof(T).Name + "s.xml"), all);
+            return new ResultDTO();
+        }
+
+        // The profiles of one kind; the first call makes the default one
+        public List<T> Profiles<T>() where T : BaseProfileDetailDTO, new()
+        {
+            if (Stored<T>().Count == 0)
+            {
+                Save(new T { Name = "Default", Default = true });
+            }
+            return Stored<T>();
+        }
+
+        // Sites, their groups and media library folders: a new site gets a root group and a root folder named as the site; the first call makes the root site
+        public List<SiteDetailDTO> Sites()
+        {
+            if (Stored<SiteDetailDTO>().Count == 0)
+            {
+                SaveSite(new SiteDetailDTO { Name = "Root", Type = GroupTypes.Root });
+            }
+            return Stored<SiteDetailDTO>();
+        }
+
+        public SaveResultDTO SaveSite(SiteDetailDTO site)
+        {
+            bool created = site.ID <= 0;
+            SaveResultDTO result = Save(site);
+            if (created)
+            {
+                SaveOwned(new GroupDetailDTO { Name = site.Name, Type = GroupTypes.Site }, site.ID);
+                SaveOwned(new FolderDetailDTO { Name = site.Name }, site.ID);
+            }
+            return result;
+        }
+
+        // A group or folder saved without an owner belongs to the given site
+        public SaveResultDTO SaveOwned<T>(T dto, int site) where T : class
+        {
+            dynamic d = dto;
+            d.BaseDetail = d.BaseDetail ?? new BaseDetailDTO();
+            d.BaseDetail.SiteOwner = d.BaseDetail.SiteOwner ?? new SiteItemDTO(site);
+            return Save(dto);
+        }
+
+        public List<T> OfSite<T>(int site) where T : class => Stored<T>().Where(x => ((dynamic)x).BaseDetail.SiteOwner?.ID == site).ToList();
+
+        // A saved media item keeps the ID of its upload
+        public SaveResultDTO SaveMediaItem(MediaItemDTO m)
+        {
+            m.BaseDetail = m.BaseDetail ?? new BaseDetailDTO();
+            m.BaseDetail.Identifier = m.BaseDetail.Identifier ?? A(Uploads.Elements("media").ElementAt(m.ID - Data.Elements("media").Count() - 1), "identifier");
+            return Save(m);
+        }
+
+        public List<MediaItemDTO> GetMediaItem(int id) => Stored<MediaItemDTO>().Where(m => m.ID == id).ToList();
+
+        public FolderItemDTO FolderTree(int site) => Folder(new FolderItemDTO(0) { Name = "Media library" }, OfSite<FolderDetailDTO>(site));
+
+        private static FolderItemDTO Folder(FolderItemDTO item, List<FolderDetailDTO> all)
+        {
+            item.Children = all.Where(f => (f.Parent == null ? 0 : f.Parent.ID) == item.ID)
+                .Select(f => Folder(new FolderItemDTO(f.ID) { Name = f.Name, Description = f.Description, BaseItem = new BaseItemDTO { Identifier = f.BaseDetail.Identifier } }, all)).ToList();
+            return item;
+        }
+
+        public BaseSettings Settings() => Load<BaseSettings>(Path.Combine(state, "settings.xml")) ?? new BaseSettings();
+
+        public SaveResultDTO SaveSettings(BaseSettings settings)
+        {
+            Save(Path.Combine(state, "settings.xml"), settings);
+            return new SaveResultDTO(true, 0, null);
         }
 
         // Events: data changes since what the player last fetched or was told, then files in commands/

@@ -60,9 +60,24 @@ namespace SolriTro.Export.Import
             this.xdoc = xdoc;
         }
 
-        public override ResultDTO Import()
+        public override List<LorvoDex.Entities.Import.ImportContentDTO> GetImportResult()
         {
-            foreach (XmlNode item in xdoc.FirstChild.ChildNodes)
+            ParseDTOs();
+            List<LorvoDex.Entities.Import.ImportContentDTO> items = new List<LorvoDex.Entities.Import.ImportContentDTO>();
+            items.AddRange(groups.Values.Select(a => new LorvoDex.Entities.Import.ImportContentDTO(a.ID.ToString(), a.Name, TreeViewItemTypes.Group)));
+            items.AddRange(users.Values.Select(a => new LorvoDex.Entities.Import.ImportContentDTO(a.ID.ToString(), a.Name, TreeViewItemTypes.User)));
+            items.AddRange(mediaItems.Values.Select(a => new LorvoDex.Entities.Import.ImportContentDTO(a.ID.ToString(), a.Name, TreeViewItemTypes.MediaItem)));
+            items.AddRange(layers.Values.Select(a => new LorvoDex.Entities.Import.ImportContentDTO(a.ID.ToString(), a.Name, TreeViewItemTypes.Layer)));
+            items.AddRange(templates.Values.Select(a => new LorvoDex.Entities.Import.ImportContentDTO(a.ID.ToString(), a.Name, TreeViewItemTypes.Template)));
+            items.AddRange(bookings.Values.Select(a => new LorvoDex.Entities.Import.ImportContentDTO(a.BookingId.ToString(), a.Name, TreeViewItemTypes.Booking)));
+            items.AddRange(players.Values.Select(a => new LorvoDex.Entities.Import.ImportContentDTO(a.ID.ToString(), a.Name, TreeViewItemTypes.Player)));
+            items.AddRange(screens.Values.Select(a => new LorvoDex.Entities.Import.ImportContentDTO(a.ID.ToString(), a.Name, TreeViewItemTypes.Screen)));
+            return items;
+        }
+
+        private void ParseDTOs()
+        {
+            foreach (XmlNode item in xdoc.DocumentElement.ChildNodes)
             {
                 string xmlString = (item.OuterXml ?? "");
                 string baseName = item.Name;
@@ -72,62 +87,62 @@ namespace SolriTro.Export.Import
                 if ("GroupDetailDTO" == baseName)
                 {
                     GroupDetailDTO g = obj as GroupDetailDTO;
-                    groups.Add(g.ID, g);
+                    groups[g.ID] = g;
                 }
                 else if ("UserDetailDTO" == baseName)
                 {
                     UserDetailDTO u = obj as UserDetailDTO;
-                    users.Add(u.ID, u);
+                    users[u.ID] = u;
                 }
                 else if ("LayerDetailDTO" == baseName)
                 {
                     LayerDetailDTO l = obj as LayerDetailDTO;
-                    layers.Add(l.ID, l);
+                    layers[l.ID] = l;
                 }
                 else if ("TemplateDetailDTO" == baseName)
                 {
                     TemplateDetailDTO t = obj as TemplateDetailDTO;
-                    templates.Add(t.ID, t);
+                    templates[t.ID] = t;
                 }
                 else if ("MediaServerDetailDTO" == baseName)
                 {
                     MediaServerDetailDTO m = obj as MediaServerDetailDTO;
-                    mediaServers.Add(m.ID, m);
+                    mediaServers[m.ID] = m;
                 }
                 else if ("PlayerDetailDTO" == baseName)
                 {
                     PlayerDetailDTO p = obj as PlayerDetailDTO;
-                    players.Add(p.ID, p);
+                    players[p.ID] = p;
                 }
                 else if ("ScreenDetailDTO" == baseName)
                 {
                     ScreenDetailDTO s = obj as ScreenDetailDTO;
-                    screens.Add(s.ID, s);
+                    screens[s.ID] = s;
                 }
                 else if ("BookingDTO" == baseName)
                 {
                     BookingDTO b = obj as BookingDTO;
-                    bookings.Add(b.BookingId, b);
+                    bookings[b.BookingId] = b;
                 }
                 else if ("LayerMappingDTO" == baseName)
                 {
                     LayerMappingDTO l = obj as LayerMappingDTO;
-                    layerMappings.Add(l.ChannelId, l);
+                    layerMappings[l.ChannelId] = l;
                 }
                 else if ("MediaItemDTO" == baseName)
                 {
                     MediaItemDTO m = obj as MediaItemDTO;
-                    mediaItems.Add(m.ID, m);
+                    mediaItems[m.ID] = m;
                 }
                 else if ("VideoMediaItemDTO" == baseName)
                 {
                     VideoMediaItemDTO v = obj as VideoMediaItemDTO;
-                    mediaItems.Add(v.ID, v);
+                    mediaItems[v.ID] = v;
                 }
                 else if ("SoundMediaItemDTO" == baseName)
                 {
                     SoundMediaItemDTO v = obj as SoundMediaItemDTO;
-                    mediaItems.Add(v.ID, v);
+                    mediaItems[v.ID] = v;
                 }
                 else if ("BaseSettings" == baseName)
                 {
@@ -138,6 +153,11 @@ namespace SolriTro.Export.Import
                     log.Warn("Found not supported data in the file: " + baseName);
                 }
             }
+        }
+
+        public override ResultDTO Import()
+        {
+            ParseDTOs();
 
             SaveSettings();
             DetectSites();
@@ -298,7 +318,7 @@ namespace SolriTro.Export.Import
         {
             if (currentNode.OldGroupData.Type == GroupTypes.SITEROOT)
             {
-                SiteItemDTO rootSiteValvavel8 = ImportConfiguration.PublisherAdminServices.GetAllSites(userToken).Find(a => a.Type == LorvoDex.Entities.GroupTypes.SITEROOT);
+                SiteItemDTO rootSiteValvavel8 = ImportConfiguration.PublisherAdminServices.GetAllSites(userToken).Find(a => a.Type == LorvoDex.Entities.GroupTypes.Root);
                 if (rootSiteValvavel8 == null)
                 {
                     log.Warn("Could not find root site in this installation, it must be corrupt!");
@@ -344,7 +364,7 @@ namespace SolriTro.Export.Import
                         siteDetailObject.LDAPName = currentNode.OldGroupData.LDAPName;
                         siteDetailObject.Description = currentNode.OldGroupData.Description;
                         //Should be default site
-                        siteDetailObject.Type = LorvoDex.Entities.GroupTypes.SITE;
+                        siteDetailObject.Type = LorvoDex.Entities.GroupTypes.Site;
                         siteDetailObject.ID = 0;
                         siteDetailObject.Parent = new SiteItemDTO(currentNode.OldParent.NewOwnerSite.ID);
                         //Link user profiles
@@ -385,7 +405,7 @@ namespace SolriTro.Export.Import
                     newMatchingUserGroup.Name = currentNode.OldGroupData.Name;
                     newMatchingUserGroup.Description = currentNode.OldGroupData.Description;
                     newMatchingUserGroup.LDAPName = currentNode.OldGroupData.LDAPName;
-                    newMatchingUserGroup.Type = LorvoDex.Entities.GroupTypes.GROUP;
+                    newMatchingUserGroup.Type = LorvoDex.Entities.GroupTypes.Normal;
                     newMatchingUserGroup.ID = 0;
                     newMatchingUserGroup.Parent = new LorvoDex.Entities.GroupItemDTO(currentNode.OldParent.NewMatchingUserGroup.ID);
                     newMatchingUserGroup.Layers.Clear(); // Don't want these in a group, the layers will save their groups something insted.
@@ -470,7 +490,7 @@ namespace SolriTro.Export.Import
             List<GroupItemDTO> usersSites = new List<GroupItemDTO>();
 
             //Get the root site id from Valvavel 8 installation!!
-            SiteItemDTO allSites8 = ImportConfiguration.PublisherAdminServices.GetAllSites(userToken).FirstOrDefault(a => a.Type == LorvoDex.Entities.GroupTypes.SITEROOT);
+            SiteItemDTO allSites8 = ImportConfiguration.PublisherAdminServices.GetAllSites(userToken).FirstOrDefault(a => a.Type == LorvoDex.Entities.GroupTypes.Root);
             if (allSites8 == null)
             {
                 log.Warn("Could not find root site in this installation, it must be corrupt!");
@@ -591,7 +611,7 @@ namespace SolriTro.Export.Import
 
                     if (media.MediaType.MediaCode == "URL")
                     {
-                        response = ImportConfiguration.FileServices.AddMediaItem(new UploadStreamMessage(userToken, media.Name, MediaBookingModules.TEXTANDIMAGES, null)); //Stream can be null
+                        response = ImportConfiguration.FileServices.AddMediaItem(new UploadStreamMessage(userToken, media.Name, MediaBookingModules.URL, null)); //Stream can be null
                     }
                     else if (media.MediaType.MediaCode == "RSS")
                     {
@@ -600,7 +620,7 @@ namespace SolriTro.Export.Import
 
                     else if (media.MediaType.MediaCode == "VIDEO_STREAMING")
                     {
-                        response = ImportConfiguration.FileServices.AddMediaItem(new UploadStreamMessage(userToken, media.Name, MediaBookingModules.VIDEOSTREAMING, null)); //Stream can be null
+                        response = ImportConfiguration.FileServices.AddMediaItem(new UploadStreamMessage(userToken, media.Name, MediaBookingModules.VIDEO_STREAM, null)); //Stream can be null
                     }
                     else
                     {
@@ -611,7 +631,7 @@ namespace SolriTro.Export.Import
                             using (Stream fileStream = fileInfo.OpenRead())
                             {
 
-                                response = ImportConfiguration.FileServices.AddMediaItem(new UploadStreamMessage(userToken, media.Name, MediaBookingModules.MEDIA, fileStream));
+                                response = ImportConfiguration.FileServices.AddMediaItem(new UploadStreamMessage(userToken, media.Name, MediaBookingModules.LOCAL_FILE, fileStream));
 
                             }
                         }
@@ -980,11 +1000,11 @@ namespace SolriTro.Export.Import
                 }
                 if (booking.Saturday)
                 {
-                    cron_Days += "SUN,";
+                    cron_Days += "SAT,";
                 }
                 if (booking.Sunday)
                 {
-                    cron_Days += "SAT,";
+                    cron_Days += "SUN,";
                 }
 
                 if (cron_Days.Count() == 0)
@@ -1005,7 +1025,7 @@ namespace SolriTro.Export.Import
             booking8.FrequencyList = "#TimeFreq,#WeekdayFreq";
             if (booking.RecurranceInterval != BookingDTO.BookingInterval.ONETIME)
             {
-                booking8.RecurranceInterval = LorvoDex.Entities.BookingDTO.BookingInterval.INFINITE;
+                booking8.RecurranceInterval = LorvoDex.Entities.BookingDTO.BookingInterval.Cron;
             }
         }
 
@@ -1206,25 +1226,25 @@ namespace SolriTro.Export.Import
                         if (newlvl.Trigger != null && newlvl.Trigger.Name == "DEFAULT_PLAYER_TOUCH_TRIGGER")
                         {
                             layerProfile.Trigger = trigger;
-                            layerProfile.TriggerAction = LorvoDex.Entities.TriggerActions.POPTOFRONT;
+                            layerProfile.TriggerAction = LorvoDex.Entities.TriggerActions.Show;
                         }
                         else
                         {
                             layerProfile.Trigger = trigger;
-                            layerProfile.TriggerAction = LorvoDex.Entities.TriggerActions.PUSHTOBACK;
+                            layerProfile.TriggerAction = LorvoDex.Entities.TriggerActions.Hide;
                         }
                     }
                     conv.ScreenLayoutLayers.Add(layerProfile);
                 }
 
-                if (!conv.ScreenLayoutLayers.Any(a => a.LayerProfile.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.PRIMARY))
+                if (!conv.ScreenLayoutLayers.Any(a => a.LayerProfile.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.Primary))
                 {
                     log.Debug("No primary layer in screen layout " + template.Name + " will set largest non-channel layer as primary.");
-                    var newPrimarylayerProfile = conv.ScreenLayoutLayers.Where(a => !a.Layer.IsGlobal && a.TriggerAction != TriggerActions.POPTOFRONT).OrderByDescending(a => ApproximateArea(a.RenderProperties)).FirstOrDefault();
+                    var newPrimarylayerProfile = conv.ScreenLayoutLayers.Where(a => !a.Layer.IsGlobal && a.TriggerAction != TriggerActions.Show).OrderByDescending(a => ApproximateArea(a.RenderProperties)).FirstOrDefault();
                     if (newPrimarylayerProfile != null)
                     {
                         log.Info("Will set layer " + newPrimarylayerProfile.Layer.Name + " as primary layer for screen layout " + template.Name);
-                        newPrimarylayerProfile.LayerProfile = layerProfiles.First(a => a.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.PRIMARY);
+                        newPrimarylayerProfile.LayerProfile = layerProfiles.First(a => a.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.Primary);
                     }
                     else
                     {
@@ -1317,7 +1337,7 @@ namespace SolriTro.Export.Import
                 }
 
                 var layerProfiles = ImportConfiguration.PublisherAdminServices.GetAllLayerProfiles(userToken);
-                conv.LayerProfile = layerProfiles.Find(a => a.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.CHANNEL);
+                conv.LayerProfile = layerProfiles.Find(a => a.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.None);
                 // bugfix 9.1 
                 if (layer.Templates.Count > 0)
                 {
@@ -1331,7 +1351,7 @@ namespace SolriTro.Export.Import
                     if (defaultTrigger != null)
                     {
                         conv.Trigger = defaultTrigger;
-                        conv.TriggerAction = LorvoDex.Entities.TriggerActions.POPTOFRONT;
+                        conv.TriggerAction = LorvoDex.Entities.TriggerActions.Show;
                     }
                     else
                     {

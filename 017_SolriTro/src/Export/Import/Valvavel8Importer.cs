@@ -123,7 +123,7 @@ namespace SolriTro.Export.Import
         #region Private Methods
         private void ParseDTOs(XmlDocument xdoc)
         {
-            foreach (XmlNode node in xdoc.FirstChild.ChildNodes)
+            foreach (XmlNode node in xdoc.DocumentElement.ChildNodes)
             {
                 string content = node.OuterXml ?? "";
                 string name = node.Name;
@@ -133,12 +133,12 @@ namespace SolriTro.Export.Import
                 if ("GroupDetailDTO" == name)
                 {
                     GroupDetailDTO group = instance as GroupDetailDTO;
-                    groups.Add(group.ID, group);
+                    groups[group.ID] = group;
                 }
                 else if ("UserDetailDTO" == name)
                 {
                     UserDetailDTO user = instance as UserDetailDTO;
-                    users.Add(user.ID, user);
+                    users[user.ID] = user;
                 }
                 else if ("LayerDetailDTO" == name)
                 {
@@ -151,22 +151,22 @@ namespace SolriTro.Export.Import
                 else if ("ScreenLayoutDetailDTO" == name)
                 {
                     ScreenLayoutDetailDTO dto = instance as ScreenLayoutDetailDTO;
-                    screenLayouts.Add(dto.ID, dto);
+                    screenLayouts[dto.ID] = dto;
                 }
                 else if ("MediaServerDetailDTO" == name)
                 {
                     MediaServerDetailDTO dto = instance as MediaServerDetailDTO;
-                    mediaServers.Add(dto.ID, dto);
+                    mediaServers[dto.ID] = dto;
                 }
                 else if ("PlayerDetailDTO" == name)
                 {
                     PlayerDetailDTO dto = instance as PlayerDetailDTO;
-                    players.Add(dto.ID, dto);
+                    players[dto.ID] = dto;
                 }
                 else if ("ScreenDetailDTO" == name)
                 {
                     ScreenDetailDTO dto = instance as ScreenDetailDTO;
-                    screens.Add(dto.ID, dto);
+                    screens[dto.ID] = dto;
                 }
                 else if ("BookingDTO" == name)
                 {
@@ -179,7 +179,7 @@ namespace SolriTro.Export.Import
                 else if ("LayerMappingDTO" == name)
                 {
                     LayerMappingDTO dto = instance as LayerMappingDTO;
-                    layerMappings.Add(dto.ChannelId, dto);
+                    layerMappings[dto.ChannelId] = dto;
                 }
                 else if ("MediaItemDTO" == name)
                 {
@@ -202,7 +202,7 @@ namespace SolriTro.Export.Import
                 else if ("FolderDetailDTO" == name)
                 {
                     FolderDetailDTO dto = instance as FolderDetailDTO;
-                    folders.Add(dto.ID, dto);
+                    folders[dto.ID] = dto;
                 }
                 else if ("BaseSettings" == name)
                 {
@@ -211,7 +211,7 @@ namespace SolriTro.Export.Import
                 else if ("UserProfileDetailDTO" == name)
                 {
                     UserProfileDetailDTO dto = instance as UserProfileDetailDTO;
-                    userProfiles.Add(dto.ID, dto);
+                    userProfiles[dto.ID] = dto;
                 }
                 else
                 {

@@ -37,13 +37,11 @@ namespace SolriTro.Export.Import
 
         internal static ValvavelImporterBase CreateImporter(string userToken, XmlDocument xdoc, ImportConfigurationDTO ImportConfiguration)
         {
-#if VALVAVEL7
-            if (xdoc.FirstChild.FirstChild.NamespaceURI.Contains("SS7Contracts"))
+            if (xdoc.DocumentElement.FirstChild.NamespaceURI.Contains("SS7Contracts"))
             {
                 return new Valvavel7Importer(userToken, xdoc, ImportConfiguration);
             }
             else
-#endif
             {
                 return new Valvavel8Importer(userToken, xdoc, ImportConfiguration);
             }
