@@ -7,7 +7,6 @@ using LORSADEX.Core;
 using LORSADEX.Configuration;
 using LORSADEX.Plugins;
 using System.IO;
-using SolriTro.Zip;
 using SolriTro.Zwf.Feed;
 using SolriTro.Zwf;
 
@@ -36,7 +35,7 @@ namespace ZWFPlugin
                 }
             }
 
-            DirectoryInfo feedsDir = this.configuration.DirectorySettings.GetFolder(LORSADEX.Configuration.FOLDERS.FEEDS);
+            DirectoryInfo feedsDir = this.configuration.DirectorySettings.GetFolder(LORSADEX.Configuration.FOLDERS.Temp);
             DirectoryInfo tmpDir = new DirectoryInfo(System.IO.Path.Combine(feedsDir.FullName, System.Guid.NewGuid().ToString())  );
             tmpDir.Create();                       
             using (IZwfHandler widgetHandler = WidgetFactory.CreateWidgetHandler(widgetFile,tmpDir))

@@ -1,12 +1,8 @@
 using System.Xml;
 using LORSADEX.Plugins;
-using LORSADEX.Render;
-using LORSADEX.Render.Player;
-using LORSADEX.Render.Format;
 using SolriTro.Configuration;
 using LORSADEX.Configuration;
 using SolriTro;
-using System.IO.Ports;
 
 namespace VLCPlugin
 {

@@ -34,7 +34,7 @@ namespace CEFPlugin
             }
             if (widgetFile != null)
             {
-                DirectoryInfo baseDir = configuration.DirectorySettings.GetFolder(FOLDERS.THEMES);
+                DirectoryInfo baseDir = configuration.DirectorySettings.GetFolder(FOLDERS.Temp);
                 DirectoryInfo tempDir = new DirectoryInfo(System.IO.Path.Combine(baseDir.FullName, Guid.NewGuid().ToString()));
                 tempDir.Create();
                 using (SolriTro.Zwf.IZwfHandler wHandler = SolriTro.Zwf.WidgetFactory.CreateWidgetHandler(widgetFile, tempDir))

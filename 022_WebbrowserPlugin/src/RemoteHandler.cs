@@ -7,7 +7,6 @@ namespace WebbrowserPlugin
   using LORSADEX.Core;
   using LORSADEX.Plugins;
   using LORSADEX.Configuration;
-  using LORSADEX.PlayerInterface;
   using LORSADEX.Definitions;
 
   using SolriTro.Zwf;
@@ -42,7 +41,7 @@ namespace WebbrowserPlugin
        if (fileInfoRef != null)
        {
          //Unzip the file
-         DirectoryInfo tmpDir = configuration.DirectorySettings.GetFolder(FOLDERS.Temporary);
+         DirectoryInfo tmpDir = configuration.DirectorySettings.GetFolder(FOLDERS.Temp);
          DirectoryInfo rssDir = new DirectoryInfo(Path.Combine(tmpDir.FullName, Guid.NewGuid().ToString()));
          rssDir.Create();
 

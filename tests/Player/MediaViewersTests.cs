@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Xml.Linq;
 using Xunit;
 
@@ -66,35 +63,8 @@ namespace Tests.Player
         [Fact]
         public void RssFeedIsFetchedRefreshedStagedAndPlayed()
         {
-            const string url = "http://127.0.0.1:8095/news.xml";
-            int plain = 0, conditional = 0;
-            HttpListener http = new HttpListener();
-            http.Prefixes.Add("http://127.0.0.1:8095/");
-            http.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        HttpListenerContext c = http.GetContext();
-                        if (c.Request.Headers["If-Modified-Since"] != null)
-                        {
-                            conditional++;
-                            c.Response.StatusCode = 304;
-                        }
-                        else
-                        {
-                            plain++;
-                            byte[] rss = Encoding.UTF8.GetBytes("<rss version=\"2.0\"><channel><title>News</title><item><title>First</title></item></channel></rss>");
-                            c.Response.OutputStream.Write(rss, 0, rss.Length);
-                        }
-                        c.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
-            try
+            const string url = FeedSource.Url;
+            using (FeedSource feed = new FeedSource())
             {
                 using (PlayerRun run = Run(4, "RSS|news.rss|" + url))
                 {
@@ -105,14 +75,10 @@ namespace Tests.Player
                         .Any(f => File.ReadAllText(f).Contains("url=\"feed.xml\" entries=\"3\"") && File.Exists(Path.Combine(Path.GetDirectoryName(f), "feed.xml"))), "the ticker staged", 90);
                     PlayerRun.WaitFor(() => Plays(run, url).Length >= 2, "the ticker played twice", 90);
                     Assert.InRange((Plays(run, url)[1] - Plays(run, url)[0]).TotalSeconds, 4, 9);
-                    PlayerRun.WaitFor(() => conditional >= 1, "a conditional refresh");
-                    Assert.Equal(1, plain);
+                    PlayerRun.WaitFor(() => feed.Conditional >= 1, "a conditional refresh");
+                    Assert.Equal(1, feed.Plain);
                     Assert.Contains("First", File.ReadAllText(Path.Combine(PlayerRun.Folder, "confcache", "news.rss")));
                 }
-            }
-            finally
-            {
-                http.Close();
             }
         }
 

@@ -143,9 +143,10 @@ namespace Tests.Player
 
         public void Dispose()
         {
-            StopPlayer();
-            // and the WatchGuard the player started
+            // The WatchGuard the player started first, so that it starts no player again, then a player it started
             Process.Start("pkill", "-9 -f " + Path.Combine(Installed, "Guardian")).WaitForExit();
+            StopPlayer();
+            Process.Start("pkill", "-9 -f " + Path.Combine(Installed, "Player.exe")).WaitForExit();
             StopServer();
             Directory.Delete(Company, true);
             if (Directory.Exists(Backup))
