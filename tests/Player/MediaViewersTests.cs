@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Xunit;
 
@@ -20,14 +19,7 @@ namespace Tests.Player
         {
             PlayerRun run = new PlayerRun(data =>
             {
-                data.Elements("booking").Remove();
-                XElement booking = new XElement("booking", new XAttribute("id", 1), new XAttribute("layer", 1), new XAttribute("duration", duration));
-                foreach (string[] m in media.Select(a => a.Split('|')))
-                {
-                    data.Add(new XElement("media", new XAttribute("identifier", Path.GetFileNameWithoutExtension(m[1])), new XAttribute("name", m[2]), new XAttribute("file", "media/" + m[1]), new XAttribute("type", m[0])));
-                    booking.Add(new XElement("item", new XAttribute("media", Path.GetFileNameWithoutExtension(m[1]))));
-                }
-                data.Add(booking);
+                PlayerRun.BookLeft(data, duration, media);
                 data.Element("player").Add(new XElement("setting", new XAttribute("name", "Feed_Refresh"), new XAttribute("value", "2")));
             });
             foreach (string f in Directory.GetFiles(Media))
@@ -39,21 +31,14 @@ namespace Tests.Player
             return run;
         }
 
-        /// <summary>The times the log says the media started playing</summary>
-        private static DateTime[] Plays(PlayerRun run, string media)
-        {
-            return Regex.Matches(run.Log, @"^(\S+ \S+) .* Play " + Regex.Escape(media) + @" in viewer \d+", RegexOptions.Multiline).Cast<Match>()
-                .Select(m => DateTime.Parse(m.Groups[1].Value.Replace(',', '.'))).ToArray();
-        }
-
         [Fact]
         public void FlashMoviePlaysForItsDurationAndABrokenOneFails()
         {
             using (PlayerRun run = Run(4, "FLASH|clip.swf|Clip", "FLASH|broken.swf|Broken"))
             {
                 run.StartPlayer();
-                PlayerRun.WaitFor(() => Plays(run, "Clip").Length >= 2, "clip, broken, clip", 90);
-                DateTime clip = Plays(run, "Clip")[0], broken = Plays(run, "Broken")[0], again = Plays(run, "Clip")[1];
+                PlayerRun.WaitFor(() => run.Plays("Clip").Length >= 2, "clip, broken, clip", 90);
+                DateTime clip = run.Plays("Clip")[0], broken = run.Plays("Broken")[0], again = run.Plays("Clip")[1];
                 Assert.InRange((broken - clip).TotalSeconds, 4, 9);
                 // The movie that cannot load fails at once
                 Assert.InRange((again - broken).TotalSeconds, 0, 3.9);
@@ -73,8 +58,8 @@ namespace Tests.Player
                     run.StartPlayer();
                     PlayerRun.WaitFor(() => Directory.Exists(temp) && Directory.GetFiles(temp, "data.xml", SearchOption.AllDirectories)
                         .Any(f => File.ReadAllText(f).Contains("url=\"feed.xml\" entries=\"3\"") && File.Exists(Path.Combine(Path.GetDirectoryName(f), "feed.xml"))), "the ticker staged", 90);
-                    PlayerRun.WaitFor(() => Plays(run, url).Length >= 2, "the ticker played twice", 90);
-                    Assert.InRange((Plays(run, url)[1] - Plays(run, url)[0]).TotalSeconds, 4, 9);
+                    PlayerRun.WaitFor(() => run.Plays(url).Length >= 2, "the ticker played twice", 90);
+                    Assert.InRange((run.Plays(url)[1] - run.Plays(url)[0]).TotalSeconds, 4, 9);
                     PlayerRun.WaitFor(() => feed.Conditional >= 1, "a conditional refresh");
                     Assert.Equal(1, feed.Plain);
                     Assert.Contains("First", File.ReadAllText(Path.Combine(PlayerRun.Folder, "confcache", "news.rss")));
@@ -88,16 +73,13 @@ namespace Tests.Player
             using (PlayerRun run = Run(30, "VIDEO|clip.mp4|Clip", "SOUND|tone.mp3|Tone"))
             {
                 // VideoPlugin is off by default: listed and mapped in VLCPlugin's place, then a restart
-                string config = Path.Combine(PlayerRun.Folder, "player9.9.config");
                 // One viewer per item: VideoViewer plays only the first file of a looping video playlist
                 run.EditData(d => d.Element("player").Add(new XElement("setting", new XAttribute("name", "UseVideoOnlyOptimization"), new XAttribute("value", "False"))));
                 run.StartPlayer();
                 PlayerRun.WaitFor(() => run.Log.Contains("New playlist"), "the first start done");
-                run.StopPlayer();
-                File.WriteAllText(config, File.ReadAllText(config).Replace("VLCPlugin", "VideoPlugin"));
-                run.StartPlayer();
-                PlayerRun.WaitFor(() => Plays(run, "Clip").Length >= 2 && Plays(run, "Tone").Length >= 1, "video, sound, video", 90);
-                DateTime video = Plays(run, "Clip")[0], sound = Plays(run, "Tone")[0], again = Plays(run, "Clip")[1];
+                run.Reconfigure("VLCPlugin", "VideoPlugin");
+                PlayerRun.WaitFor(() => run.Plays("Clip").Length >= 2 && run.Plays("Tone").Length >= 1, "video, sound, video", 90);
+                DateTime video = run.Plays("Clip")[0], sound = run.Plays("Tone")[0], again = run.Plays("Clip")[1];
                 Assert.InRange((sound - video).TotalSeconds, 3, 8);
                 Assert.InRange((again - sound).TotalSeconds, 3, 8);
             }

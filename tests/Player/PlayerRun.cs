@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
 using CentralServer;
@@ -70,6 +71,23 @@ namespace Tests.Player
             central.Save(Path.Combine(Data, "central.xml"));
         }
 
+        /// <summary>
+        /// Replaces the bookings with one on the left layer holding the media, each "TYPE|file|name[|extension]"
+        /// (the file under media/, its name without extension the identifier)
+        /// </summary>
+        public static void BookLeft(XElement data, int duration, params string[] media)
+        {
+            data.Elements("booking").Remove();
+            XElement booking = new XElement("booking", new XAttribute("id", 1), new XAttribute("layer", 1), new XAttribute("duration", duration));
+            foreach (string[] m in media.Select(a => a.Split('|')))
+            {
+                data.Add(new XElement("media", new XAttribute("identifier", Path.GetFileNameWithoutExtension(m[1])), new XAttribute("name", m[2]),
+                    new XAttribute("file", "media/" + m[1]), new XAttribute("type", m[0]), m.Length > 3 ? new XAttribute("extension", m[3]) : null));
+                booking.Add(new XElement("item", new XAttribute("media", Path.GetFileNameWithoutExtension(m[1]))));
+            }
+            data.Add(booking);
+        }
+
         public void StartPlayer(string args = "")
         {
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Installed, "Player.exe") + "\" " + args);
@@ -115,6 +133,26 @@ namespace Tests.Player
                     return reader.ReadToEnd();
                 }
             }
+        }
+
+        /// <summary>The times the log says the media started playing</summary>
+        public DateTime[] Plays(string media)
+        {
+            return Regex.Matches(Log, @"^(\S+ \S+) .* Play " + Regex.Escape(media) + @" in viewer \d+", RegexOptions.Multiline).Cast<Match>()
+                .Select(m => DateTime.Parse(m.Groups[1].Value.Replace(',', '.'))).ToArray();
+        }
+
+        /// <summary>Stops the player, replaces text in its config (pairs of from, to) and starts it again with a new log</summary>
+        public void Reconfigure(params string[] replace)
+        {
+            StopPlayer();
+            string config = Path.Combine(Folder, "player9.9.config");
+            for (int i = 0; i < replace.Length; i += 2)
+            {
+                File.WriteAllText(config, File.ReadAllText(config).Replace(replace[i], replace[i + 1]));
+            }
+            File.Delete(Path.Combine(Folder, "logs", "player.log"));
+            StartPlayer();
         }
 
         public string Config

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
-using System.Xml.Linq;
 using Ionic.Zip;
 using Xunit;
 
@@ -26,18 +24,7 @@ namespace Tests.Player
         /// <summary>A run whose left layer books the media ("TYPE|file|name|extension"); a file named .zwf or .wgt is a package with one feed</summary>
         private static PlayerRun Run(params string[] media)
         {
-            PlayerRun run = new PlayerRun(data =>
-            {
-                data.Elements("booking").Remove();
-                XElement booking = new XElement("booking", new XAttribute("id", 1), new XAttribute("layer", 1), new XAttribute("duration", 4));
-                foreach (string[] m in media.Select(a => a.Split('|')))
-                {
-                    data.Add(new XElement("media", new XAttribute("identifier", Path.GetFileNameWithoutExtension(m[1])), new XAttribute("name", m[2]),
-                        new XAttribute("file", "media/" + m[1]), new XAttribute("type", m[0]), new XAttribute("extension", m[3])));
-                    booking.Add(new XElement("item", new XAttribute("media", Path.GetFileNameWithoutExtension(m[1]))));
-                }
-                data.Add(booking);
-            });
+            PlayerRun run = new PlayerRun(data => PlayerRun.BookLeft(data, 4, media));
             foreach (string[] m in media.Select(a => a.Split('|')))
             {
                 File.WriteAllText(Path.Combine(run.Data, "media", m[1]), "media");
@@ -54,28 +41,10 @@ namespace Tests.Player
             return run;
         }
 
-        private static int Plays(PlayerRun run, string media)
-        {
-            return Regex.Matches(run.Log, @" Play " + Regex.Escape(media) + @" in viewer \d+").Count;
-        }
-
         /// <summary>The plug-ins whose viewers played, from their closing lines</summary>
         private static bool PlayedBy(PlayerRun run, string plugin)
         {
             return run.Log.Contains("Close viewer " + plugin);
-        }
-
-        /// <summary>Stops the player, replaces text in its config (pairs of from, to), starts it again</summary>
-        private static void Reconfigure(PlayerRun run, params string[] replace)
-        {
-            run.StopPlayer();
-            string config = Path.Combine(PlayerRun.Folder, "player9.9.config");
-            for (int i = 0; i < replace.Length; i += 2)
-            {
-                File.WriteAllText(config, File.ReadAllText(config).Replace(replace[i], replace[i + 1]));
-            }
-            File.Delete(Path.Combine(PlayerRun.Folder, "logs", "player.log"));
-            run.StartPlayer();
         }
 
         [Fact]
@@ -84,7 +53,7 @@ namespace Tests.Player
             using (PlayerRun run = Run("CONTENTPACKAGE|pack.zwf|Package|.zwf"))
             {
                 run.StartPlayer();
-                PlayerRun.WaitFor(() => Plays(run, "Package") >= 2 && PlayedBy(run, "ContentPackage"), "the package played twice", 90);
+                PlayerRun.WaitFor(() => run.Plays("Package").Length >= 2 && PlayedBy(run, "ContentPackage"), "the package played twice", 90);
                 PlayerRun.WaitFor(() => File.Exists(Path.Combine(PlayerRun.Folder, "confcache", "pack_1.rss")), "its feed fetched");
             }
         }
@@ -95,10 +64,10 @@ namespace Tests.Player
             using (PlayerRun run = Run("HTML_WIDGET|widget.wgt|Widget|.wgt"))
             {
                 run.StartPlayer();
-                PlayerRun.WaitFor(() => Plays(run, "Widget") >= 1 && PlayedBy(run, "WebbrowserPlugin"), "the widget in WebbrowserPlugin", 90);
+                PlayerRun.WaitFor(() => run.Plays("Widget").Length >= 1 && PlayedBy(run, "WebbrowserPlugin"), "the widget in WebbrowserPlugin", 90);
                 PlayerRun.WaitFor(() => feed.Plain >= 1 && File.Exists(Path.Combine(PlayerRun.Folder, "confcache", "widget_1.rss")), "its feed fetched");
-                Reconfigure(run, "\"Plugin_HTML_WIDGET-*\" value=\"WebbrowserPlugin\"", "\"Plugin_HTML_WIDGET-*\" value=\"CEFPlugin\"");
-                PlayerRun.WaitFor(() => Plays(run, "Widget") >= 1 && PlayedBy(run, "CEFPlugin"), "the widget in CEFPlugin", 90);
+                run.Reconfigure("\"Plugin_HTML_WIDGET-*\" value=\"WebbrowserPlugin\"", "\"Plugin_HTML_WIDGET-*\" value=\"CEFPlugin\"");
+                PlayerRun.WaitFor(() => run.Plays("Widget").Length >= 1 && PlayedBy(run, "CEFPlugin"), "the widget in CEFPlugin", 90);
             }
         }
 
@@ -109,9 +78,9 @@ namespace Tests.Player
             {
                 run.StartPlayer();
                 PlayerRun.WaitFor(() => PlayedBy(run, "VLCPlugin") && PlayedBy(run, "WebbrowserPlugin"), "video and sound in VLCPlugin, the URL in WebbrowserPlugin", 90);
-                Reconfigure(run, "ZWFPlugin;CEFPlugin\" />", "ZWFPlugin;CEFPlugin;PowerPointPlugin\" />",
+                run.Reconfigure("ZWFPlugin;CEFPlugin\" />", "ZWFPlugin;CEFPlugin;PowerPointPlugin\" />",
                     "\"Plugin_POWERPOINT-*\" value=\"ImagePlugin\"", "\"Plugin_POWERPOINT-*\" value=\"PowerPointPlugin\"");
-                PlayerRun.WaitFor(() => Plays(run, "Slides") >= 1 && PlayedBy(run, "PowerPointPlugin"), "the presentation in PowerPointPlugin", 90);
+                PlayerRun.WaitFor(() => run.Plays("Slides").Length >= 1 && PlayedBy(run, "PowerPointPlugin"), "the presentation in PowerPointPlugin", 90);
             }
         }
     }
