@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
 using Xunit;
@@ -46,13 +47,19 @@ namespace Tests.Player
                 data.Add(new XElement("booking", new XAttribute("id", 3), new XAttribute("layer", 3), new XElement("item", new XAttribute("media", "blue"))));
             }))
             {
+                Func<int> doorPlays = () => Regex.Matches(run.Log, @"Door\(3\) Play ").Count;
                 run.StartPlayer();
                 PlayerRun.WaitFor(() => PlaybackTests.ColourAt(100, 100) == "red" || PlaybackTests.ColourAt(100, 100) == "green", "the left region", 60);
+                Thread.Sleep(2000);
+                Assert.Equal(0, doorPlays());
                 Assert.Contains("<Name>Door</Name>", Get("GetTriggers"));
                 Assert.Contains("true", Get("SetTriggerStatus?name=Door&isTriggered=true"));
                 PlayerRun.WaitFor(() => PlaybackTests.ColourAt(100, 100) == "blue", "the trigger layer shown");
                 Assert.Contains("true", Get("SetTriggerStatusById?id=1&isTriggered=false"));
                 PlayerRun.WaitFor(() => PlaybackTests.ColourAt(100, 100) != "blue", "the trigger layer hidden");
+                int plays = doorPlays();
+                Thread.Sleep(2000);
+                Assert.Equal(plays, doorPlays());
             }
         }
 
@@ -83,8 +90,14 @@ namespace Tests.Player
                 File.WriteAllText(Path.Combine(PlayerRun.Folder, "MonitorON.cmd"), "echo on >> \"" + monitor + "\"\n");
                 run.StartPlayer();
                 PlayerRun.WaitFor(() => File.Exists(monitor) && File.ReadAllText(monitor).Contains("off"), "MonitorOFF with the screen saver", 60);
+                Func<int> plays = () => Regex.Matches(run.Log, @"\) Play \S+ in viewer").Count;
+                Thread.Sleep(1000);
+                int before = plays();
+                Thread.Sleep(2000);
+                Assert.Equal(before, plays());
                 PlayerRun.Input("mousemove_relative 5 5");
                 PlayerRun.WaitFor(() => File.ReadAllText(monitor).Contains("off\non"), "MonitorON after input");
+                PlayerRun.WaitFor(() => plays() > before, "the regions play again");
                 // The X server keeps the two seconds: the next test's screen would go blank before its player sets its own
                 global::Player.src.Utils.ScreenSaver.SetScreenSaverTimeout(0);
             }
