@@ -34,27 +34,35 @@ namespace ZWFPlugin
                     mediaFile = myMediaFile;
                 }
             }
+            if (widgetFile == null)
+                return null;
 
             DirectoryInfo feedsDir = this.configuration.DirectorySettings.GetFolder(LORSADEX.Configuration.FOLDERS.Temp);
             DirectoryInfo tmpDir = new DirectoryInfo(System.IO.Path.Combine(feedsDir.FullName, System.Guid.NewGuid().ToString())  );
             tmpDir.Create();                       
-            using (IZwfHandler widgetHandler = WidgetFactory.CreateWidgetHandler(widgetFile,tmpDir))
-            {
-               List<IZwfFeed> zwfFeeds = widgetHandler.GetFeeds(widgetHandler.CreateSxmlFile());
-               int iter=0;
-               foreach (IZwfFeed zwfFeed in zwfFeeds)
-               {
-                   string url = zwfFeed.Url;
-                   LORSADEX.Definitions.IFeed feed = ObjFactory.CreateFeed(url);
-                   feed.Name = mediaFile.Identifier + "_" + (++iter) + ".rss";
-                   feeds.Add(feed);
-               }
-            }
             try
             {
-                tmpDir.Delete(true);
+                using (IZwfHandler widgetHandler = WidgetFactory.CreateWidgetHandler(widgetFile,tmpDir))
+                {
+                   List<IZwfFeed> zwfFeeds = widgetHandler.GetFeeds(widgetHandler.CreateSxmlFile());
+                   int iter=0;
+                   foreach (IZwfFeed zwfFeed in zwfFeeds)
+                   {
+                       string url = zwfFeed.Url;
+                       LORSADEX.Definitions.IFeed feed = ObjFactory.CreateFeed(url);
+                       feed.Name = mediaFile.Identifier + "_" + (++iter) + ".rss";
+                       feeds.Add(feed);
+                   }
+                }
             }
-            catch { }
+            finally
+            {
+                try
+                {
+                    tmpDir.Delete(true);
+                }
+                catch { }
+            }
             if (feeds.Count == 0)
                 return null;
 

@@ -45,34 +45,40 @@ namespace WebbrowserPlugin
          DirectoryInfo rssDir = new DirectoryInfo(Path.Combine(tmpDir.FullName, Guid.NewGuid().ToString()));
          rssDir.Create();
 
-         //Create a widgethandler
-         using (IZwfHandler zHandler = WidgetFactory.CreateWidgetHandler(fileInfoRef, rssDir))
-         {
-           List<SolriTro.Zwf.Feed.IZwfFeed> feeds = zHandler.GetFeeds(zHandler.CreateSxmlFile());
-           int feedCount = 0;
-           foreach (SolriTro.Zwf.Feed.IZwfFeed zFeed in feeds)
-           {
-             string url = zFeed.Url;
-
-             LORSADEX.Definitions.IFeed newFeed = LORSADEX.Core.ObjFactory.CreateFeed(url);
-             newFeed.Name = mediaFile.Identifier + "_" + ++feedCount + ".rss";
-
-             newFeed.FeedType = zFeed.FeedType;
-             newFeed.Identifier = newFeed.Name;
-             newFeed.RefreshInterval = zFeed.RefreshInterval;
-
-             feedListRef.Add(newFeed);
-           }
-
-
-         }
-         //Delete the temporary files
          try
          {
-           rssDir.Delete(true);
+           //Create a widgethandler
+           using (IZwfHandler zHandler = WidgetFactory.CreateWidgetHandler(fileInfoRef, rssDir))
+           {
+             List<SolriTro.Zwf.Feed.IZwfFeed> feeds = zHandler.GetFeeds(zHandler.CreateSxmlFile());
+             int feedCount = 0;
+             foreach (SolriTro.Zwf.Feed.IZwfFeed zFeed in feeds)
+             {
+               string url = zFeed.Url;
+
+               LORSADEX.Definitions.IFeed newFeed = LORSADEX.Core.ObjFactory.CreateFeed(url);
+               newFeed.Name = mediaFile.Identifier + "_" + ++feedCount + ".rss";
+
+               newFeed.FeedType = zFeed.FeedType;
+               newFeed.Identifier = newFeed.Name;
+               newFeed.RefreshInterval = zFeed.RefreshInterval;
+
+               feedListRef.Add(newFeed);
+             }
+
+
+           }
          }
-         catch
+         finally
          {
+           //Delete the temporary files
+           try
+           {
+             rssDir.Delete(true);
+           }
+           catch
+           {
+           }
          }
 
          if (feedListRef.Count == 0) return null;

@@ -59,6 +59,19 @@ namespace Tests.Player
         }
 
         [Fact]
+        public void AContentPackageItemWithoutAPackageFilePlaysWithNoFeedAndLeavesNoTemporaryFolder()
+        {
+            using (PlayerRun run = Run("CONTENTPACKAGE|pack.txt|Package|.txt"))
+            {
+                run.StartPlayer();
+                PlayerRun.WaitFor(() => run.Plays("Package").Length >= 2 && PlayedBy(run, "ContentPackage"), "the package played twice", 90);
+                Assert.DoesNotContain("Failed to register feed", run.Log);
+                string temp = Path.Combine(PlayerRun.Folder, "temp");
+                Assert.Empty(Directory.Exists(temp) ? Directory.GetDirectories(temp).Where(d => Guid.TryParse(Path.GetFileName(d), out Guid g)) : new string[0]);
+            }
+        }
+
+        [Fact]
         public void WidgetsPlayThroughWebbrowserPluginAndCEFPluginWithTheirFeeds()
         {
             using (PlayerRun run = Run("HTML_WIDGET|widget.wgt|Widget|.wgt"))

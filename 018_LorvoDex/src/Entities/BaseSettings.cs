@@ -241,19 +241,20 @@ namespace LorvoDex.Entities
         }
 
         /// <summary>
-        /// The key is the bare name without a category prefix. If newValue equals defaultValue, the
-        /// entry is left absent, so ToXmlString omits it. For example, ("Bitrate", "800kb",
-        /// "800kb") only removes the entry.
+        /// The key is built from CategoryName like the name-only getters build it. If newValue equals
+        /// defaultValue, the entry is left absent, so ToXmlString omits it. For example,
+        /// ("Bitrate", "800kb", "800kb") only removes the entry.
         /// </summary>
         public void SetValueIfNotDefault(string name, string newValue, string defaultValue)
         {
-            if (_settings.ContainsKey(name))
+            string key = string.IsNullOrEmpty(CategoryName) ? name : CategoryName + "#" + name;
+            if (_settings.ContainsKey(key))
             {
-                _settings.Remove(name);
+                _settings.Remove(key);
             }
             if (newValue != defaultValue)
             {
-                _settings.Add(name, new SmartSettings(name, newValue, CategoryName, typeof(string).ToString(), false, false));
+                _settings.Add(key, new SmartSettings(name, newValue, CategoryName, typeof(string).ToString(), false, false));
             }
            
         }

@@ -151,9 +151,10 @@ namespace LorvoDex.Entities
             this.RecurranceInterval = Interval;
             // TimeSpan.Hours, Minutes and Seconds are components, so days and milliseconds are
             // dropped. For example, a span of 1.02:30:15 becomes today at 02:30:15 with Kind Utc.
-            // The date comes from the local clock.
-            this.RecurringStartTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, RecurringStartTime.Hours, RecurringStartTime.Minutes, RecurringStartTime.Seconds, DateTimeKind.Utc);
-            this.RecurringEndTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, RecurringEndTime.Hours, RecurringEndTime.Minutes, RecurringEndTime.Seconds, DateTimeKind.Utc);
+            // The date comes from one read of the local clock.
+            DateTime now = DateTime.Now;
+            this.RecurringStartTime = new DateTime(now.Year, now.Month, now.Day, RecurringStartTime.Hours, RecurringStartTime.Minutes, RecurringStartTime.Seconds, DateTimeKind.Utc);
+            this.RecurringEndTime = new DateTime(now.Year, now.Month, now.Day, RecurringEndTime.Hours, RecurringEndTime.Minutes, RecurringEndTime.Seconds, DateTimeKind.Utc);
             this.Layers = Layers;
             this.GlobalLayers = GlobalLayers;
             this.MediaBookings = MediaBookings;
@@ -197,8 +198,9 @@ namespace LorvoDex.Entities
             this.StartTime = StartTime;
             this.EndTime = EndTime;
             this.RecurranceInterval = Interval;
-            this.RecurringStartTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, RecurringStartTime.Hours, RecurringStartTime.Minutes, RecurringStartTime.Seconds, DateTimeKind.Utc);
-            this.RecurringEndTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, RecurringEndTime.Hours, RecurringEndTime.Minutes, RecurringEndTime.Seconds, DateTimeKind.Utc);
+            DateTime now = DateTime.Now;
+            this.RecurringStartTime = new DateTime(now.Year, now.Month, now.Day, RecurringStartTime.Hours, RecurringStartTime.Minutes, RecurringStartTime.Seconds, DateTimeKind.Utc);
+            this.RecurringEndTime = new DateTime(now.Year, now.Month, now.Day, RecurringEndTime.Hours, RecurringEndTime.Minutes, RecurringEndTime.Seconds, DateTimeKind.Utc);
             this.Layers = Layers;
             this.GlobalLayers = GlobalLayers;
             this.MediaBookings = MediaBookings;

@@ -56,9 +56,12 @@ namespace LorvoDex.Entities
             returnValue += "- MediaType: " + this.MediaType + Environment.NewLine;
 
             returnValue += "- MediaBookingElements: " + Environment.NewLine;
-            foreach (MediaBookingElementDTO element in this.MediaBookingElements)
+            if (this.MediaBookingElements != null)
             {
-                returnValue += element.ToString();
+                foreach (MediaBookingElementDTO element in this.MediaBookingElements)
+                {
+                    returnValue += element.ToString();
+                }
             }
             return returnValue;
         }

@@ -69,6 +69,10 @@ namespace LorvoDex.Entities
             }
             set
             {
+                if (Folders == null)
+                {
+                    Folders = new List<FolderItemDTO>();
+                }
                 if (value == null)
                 {
                     Folders.Clear();

@@ -2,6 +2,7 @@ using System;
 using LorvoDex.Interfaces;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LorvoDex.Entities {
 
@@ -63,7 +64,12 @@ namespace LorvoDex.Entities {
             }
             set {
                 if (this.BaseDetail != null) {
-                    this.BaseDetail.Tags = value ? "BACKEND" : "";
+                    // Only the back-end marker is added or removed; the other comma-separated tags stay
+                    List<string> tags = (this.BaseDetail.Tags ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Where(a => a.Trim().ToUpper() != "BACKEND").ToList();
+                    if (value) {
+                        tags.Add("BACKEND");
+                    }
+                    this.BaseDetail.Tags = string.Join(",", tags);
                 }
             }
         }

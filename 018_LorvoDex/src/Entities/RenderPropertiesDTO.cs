@@ -106,8 +106,8 @@ namespace LorvoDex.Entities
             string returnValue = "RenderProperties " + Environment.NewLine;
             returnValue += "- PositionX: " + this.PositionX + Environment.NewLine;
             returnValue += "- PositionY: " + this.PositionY + Environment.NewLine;
-            returnValue += "- Width: " + this.Width;
-            returnValue += "- Height: " + this.Height;
+            returnValue += "- Width: " + this.Width + Environment.NewLine;
+            returnValue += "- Height: " + this.Height + Environment.NewLine;
             returnValue += "- Background: " + this.Background + Environment.NewLine;
             returnValue += "- Opacity: " + this.Opacity + Environment.NewLine;
             returnValue += "- Transparency: " + this.Transparency + Environment.NewLine;

@@ -185,6 +185,7 @@ namespace LorvoDex.Services
         SiteItemDTO GetSiteTree(string userToken);
         #region SmartFeed Support
 
+        [OperationContract]
         List<DataSourceItemDTO> GetAllDataSources(string userToken);
         [OperationContract]
         List<TriggerItemDTO> GetTriggersById(string userToken, List<int> Ids);

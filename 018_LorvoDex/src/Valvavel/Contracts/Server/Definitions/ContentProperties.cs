@@ -55,8 +55,8 @@ namespace Valvavel.Contracts.Server.Definitions
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    string ud = UrlReplace["{UserData" + (i + 1) + "}"];
-                    if (ud != "unknown")
+                    string ud;
+                    if (UrlReplace != null && UrlReplace.TryGetValue("{UserData" + (i + 1) + "}", out ud) && ud != "unknown")
                     {
 
                         js += "_" + ud;
@@ -84,6 +84,11 @@ namespace Valvavel.Contracts.Server.Definitions
                 RefreshInterval = RefreshInterval,
                 FitMode = FitMode,
                 ConvertToImage = ConvertToImage,
+                UnpackOnServer = UnpackOnServer,
+                AllowRepeat = AllowRepeat,
+                MaxNumRepeats = MaxNumRepeats,
+                UnsubscribeAfterDownload = UnsubscribeAfterDownload,
+                IsThubmnail = IsThubmnail,
                 ImageExtension = ImageExtension,
                 ImageFormat = ImageFormat,
                 UrlReplace = UrlReplace == null ? null : UrlReplace.ToDictionary(a => a.Key, b => b.Value)
