@@ -249,17 +249,17 @@ namespace FlashViewer
 
         protected override void Shutdown()
         {
-            base.Shutdown();
             try
             {
-                // Stopping and disposing the control must happen on its owning thread; every
-                // failure is swallowed so shutdown still completes.
+                // The whole shutdown, the base's included, runs once on the control's owning
+                // thread; every failure is swallowed so shutdown still completes.
                 if (this.swfPlayer.InvokeRequired)
                 {
                     Invoke(new MethodInvoker(this.Shutdown));
                 }
                 else
                 {
+                    base.Shutdown();
                     this.swfPlayer.Stop();
                     this.swfPlayer.Dispose();
                 }

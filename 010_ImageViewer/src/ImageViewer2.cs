@@ -159,7 +159,7 @@ namespace ImageViewer
         {
             get
             {
-                return base.MaximumSize;
+                return _MaximumSize;
             }
             set
             {
@@ -733,7 +733,19 @@ namespace ImageViewer
         {
             // Both boxes fill the form, so the hidden box is revealed before the visible one is
             // hidden; this keeps an image on screen throughout the swap. showing1 records which
-            // box holds the current image.
+            // box holds the current image. The layered window has no boxes: the image is drawn on
+            // it as LoadEntry drew the first one.
+            if (runTransparent)
+            {
+                Invoke((MethodInvoker)delegate
+                {
+                    using (Bitmap bitmap = (Bitmap)Image.FromFile(files[index].FileURL))
+                    {
+                        SetBitmap(bitmap, 255);
+                    }
+                });
+                return;
+            }
             if (showing1)
             {
                 SwitchView2();
@@ -776,7 +788,8 @@ namespace ImageViewer
 
         /// <summary>
         /// Preloads files[index] into the box that is not on screen and disposes the image it
-        /// replaces there. It does nothing once index has reached the end of the list.
+        /// replaces there. It does nothing once index has reached the end of the list, nor in
+        /// layered mode, which has no boxes.
         /// </summary>
         private void LoadNext()
         {
@@ -784,7 +797,7 @@ namespace ImageViewer
             {
                 serverCon.SendMessage("IMG: Play: Load Next Image");
                 Image oldImage = null;
-                if (index < files.Count)
+                if (index < files.Count && !runTransparent)
                 {
                     serverCon.SendMessage("IMG: Play: Load: " + files[index].FileURL);
                     if (showing1)

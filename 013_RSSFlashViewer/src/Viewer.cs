@@ -271,8 +271,8 @@ namespace RSSFlashViewer
                 {
                     serverCon.SendMessage(ViewerType + ": Load: Item is file.");
 
-                    // Errors while copying the local file are only logged: the load goes on and
-                    // still reaches state LOAD_WAIT.
+                    // Errors while copying the local file are logged and then fail the load, so
+                    // no entry plays without its feed or with an earlier entry's feed.xml.
                     try
                     {
                         // Copy local file
@@ -290,6 +290,7 @@ namespace RSSFlashViewer
                     catch
                     {
                         serverCon.SendMessage(ViewerType + ": Load: Failed to find local file as url");
+                        throw;
                     }
 
                     serverCon.SendMessage(ViewerType + ": Load: Use data url:" + fileUrl);

@@ -21,7 +21,7 @@ namespace TouchTrigger
             List<string> actionList = new List<string>();
             if (mapping.Contains(separator))
             {
-                string[] actions = mapping.Split(separator.ToCharArray());
+                string[] actions = mapping.Split(new string[] { separator }, StringSplitOptions.None);
                 actionList.AddRange(actions);
             }
             else

@@ -8,6 +8,7 @@ namespace TouchTrigger
 
         public WatchdogTimer()
         {
+            _timeout = Interval;
         }
 
         public WatchdogTimer(double interval)

@@ -60,7 +60,8 @@ namespace VideoViewer
         /// </summary>
         private Rectangle videoPosition = new Rectangle();
         /// <summary>
-        /// Set by any end condition. Once PlayDone sees it true it reports the entry as done.
+        /// Set by any end condition and cleared by StartPlayback. Once PlayDone sees it true it
+        /// reports the entry as done.
         /// </summary>
         private bool finished;
 
@@ -359,12 +360,9 @@ namespace VideoViewer
                 {
                     Dictionary<string,string> customProperties = mediaFile.GetCustomProperties();
                     // The match is an exact, case-sensitive comparison with "True". Any other
-                    // value leaves the mute setting as it was.
-                    if (customProperties.ContainsKey("Mute")
-                                && customProperties["Mute"] == "True")
-                       { 
-                        axWindowsMediaPlayer1.settings.mute = true;
-                    }
+                    // value, or none, turns mute off for this entry.
+                    axWindowsMediaPlayer1.settings.mute = customProperties.ContainsKey("Mute")
+                                && customProperties["Mute"] == "True";
                 }
                 catch (Exception ex)
                 {
@@ -398,6 +396,8 @@ namespace VideoViewer
 
             // Change internal state
             state = STATE.PLAY_START;
+            // An end seen for an earlier entry of this viewer does not end this one
+            finished = false;
 
             // Start playing
             axWindowsMediaPlayer1.Ctlcontrols.play();

@@ -37,6 +37,17 @@ namespace Tests.Player
         }
 
         [Fact]
+        public void AWatchdogMadeWithoutAnIntervalRestarts()
+        {
+            using (global::TouchTrigger.WatchdogTimer watchdog = new global::TouchTrigger.WatchdogTimer())
+            {
+                double interval = watchdog.Interval;
+                watchdog.Restart();
+                Assert.Equal(interval, watchdog.Interval);
+            }
+        }
+
+        [Fact]
         public void TheTriggerServiceShowsAndHidesATriggerLayer()
         {
             using (PlayerRun run = new PlayerRun(data =>

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Tests.Viewers
 {
+    [Collection("Viewers")]
     public class ImageViewerTests : IDisposable
     {
         private readonly DirectoryInfo root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
