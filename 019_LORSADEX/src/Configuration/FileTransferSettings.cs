@@ -52,9 +52,17 @@ namespace LORSADEX.Configuration
 			DateTime st = DateTime.Today.Add(this.StartTime);
 			DateTime et = DateTime.Today.Add(this.EndTime);
 
+			// a window past midnight began yesterday while today's end is still ahead
 			if (this.EndTime < this.StartTime)
 			{
-				et = et.AddHours(24);
+				if (DateTime.Now <= et)
+				{
+					st = st.AddHours(-24);
+				}
+				else
+				{
+					et = et.AddHours(24);
+				}
             }
 
 			if (st <= DateTime.Now && et >= DateTime.Now)

@@ -757,7 +757,7 @@ namespace LORSADEX.Configuration
                 }
                 catch
                 {
-                    return true;
+                    return false;
                 }
             }
             set
@@ -777,7 +777,7 @@ namespace LORSADEX.Configuration
                 }
                 catch
                 {
-                    return true;
+                    return false;
                 }
             }
             set

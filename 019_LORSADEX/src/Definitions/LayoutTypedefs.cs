@@ -471,11 +471,14 @@ namespace LORSADEX.Definitions
 
         private void MergeSegments()
         {
+            // merging needs the segments in start order; the merged one ends with the later of the two
+            Segments.Sort((a, b) => a.StartTime.CompareTo(b.StartTime));
             for (int i = 0; i < Segments.Count; i++)
             {
                 if (Segments.Count > (i + 1) && Segments[i].StopTime >= Segments[i + 1].StartTime)
                 {
-                    Segments[i].StopTime = Segments[i + 1].StopTime;
+                    if (Segments[i + 1].StopTime > Segments[i].StopTime)
+                        Segments[i].StopTime = Segments[i + 1].StopTime;
                     Segments.RemoveAt(i + 1);
                     i--;
                 }
@@ -546,7 +549,7 @@ namespace LORSADEX.Definitions
             catch { }
 
             s += "DURATION:";
-            try { s = Duration.ToString(); }
+            try { s += Duration.ToString(); }
             catch { }
 
             try { s += "FullScreen:" + FullScreen; }

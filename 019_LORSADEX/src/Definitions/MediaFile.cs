@@ -190,7 +190,8 @@ namespace LORSADEX.Definitions
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.LoadXml(CustomBookingData);
+                // the inner XML may hold several param elements side by side: give them one root
+                doc.LoadXml("<root>" + CustomBookingData + "</root>");
 
                 XmlNodeList nodeList = doc.SelectNodes("//param");
 
@@ -216,7 +217,7 @@ namespace LORSADEX.Definitions
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.LoadXml(CustomFileData);
+                doc.LoadXml("<root>" + CustomFileData + "</root>");
 
                 XmlNodeList nodeList = doc.SelectNodes("//param");
 

@@ -183,6 +183,7 @@ namespace LORSADEX.Definitions
                                 entries.ForEach(a => a.MarkedForDelete = true);
                             }
                             lp = null;
+                            recievedPlayList = false;
                         }
                     }
 
@@ -192,6 +193,7 @@ namespace LORSADEX.Definitions
                         // size has changed, need to go over all the entries and redo media media files
                         lock (lockEntries)
                         {
+                            layoutChanged = false;
                             // first set all entries to not be ready, so the next handling has to re-have all
                             entries.ForEach(a => a.IsReady = false);
                             // retart the process by running prepare again, now with the new size. No entry will be added this time
@@ -214,7 +216,10 @@ namespace LORSADEX.Definitions
                             if (deleteOfOld != null)
                             {
                                 log.Debug(Name + "Remove entry " + entry + " from list");
-                                entries.Remove(deleteOfOld);
+                                lock (lockEntries)
+                                {
+                                    entries.Remove(deleteOfOld);
+                                }
                             }
                         }
                         changed = true;
@@ -223,23 +228,19 @@ namespace LORSADEX.Definitions
                     // We keep obsolete entries for the infocenter, but they should not be displayed. Maybe they have the wrong time span.
                     entries.ForEach(a => a.CheckObsolete());
 
-                    // remove entries 
-                    var deadEntries = entries.FindAll(a => a.MarkedForDelete);
-                    foreach (var dEntry in deadEntries)
+                    // remove entries, but keep a changed booking's old entry until its replacement is ready
+                    var deadEntries = entries.FindAll(a => a.MarkedForDelete && !entries.Exists(b => b.Id == a.Id && !b.MarkedForDelete && !b.IsReady));
+                    lock (lockEntries)
                     {
-                        log.Debug(Name + "Remove entry " + dEntry);
-                        entries.Remove(dEntry);
-                        changed = true;
-                    }
-                    if (changed)
-                    {
-                        entries.Sort();
-                    }
-                    {
-                        lock (lockEntries)
+                        foreach (var dEntry in deadEntries)
                         {
-                            recievedPlayList = false;
-                            layoutChanged = false;
+                            log.Debug(Name + "Remove entry " + dEntry);
+                            entries.Remove(dEntry);
+                            changed = true;
+                        }
+                        if (changed)
+                        {
+                            entries.Sort();
                         }
                     }
                 }
@@ -583,32 +584,154 @@ namespace LORSADEX.Definitions
         {
             var lp = pl.PlayListEntries.Find(a => a.Layer.LayerId == Id);
 
-            if (lp != null)
+            // the playlist and its flag are set together, so that the maintain thread takes both or neither
+            lock (lockEntries)
             {
-                log.Debug(Name + " recieved playList. Entries.Count=" + lp.Bookings.Count);
-                lock (lockEntries)
+                if (lp != null)
                 {
+                    log.Debug(Name + " recieved playList. Entries.Count=" + lp.Bookings.Count);
                     this.lp = lp;
                 }
+                recievedPlayList = true;
             }
-            recievedPlayList = true;
         }
         public virtual List<IPlayListEntry> Entries
         {
             get
             {
-                var now = DateTime.Now;
-                var effectiveEntries = entries.FindAll(a => a.IsReady &&
-                                                            a.Entry.WaitTime <= now &&
-                                                            a.OrgEntry.Segments.Exists(b => b.StartTime <= now &&
-                                                                                            b.StopTime > now))
-                                                    .Select(a => a.Entry)
-                                                    .ToList();
-                if (effectiveEntries == null || effectiveEntries.Count == 0)
+                lock (lockEntries)
                 {
-                    if (this.RegionType == REGION_TYPES.Background)
+                    var now = DateTime.Now;
+                    var effectiveEntries = entries.FindAll(a => a.IsReady &&
+                                                                a.Entry.WaitTime <= now &&
+                                                                a.OrgEntry.Segments.Exists(b => b.StartTime <= now &&
+                                                                                                b.StopTime > now))
+                                                        .Select(a => a.Entry)
+                                                        .ToList();
+                    if (effectiveEntries == null || effectiveEntries.Count == 0)
                     {
-                        effectiveEntries = new List<IPlayListEntry>();
+                        if (this.RegionType == REGION_TYPES.Background && backgroundEntry != null)
+                        {
+                            effectiveEntries = new List<IPlayListEntry>();
+                            DateTime workingStop = DateTime.MaxValue;
+                            if (entries.Count > 0)
+                            {
+                                try
+                                {
+                                    workingStop = entries
+                                        .FindAll(a => a.OrgEntry.Segments.Exists(b => b.StartTime >= DateTime.Now))
+                                        .SelectMany(a => a.OrgEntry.Segments)
+                                        .OrderBy(a => a.StartTime)
+                                        .First().StartTime;
+                                }
+                                catch
+                                {
+                                }
+                            }
+                            this.backgroundEntry.Segments[0].StopTime = workingStop;
+                            effectiveEntries.Add(backgroundEntry);
+                        }
+                        else
+                        {
+                            effectiveEntries = new List<IPlayListEntry>();
+                        }
+                    }
+
+                    return effectiveEntries;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the next item to play from the current list
+        /// </summary>
+        /// <param name="when"></param>
+        /// <param name="print"></param>
+        /// <returns></returns>
+        public IPlayListEntry GetNextItem(DateTime when, bool print = true)
+        {
+            lock (lockEntries)
+            {
+                // empty entries calculated in first line
+                var effectiveEntries = entries.FindAll(a =>
+                // ready for use
+                                                       a.IsReady &&
+                // Fixed
+
+                                                       a.Entry.WaitTime <= when &&
+                                                       a.IsReady &&
+                // time based
+                                                       a.Entry.Segments.Exists(b => b.StartTime <= when &&
+                                                                                    b.StopTime > when))
+                                      .Select(a => a.Entry)
+                                      .ToList();
+                if (effectiveEntries != null && effectiveEntries.Count > 0)
+                {
+                    effectiveEntries.Sort();
+                    if (Managers.Configuration.PlayerSettings.UseVideoOnlyOptimization &&
+                        effectiveEntries.All(a => a.IsLoopable))
+                    {
+                        if (print && log.IsDebugEnabled)
+                        {
+                            log.Debug("Load only videos. Make a looping playlist");
+                        }
+                        // all entries are videos, they should loop properly. Make one entry that ends when all video files
+                        // are due to end
+
+                        var end = effectiveEntries.SelectMany(a => a.Segments).Where(b => b.StartTime <= when && b.StopTime > when).OrderBy(c => c.StopTime).First();
+
+                        var vidString = LORSADEX.Core.ObjFactory.CopyPlayListEntry(effectiveEntries[0]);
+                        vidString.PlayUntil = end.StopTime.Ticks;
+
+                        if (print && log.IsDebugEnabled)
+                        {
+                            log.Debug("The looping playlist contains " + effectiveEntries.Count + " videos and will play until " + vidString.PlayUntil);
+                        }
+
+                        for (int i = 0; i < effectiveEntries.Count; i++)
+                        {
+                            vidString.AddMediaFile(effectiveEntries[i].MediaFiles[0]);
+                        }
+                        return vidString;
+                    }
+                    else if (effectiveEntries.Count == 1 && effectiveEntries[0].MediaType.Equals("Image", StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        // check if this is a static image that has no timeout and no other entries should be login. 
+                        if (print && log.IsDebugEnabled)
+                        {
+                            log.Debug("Only one image item present. set duration to segment length");
+                        }
+
+                        // clone is the right thing to do here, we do not wish that next time someone askes for the same entry
+                        // that it has a playuntil on the last time stamp the region was polled at
+                        var oneEntry = LORSADEX.Core.ObjFactory.CopyPlayListEntry(effectiveEntries[0]);
+                        oneEntry.AddMediaFile(effectiveEntries[0].MediaFiles[0]);
+                        if (effectiveEntries[0].PlayUntil > 0)
+                        {
+                            // the entry is playing until a certain event so we should keep it that way
+                            oneEntry.PlayUntil = effectiveEntries[0].PlayUntil;
+                        }
+                        else
+                        {
+                            // this entry is the only one, then play to the end of its segment
+                            var end = effectiveEntries.SelectMany(a => a.Segments).Where(b => b.StartTime <= when && b.StopTime > when).OrderBy(c => c.StopTime).First();
+
+                            oneEntry.PlayUntil = end.StopTime.Ticks;
+                        }
+
+                        return oneEntry;
+                    }
+                    else
+                    {
+                        if (entryIndex >= effectiveEntries.Count)
+                            entryIndex = 0;
+                        return effectiveEntries[entryIndex++];
+                    }
+                }
+                else
+                {
+                    if (this.RegionType == REGION_TYPES.Background && backgroundEntry != null)
+                    {
                         DateTime workingStop = DateTime.MaxValue;
                         if (entries.Count > 0)
                         {
@@ -625,127 +748,12 @@ namespace LORSADEX.Definitions
                             }
                         }
                         this.backgroundEntry.Segments[0].StopTime = workingStop;
-                        effectiveEntries.Add(backgroundEntry);
-                    }
-                    else
-                    {
-                        effectiveEntries = new List<IPlayListEntry>();
+                        return backgroundEntry;
                     }
                 }
 
-                return effectiveEntries;
+                return null;
             }
-        }
-
-        /// <summary>
-        /// Gets the next item to play from the current list
-        /// </summary>
-        /// <param name="when"></param>
-        /// <param name="print"></param>
-        /// <returns></returns>
-        public IPlayListEntry GetNextItem(DateTime when, bool print = true)
-        {
-            // empty entries calculated in first line
-            var effectiveEntries = entries.FindAll(a =>
-            // ready for use
-                                                   a.IsReady &&
-            // Fixed
-
-                                                   a.Entry.WaitTime <= when &&
-                                                   a.IsReady &&
-            // time based
-                                                   a.Entry.Segments.Exists(b => b.StartTime <= when &&
-                                                                                b.StopTime > when))
-                                  .Select(a => a.Entry)
-                                  .ToList();
-            if (effectiveEntries != null && effectiveEntries.Count > 0)
-            {
-                effectiveEntries.Sort();
-                if (Managers.Configuration.PlayerSettings.UseVideoOnlyOptimization &&
-                    effectiveEntries.All(a => a.IsLoopable))
-                {
-                    if (print && log.IsDebugEnabled)
-                    {
-                        log.Debug("Load only videos. Make a looping playlist");
-                    }
-                    // all entries are videos, they should loop properly. Make one entry that ends when all video files
-                    // are due to end
-
-                    var end = effectiveEntries.SelectMany(a => a.Segments).Where(b => b.StartTime <= when && b.StopTime > when).OrderBy(c => c.StopTime).First();
-
-                    var vidString = LORSADEX.Core.ObjFactory.CopyPlayListEntry(effectiveEntries[0]);
-                    vidString.PlayUntil = end.StopTime.Ticks;
-
-                    if (print && log.IsDebugEnabled)
-                    {
-                        log.Debug("The looping playlist contains " + effectiveEntries.Count + " videos and will play until " + vidString.PlayUntil);
-                    }
-
-                    for (int i = 0; i < effectiveEntries.Count; i++)
-                    {
-                        vidString.AddMediaFile(effectiveEntries[i].MediaFiles[0]);
-                    }
-                    return vidString;
-                }
-                else if (effectiveEntries.Count == 1 && effectiveEntries[0].MediaType.Equals("Image", StringComparison.CurrentCultureIgnoreCase))
-                {
-                    // check if this is a static image that has no timeout and no other entries should be login. 
-                    if (print && log.IsDebugEnabled)
-                    {
-                        log.Debug("Only one image item present. set duration to segment length");
-                    }
-
-                    // clone is the right thing to do here, we do not wish that next time someone askes for the same entry
-                    // that it has a playuntil on the last time stamp the region was polled at
-                    var oneEntry = LORSADEX.Core.ObjFactory.CopyPlayListEntry(effectiveEntries[0]);
-                    oneEntry.AddMediaFile(effectiveEntries[0].MediaFiles[0]);
-                    if (effectiveEntries[0].PlayUntil > 0)
-                    {
-                        // the entry is playing until a certain event so we should keep it that way
-                        oneEntry.PlayUntil = effectiveEntries[0].PlayUntil;
-                    }
-                    else
-                    {
-                        // this entry is the only one, then play to the end of its segment
-                        var end = effectiveEntries.SelectMany(a => a.Segments).Where(b => b.StartTime <= when && b.StopTime > when).OrderBy(c => c.StopTime).First();
-
-                        oneEntry.PlayUntil = end.StopTime.Ticks;
-                    }
-
-                    return oneEntry;
-                }
-                else
-                {
-                    if (entryIndex >= effectiveEntries.Count)
-                        entryIndex = 0;
-                    return effectiveEntries[entryIndex++];
-                }
-            }
-            else
-            {
-                if (this.RegionType == REGION_TYPES.Background)
-                {
-                    DateTime workingStop = DateTime.MaxValue;
-                    if (entries.Count > 0)
-                    {
-                        try
-                        {
-                            workingStop = entries
-                                .FindAll(a => a.OrgEntry.Segments.Exists(b => b.StartTime >= DateTime.Now))
-                                .SelectMany(a => a.OrgEntry.Segments)
-                                .OrderBy(a => a.StartTime)
-                                .First().StartTime;
-                        }
-                        catch
-                        {
-                        }
-                    }
-                    this.backgroundEntry.Segments[0].StopTime = workingStop;
-                    return backgroundEntry;
-                }
-            }
-
-            return null;
         }
 
         /// <summary>
@@ -754,32 +762,36 @@ namespace LORSADEX.Definitions
         /// <returns></returns>
         public IPlayListEntry GetCurrentItem()
         {
-            var when = DateTime.Now;
-            var effectiveEntries = entries.FindAll(a =>
-            // ready for use
-                                                   a.IsReady &&
-            // Fixed
-
-                                                   a.Entry.WaitTime <= when &&
-                                                   a.IsReady &&
-            // time based
-                                                   a.Entry.Segments.Exists(b => b.StartTime <= when &&
-                                                                                b.StopTime > when))
-                                  .Select(a => a.Entry)
-                                  .ToList();
-            if (effectiveEntries != null && effectiveEntries.Count > 0)
+            lock (lockEntries)
             {
-                if (effectiveEntries.Count == 1)
+                var when = DateTime.Now;
+                var effectiveEntries = entries.FindAll(a =>
+                // ready for use
+                                                       a.IsReady &&
+                // Fixed
+
+                                                       a.Entry.WaitTime <= when &&
+                                                       a.IsReady &&
+                // time based
+                                                       a.Entry.Segments.Exists(b => b.StartTime <= when &&
+                                                                                    b.StopTime > when))
+                                      .Select(a => a.Entry)
+                                      .ToList();
+                if (effectiveEntries != null && effectiveEntries.Count > 0)
                 {
-                    return effectiveEntries[0];
+                    if (effectiveEntries.Count == 1)
+                    {
+                        return effectiveEntries[0];
+                    }
+                    effectiveEntries.Sort();
+                    {
+                        // GetNextItem has moved entryIndex past the entry it handed out
+                        if (entryIndex > 0 && entryIndex <= effectiveEntries.Count)
+                            return effectiveEntries[entryIndex - 1];
+                    }
                 }
-                effectiveEntries.Sort();
-                {
-                    if (entryIndex > 0 && entryIndex <= effectiveEntries.Count - 1)
-                        return effectiveEntries[entryIndex];
-                }
+                return null;
             }
-            return null;
         }
 
 

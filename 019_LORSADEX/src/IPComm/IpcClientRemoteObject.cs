@@ -10,6 +10,8 @@ using System.IO;
 using LORSADEX.IPComm.Events;
 using LORSADEX.Definitions;
 using System.Runtime.Serialization.Json;
+using System.Runtime.Serialization;
+using System.Linq;
 using LorvoDex.Entities;
 using LORSADEX.Core;
 
@@ -149,6 +151,7 @@ namespace LORSADEX.IPComm
                 ms.Position = 0;
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                bf.Binder = new ViewerMessageBinder();
                 retVal = (RegionDisplaySettings)bf.Deserialize(ms);
                 bf = null;
             }
@@ -164,10 +167,49 @@ namespace LORSADEX.IPComm
                 ms.Position = 0;
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                bf.Binder = new ViewerMessageBinder();
                 retVal = (PlayListEntry)bf.Deserialize(ms);
                 bf = null;
             }
             return retVal;
+        }
+
+        /// <summary>
+        /// Lets the binary formatter build only the types that the player's settings and playlist
+        /// entries are made of: this SDK's definitions, plain values and enums, the lists and
+        /// dictionaries holding them, colours, and a feed's address and file. Anything else in the
+        /// data fails the message.
+        /// </summary>
+        private class ViewerMessageBinder : SerializationBinder
+        {
+            private static readonly Type[] values = { typeof(string), typeof(DateTime), typeof(TimeSpan), typeof(decimal), typeof(Guid), typeof(System.Drawing.Color), typeof(Uri), typeof(FileInfo) };
+            private static readonly Type[] containers = { typeof(Nullable<>), typeof(System.Collections.Generic.List<>), typeof(System.Collections.Generic.Dictionary<,>), typeof(System.Collections.Generic.KeyValuePair<,>) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !Allowed(type))
+                {
+                    throw new SerializationException("Type not allowed in a viewer message: " + typeName + ", " + assemblyName);
+                }
+                return type;
+            }
+
+            private static bool Allowed(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return Allowed(type.GetElementType());
+                }
+                if (type.IsGenericType)
+                {
+                    Type definition = type.GetGenericTypeDefinition();
+                    // a dictionary brings its key comparer along
+                    bool comparer = definition.Namespace == "System.Collections.Generic" && definition.Name.EndsWith("EqualityComparer`1") && definition.Assembly == typeof(object).Assembly;
+                    return (containers.Contains(definition) || comparer) && type.GetGenericArguments().All(Allowed);
+                }
+                return type.Assembly == typeof(IpcClientRemoteObject).Assembly || type.IsPrimitive || type.IsEnum || values.Contains(type);
+            }
         }
 
     }

@@ -13,6 +13,7 @@ namespace LORSADEX.IPComm
     public class IpcMediatorObject : MarshalByRefObject, IMediatorObject
     {
       private static IpcMediatorObject instance;
+      private static log4net.ILog log = log4net.LogManager.GetLogger(typeof(IpcMediatorObject));
       private LORSADEX.IPComm.Events.RegisterPlayer registerPlayerHandler;
 
       public event LORSADEX.IPComm.Events.RegisterPlayer RegisterPlayerEvent
@@ -77,11 +78,19 @@ namespace LORSADEX.IPComm
 
       /// <summary>
       /// Recovers the delegate that was started and calls EndInvoke, which finishes the call and
-      /// rethrows any exception the listener threw.
+      /// rethrows any exception the listener threw; that is logged here, as nothing else on this
+      /// thread-pool thread would catch it.
       /// </summary>
       private void EndRegisterInvoke(IAsyncResult result)
       {
-        ((LORSADEX.IPComm.Events.RegisterPlayer) ((AsyncResult) result).AsyncDelegate).EndInvoke(result);
+        try
+        {
+          ((LORSADEX.IPComm.Events.RegisterPlayer) ((AsyncResult) result).AsyncDelegate).EndInvoke(result);
+        }
+        catch (Exception e)
+        {
+          log.Warn("A listener failed on a player registration", e);
+        }
       }
     }
 }

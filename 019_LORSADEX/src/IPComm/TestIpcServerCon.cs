@@ -109,6 +109,8 @@ namespace LORSADEX.IPComm
 
         public void Dispose()
         {
+            if (tickTimer != null)
+                tickTimer.Dispose();
         }
 
         #region Methods

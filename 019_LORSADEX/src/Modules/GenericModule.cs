@@ -80,7 +80,7 @@ namespace LORSADEX.Modules
         {
             get
             {
-                return Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                return GetType().Assembly.GetName().Version.ToString();
             }
             
         }

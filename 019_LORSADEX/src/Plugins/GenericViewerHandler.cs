@@ -933,7 +933,7 @@ namespace LORSADEX.Plugins
             }
             catch (Exception) // Default to the local viewers folder
             {
-                di = new DirectoryInfo(@"Viewers\" + di);
+                di = new DirectoryInfo(Path.Combine("Viewers", folderName));
             }
 
             // Now find the path for the thing to exectue.

@@ -105,7 +105,9 @@ namespace LORSADEX.Plugins
         public void Start(string name)
         {
             Connect();
-            SetState(STATE.LOADED);
+            // a failed connection has set SHUTDOWN: keep it, so that the worker closes the viewer
+            if (state != STATE.SHUTDOWN)
+                SetState(STATE.LOADED);
 
             runThread = new Thread(new ThreadStart(d_work));
             runThread.Start();

@@ -24,8 +24,9 @@ namespace LORSADEX.Tools
         {
             try
             {
-                FilterDelegate m = (ex) => { return true; };
-                SetUnhandledExceptionFilter(m);
+                // kept in a static field so that the collector does not free what native code calls
+                cl = (ex) => { return true; };
+                SetUnhandledExceptionFilter(cl);
                 SetErrorMode(SEM_NOGPFAULTERRORBOX);
             }
             catch (Exception ex)

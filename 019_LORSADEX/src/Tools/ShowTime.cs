@@ -74,7 +74,13 @@ namespace LORSADEX.Tools
                                 }
                             }
                         }
-                        else if ((LookAhead <= 0) || (!(now.AddSeconds(LookAhead) >= end)))
+                        // Today's window is over; if the look-ahead reaches tomorrow's start the show
+                        // counts as soon, and end moves on to tomorrow for the weekday check.
+                        else if ((LookAhead > 0) && (now.AddSeconds(LookAhead) >= end.AddDays(1)))
+                        {
+                            end = end.AddDays(1);
+                        }
+                        else
                         {
                             result = false;
                         }

@@ -38,6 +38,9 @@ namespace LORSADEX.Core.Settings
         {
             FilterEntry item = Filter.Find(a => a.Name == name);
             if (item != null) return item.Category;
+            //a name that Contains accepts through a wildcard entry takes that entry's category
+            item = Filter.Find(a => a.Name.EndsWith("*") && name.StartsWith(a.Name.Replace("*", ""), StringComparison.CurrentCultureIgnoreCase));
+            if (item != null) return item.Category;
             return "Player";
             
         }
