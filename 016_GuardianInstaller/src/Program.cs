@@ -10,7 +10,7 @@ namespace GuardianInstaller
 {
     class Program
     {
-        static ILog log = null;
+        static ILog log = LogManager.GetLogger(typeof(Program));
         public static string ServiceName = "Valvavel Player Guardian";
         public Program()
         {

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml.Linq;
 using GuardianService.Core;
 using Tests.Player;
@@ -102,6 +104,19 @@ namespace Tests.Guardian
             Assert.Equal(File.ReadAllBytes(Path.Combine(run.Data, "media", "red.png")), File.ReadAllBytes(msi));
         }
 
+        [Fact]
+        public void WatchGuardIsReachedOnTheNextPortWhenItCannotServeTheFirst()
+        {
+            using (Socket first = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                // bound and not listening: WatchGuard cannot serve on the first port, and nothing answers there
+                first.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+                first.Bind(new IPEndPoint(IPAddress.Any, WatchGuardConnection.PortNumbers[0]));
+                Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(PlayerRun.Installed, "Guardian", "WatchGuard.exe") + "\"") { UseShellExecute = false });
+                PlayerRun.WaitFor(() => { try { WatchGuardConnection.PlayerWatchGuardServicesInstance.HideBlankScreen(); return true; } catch { return false; } }, "WatchGuard reached");
+            }
+        }
+
         public void Dispose()
         {
             foreach (string name in new[] { "WatchGuard", "Player", "ImageViewer" })
@@ -185,6 +200,20 @@ namespace Tests.Guardian
             Assert.False(File.Exists(Lock) || ServiceTools.ServiceInstaller.ServiceIsInstalled(Service));
             Assert.Empty(WatchGuardConnection.FindProcesses("WatchGuard"));
             Assert.Equal(new[] { "MonitorON.cmd" }, Directory.GetFiles(Guardian).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public void WithoutTheirLogConfigTheConsoleGuardianStopsAndTheInstallerInstallsIt()
+        {
+            // a folder in its place: the log configuration can be neither written nor read
+            Directory.CreateDirectory(Path.Combine(folder, "log.config"));
+            Process guardian = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(folder, Service + ".exe") + "\" /c") { UseShellExecute = false, RedirectStandardInput = true });
+            // no key to wait for: console mode stops at once
+            guardian.StandardInput.Close();
+            Assert.True(guardian.WaitForExit(60000));
+            Assert.Equal(0, guardian.ExitCode);
+            Install();
+            Serving();
         }
 
         public void Dispose()

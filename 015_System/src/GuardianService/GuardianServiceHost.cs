@@ -1,6 +1,7 @@
 /*
  * Hosts the guardian core as a Windows service and starts it on a new thread, so OnStart returns
- * at once. StartServer sets the static core field to the one core WCF serves, and OnStop reads it.
+ * at once. StartServer sets the static core field to the one core WCF serves, and OnStop waits for
+ * it before reading it.
  */
 using System.ServiceProcess;
 using System.ServiceModel;
@@ -13,6 +14,7 @@ namespace GuardianService
     class GuardianServiceHost : CmdLineService<GuardianCore>
     {
         public static GuardianCore core;
+        private System.Threading.Thread starter;
         public override string ServiceName
         {
             get
@@ -23,7 +25,8 @@ namespace GuardianService
 
         protected override void OnStart(string[] args)
         {
-            new System.Threading.Thread(new System.Threading.ThreadStart(StartServer)).Start();
+            starter = new System.Threading.Thread(new System.Threading.ThreadStart(StartServer));
+            starter.Start();
         }
 
         public static void StartServer()
@@ -34,7 +37,8 @@ namespace GuardianService
 
         protected override void OnStop()
         {
-            // Hosting is stopped before the core itself.
+            // Waits for the start to finish; hosting is stopped before the core itself.
+            starter.Join();
             StopHosting();
             core.Stop();
 

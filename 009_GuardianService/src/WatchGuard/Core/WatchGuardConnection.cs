@@ -9,6 +9,7 @@ using WatchGuard.Contract;
 using System.IO;
 using System.Threading;
 using System.Net.NetworkInformation;
+using System.Net.Sockets;
 
 namespace WatchGuard.Core
 {
@@ -96,12 +97,15 @@ namespace WatchGuard.Core
                         {
                             var remoteAddress = "http://localhost:" + port + "/PlayerWatchGuard";
                             log.Info("Trying to connect to " + remoteAddress);
+                            // Opening the factory and creating the channel do not reach WatchGuard: a port that it
+                            // does not listen on fails here, and the next one is tried
+                            new TcpClient("localhost", port).Close();
                             BasicHttpBinding binding = new BasicHttpBinding();
                             ChannelFactory<IPlayerWatchGuardServices> serviceProxy =
                                 new ChannelFactory<IPlayerWatchGuardServices>(binding, new EndpointAddress(remoteAddress));
-                            serviceProxy.Faulted += serviceProxy_Faulted;
                             serviceProxy.Open();
                             _playerWatchGuardServicesInstance = serviceProxy.CreateChannel();
+                            ((ICommunicationObject)_playerWatchGuardServicesInstance).Faulted += serviceProxy_Faulted;
                             log.Info("Connection succeeded at " + remoteAddress);
                             break;
                         }

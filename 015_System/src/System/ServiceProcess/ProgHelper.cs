@@ -20,7 +20,7 @@ namespace System.ServiceProcess
     public static class ProgHelper 
     {
         /// <summary>
-        /// Stays null if InitLogger fails, and Log checks for that before writing to it.
+        /// Stays null if InitLogger fails, and its users check for that before writing to it.
         /// </summary>
         private static log4net.ILog log;
         public static void DoWork(ServiceBase[] ServicesToRun, string[] args)
@@ -53,9 +53,9 @@ namespace System.ServiceProcess
                         ((ICmdLineStarter)ss).CmdStart(args);
                 }
 
-                log.Info("Click on keyboard to stop the guardian...");
+                log?.Info("Click on keyboard to stop the guardian...");
                 Console.ReadKey();
-                log.Info("Key pressed... stopping guardian");
+                log?.Info("Key pressed... stopping guardian");
             }
             else
                 ServiceBase.Run(ServicesToRun);
@@ -96,11 +96,11 @@ namespace System.ServiceProcess
         {
             try
             {
-                // Writes under the service's own event source. If that throws, the entry is
-                // retried under the Application source, and an error there is dropped.
-                EventLog.WriteEntry("Valvavel Player Guardian", message, type, code);
+                // Writes to the log file, then under the service's own event source. If that throws,
+                // the entry is retried under the Application source, and an error there is dropped.
                 if (log != null)
                     log.Error(message);
+                EventLog.WriteEntry("Valvavel Player Guardian", message, type, code);
             }
             catch
             {
