@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using LORSADEX.Configuration;
 using LORSADEX.Core;
 using LORSADEX.Definitions;
@@ -9,6 +14,7 @@ using LORSADEX.IPComm;
 using LORSADEX.IPComm.Events;
 using LORSADEX.Plugins;
 using LorvoDex.Entities;
+using Feed = LORSADEX.Definitions.Feed;
 using Player.src.Configuration;
 using Player.src.Core;
 using Xunit;
@@ -126,6 +132,131 @@ namespace Tests.Player
             PluginMapping flash = new PluginMapping("PLUGIN_FLASH-SWF", "FlashPlugin");
             Assert.Equal("FLASH", flash.MediaType);
             Assert.Equal("SWF", flash.FileExtension);
+        }
+
+        /// <summary>
+        /// A plugin folder holding a DLL that is no assembly, ImagePlugin declaring two media entries and
+        /// FlashPlugin declaring PICTURE too (a media type that no PluginSettings mapping names).
+        /// </summary>
+        private ViewerManager LoadViewersFromFolder()
+        {
+            DirectorySettings dirs = (DirectorySettings)parts.Conf.DirectorySettings;
+            // GetFolder keeps the folder that it found first
+            System.Collections.IDictionary resolved = (System.Collections.IDictionary)typeof(DirectorySettings).GetField("resolvedFolders", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dirs);
+            string plugins = dirs.Viewers;
+            string folder = Path.Combine(Path.GetTempPath(), "viewers-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Native.dll"), "MZ no assembly");
+            foreach (string plugin in new[] { "ImagePlugin", "FlashPlugin" })
+            {
+                File.Copy(Path.Combine(plugins, plugin + ".dll"), Path.Combine(folder, plugin + ".dll"));
+                File.WriteAllText(Path.Combine(folder, plugin + ".xml"), "<config><key name=\"ProcessDirectory\" value=\"" + plugin
+                    + "\" /><key name=\"ProcessName\" value=\"" + plugin + ".exe\" /><supportedMedia><media type=\"PICTURE\" filetype=\"*\" />"
+                    + (plugin == "ImagePlugin" ? "<media type=\"IMAGE\" filetype=\"*\" />" : "") + "</supportedMedia></config>");
+            }
+            dirs.Viewers = folder;
+            resolved.Remove(FOLDERS.Viewers);
+            try
+            {
+                ViewerManager viewers = new ViewerManager(parts.Conf, new NoServer());
+                Assert.True(viewers.LoadViewers());
+                return viewers;
+            }
+            finally
+            {
+                dirs.Viewers = plugins;
+                resolved.Remove(FOLDERS.Viewers);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ViewerManagerLoadsPastABadDllAndFindsHandlersByViewerAndByUnmappedMediaType()
+        {
+            ViewerManager viewers = LoadViewersFromFolder();
+            Assert.Equal("ImagePlugin", viewers.GetHandlerByViewerType("ImagePlugin").AssemblyFileName);
+            Assert.Equal("Flash", viewers.GetHandlerByViewerType("Flash").Name);
+            Assert.NotNull(viewers.GetHandlerByMediaType("PICTURE"));
+        }
+
+        [Fact]
+        public void ViewerManagerWithNoPluginsSettingLoadsTheViewersActiveByDefault()
+        {
+            string active = parts.Conf.PluginsSettings.Plugins;
+            parts.Conf.PluginsSettings.Plugins = null;
+            try
+            {
+                Assert.Equal("ImagePlugin", LoadViewersFromFolder().GetHandlerByViewerType("ImagePlugin").AssemblyFileName);
+            }
+            finally
+            {
+                parts.Conf.PluginsSettings.Plugins = active;
+            }
+        }
+
+        private static ScreenLayerDTO Layer(int id, LayerProfileDTO profile)
+        {
+            return new ScreenLayerDTO(id, new LayerItemDTO(id) { Name = "L" + id }, new RenderPropertiesDTO(), profile, 0, TriggerActions.None, null);
+        }
+
+        [Fact]
+        public void AScreenWithoutMasterLayerLeavesTheOtherLayersOfAnEarlierScreenAsTheyAre()
+        {
+            PlayerConfigurationBase configuration = Managers.Configuration;
+            Managers.Configuration = parts.Conf;
+            try
+            {
+                ScreenDTO first = new ScreenDTO { ID = 1, Name = "first", Activated = true, RenderProperties = new RenderPropertiesDTO() };
+                first.ScreenLayers.Add(Layer(11, new LayerProfileDTO(1, "master", LayerProfileTypes.Primary, null, true)));
+                first.ScreenLayers.Add(Layer(12, new LayerProfileDTO(2, "other", LayerProfileTypes.Dependent, null, false)));
+                ScreenDTO second = new ScreenDTO { ID = 2, Name = "second", Activated = true, RenderProperties = new RenderPropertiesDTO { ZIndex = 1 } };
+                second.ScreenLayers.Add(Layer(21, null));
+                PlayerDTO player = new PlayerDTO { Screens = new List<ScreenDTO> { first, second } };
+
+                PlayerLayout layout = LayoutBuilder.Instance.CreateLayout(player);
+                Assert.Equal(REGION_TYPES.Dependent, layout.Regions.Single(a => a.Id == 12).RegionType);
+                Assert.Equal(REGION_TYPES.Primary, layout.Regions.Single(a => a.Id == 21).RegionType);
+            }
+            finally
+            {
+                Managers.Configuration = configuration;
+            }
+        }
+
+        /// <summary>Runs register on another thread while this one holds the lock that the manager's own thread takes</summary>
+        private static void RegistersUnderLock(object managerLock, Func<bool> register)
+        {
+            Task<bool> registered;
+            lock (managerLock)
+            {
+                registered = Task.Run(register);
+                Assert.False(registered.Wait(300));
+            }
+            Assert.True(registered.Wait(5000));
+            Assert.True(registered.Result);
+        }
+
+        private class FeedHandler : GenericViewerHandler
+        {
+            public override IFeed[] ExtractFeeds(IPlayListEntry entry)
+            {
+                return new IFeed[] { new Feed { Uri = new Uri(FeedSource.Url), Name = "news.xml", RefreshInterval = TimeSpan.FromMinutes(5) } };
+            }
+        }
+
+        [Fact]
+        public void FileAndFeedManagersRegisterUnderTheLockThatTheirThreadsTake()
+        {
+            MediaItemDTO item = new MediaItemDTO { BaseDetail = new BaseDetailDTO { Identifier = "page" }, MediaType = new MediaTypeDTO { MediaCode = "URL" } };
+            object fileLock = typeof(FileManager).GetField("LOCK", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            RegistersUnderLock(fileLock, () => { FileManager.Instance.Register(item, DateTime.Now, DateTime.Now.AddHours(1)); return true; });
+
+            FeedManager feeds = new FeedManager();
+            typeof(FeedManager).GetField("dataDir", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(feeds, parts.Conf.DirectorySettings.GetFolder(FOLDERS.ConfCache).FullName);
+            object queue = typeof(FeedManager).GetField("newFeeds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(feeds);
+            IPlayListEntry entry = ObjFactory.CreatePlayListEntry();
+            entry.AddSegment(new BookingSegment(DateTime.Now, DateTime.Now.AddMinutes(10)));
+            RegistersUnderLock(queue, () => feeds.RegisterFeed(entry, new FeedHandler()));
         }
     }
 }

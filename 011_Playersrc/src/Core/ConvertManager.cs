@@ -204,7 +204,7 @@ namespace Player.src.Core
                                 break;
                         }
 
-                        if ((img.RawFormat == newFormat) && (Final_Width == originalWidth) && (Final_Height == originalHeight) && rotation == 0)
+                        if ((img.RawFormat.Equals(newFormat)) && (Final_Width == originalWidth) && (Final_Height == originalHeight) && rotation == 0)
                         {
                             img.Save(outFile.FullName);
                             outFile.Refresh();

@@ -66,7 +66,12 @@ namespace Player.src.Core
 				{
 					while (newFeeds.Count > 0 && run == true)
 					{
-						FeedEntry feed = newFeeds.Dequeue();
+						FeedEntry feed;
+						// RegisterFeed enqueues on the caller's thread
+						lock (newFeeds)
+						{
+							feed = newFeeds.Dequeue();
+						}
 						if (feed != null && !feeds.ContainsKey(feed.Identifier)) {
 							feeds.Add(feed.Identifier, feed);
 						} else if (feed != null && feeds.ContainsKey(feed.Identifier)) {
@@ -76,7 +81,10 @@ namespace Player.src.Core
 						log.Debug("Synch feed " + feed.Identifier);
 						SynchFeed(feeds[feed.Identifier]);
 					}
-					newFeeds.TrimExcess();
+					lock (newFeeds)
+					{
+						newFeeds.TrimExcess();
+					}
 					
 					if (run == true)
 					{
@@ -382,7 +390,10 @@ namespace Player.src.Core
 						
 							entry.AddFeed(feed);
 
-							newFeeds.Enqueue(f);
+							lock (newFeeds)
+							{
+								newFeeds.Enqueue(f);
+							}
 							log.Debug("Add new feed of type " + f.FeedType + " to feedManager with url \"" + f.Feed.Uri + "\" and local file name \"" + f.LocalFile.Name + "\"");
 						}
 					}

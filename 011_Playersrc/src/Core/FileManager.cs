@@ -131,17 +131,21 @@ namespace Player.src.Core
 
         public void Register(MediaItemDTO item, DateTime start, DateTime stop)
         {
-            FileEntry fileEntry = entries.Find(a => a.Identifier == item.BaseDetail.Identifier);
-            if (fileEntry == null)
+            // called from the feed manager's thread while this one's thread walks the entries
+            lock (LOCK)
             {
-                FileEntry entry = new FileEntry(item.BaseDetail.Identifier, item, start, stop);
-                entries.Add(entry);
-            }
-            else
-            {
-                fileEntry.ValidFrom = start;
-                fileEntry.ValidTo = stop;
-                RefreshLastWriteTime(fileEntry);
+                FileEntry fileEntry = entries.Find(a => a.Identifier == item.BaseDetail.Identifier);
+                if (fileEntry == null)
+                {
+                    FileEntry entry = new FileEntry(item.BaseDetail.Identifier, item, start, stop);
+                    entries.Add(entry);
+                }
+                else
+                {
+                    fileEntry.ValidFrom = start;
+                    fileEntry.ValidTo = stop;
+                    RefreshLastWriteTime(fileEntry);
+                }
             }
         }   
 

@@ -92,6 +92,7 @@ namespace Player.src.Core
 				
 				bool hasFullScreenLayer = false;
 				bool hasMasterLayer = false;
+				List<IRegion> screenRegions = new List<IRegion>();
 				//foreach layer on screen, calculate region data
 				foreach (ScreenLayerDTO screenLayer in screen.ScreenLayers) {
 					//screen layers is of layer type main. decide from LayerProfile and MasterLayer.
@@ -154,12 +155,13 @@ namespace Player.src.Core
 					                                       screenLayer.TriggerId,
 					                                       screenLayer.TriggerAction);
 					layout.AddRegion(region);
+					screenRegions.Add(region);
 				}
 				
 				//ensure screen has correct class attribute (main or other)
 				if (hasMasterLayer == false) 
 				{
-					layout.Regions.ToList().FindAll(a => a.RegionType != REGION_TYPES.Background).ForEach(a => a.RegionType = REGION_TYPES.Primary);
+					screenRegions.FindAll(a => a.RegionType != REGION_TYPES.Background).ForEach(a => a.RegionType = REGION_TYPES.Primary);
 				}
 				
 				//create background region

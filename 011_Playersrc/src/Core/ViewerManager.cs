@@ -130,7 +130,7 @@ namespace Player.src.Core
                                     log.Debug("Viewer is selected active. Load");
                                     load = true;
                                 }
-                                else if (activePlugins.Contains("*"))
+                                else if (activePlugins == null || activePlugins.Contains("*"))
                                 {
                                     log.Debug("We have no mapping saved. Only load default activated viewers");
                                     string constFilename = t.FullName.Substring(0, t.FullName.LastIndexOf(".")) + ".Constants";
@@ -152,7 +152,7 @@ namespace Player.src.Core
 
                                     log.Debug("Set working directory");
                                     // The viewer should not depend on the root folder. Export settings for working folder
-                                    string workingDir = conf.DirectorySettings.GetFolder(FOLDERS.Root).FullName;
+                                    string workingDir = null;
                                     IO.DirectoryInfo workingDirInfo = null;
                                     try
                                     {
@@ -198,6 +198,12 @@ namespace Player.src.Core
                         exd += e.Message + Environment.NewLine;
                     }
                     log.Error("could not load viewers " + exd + " " + ex.Message);
+                    log.Debug("", ex);
+                }
+                catch (Exception ex)
+                {
+                    // one viewer that fails to load does not stop the others
+                    log.Error("could not load viewer " + file.Name + " " + ex.Message);
                     log.Debug("", ex);
                 }
             }
@@ -457,9 +463,10 @@ namespace Player.src.Core
                 case SUPPORTED_MEDIA_IDENTIFIER.MediaType:
                     string mediaType = supportedMedia[0].MediaType;
                     string viewerPlugin = null;
-                    if (pluginMappings.Count == 0)
+                    if (!pluginMappings.Exists(a => a.MediaType == mediaType))
                     {
-                        viewerPlugin = supportedMedia[0].Viewer;
+                        // no mapping for this media type: the first viewer that supports it
+                        viewerPlugin = handlers[supportedMedia[0].Viewer].AssemblyFileName;
                     }
                     else
                     {
@@ -485,6 +492,8 @@ namespace Player.src.Core
                     }
                     break;
                 case SUPPORTED_MEDIA_IDENTIFIER.ViewerType:
+                    // every entry is the same viewer's
+                    ph = (IViewerPluginHandler)handlers[supportedMedia[0].Viewer];
                     break;
                 default:
                     ph = (IViewerPluginHandler)handlers[supportedMedia[0].Viewer];

@@ -12,12 +12,15 @@ namespace Player.src.Core.Screenshot
             int width = Managers.Configuration.DisplaySettings.Width;
             int height = Managers.Configuration.DisplaySettings.Height;
             //create a new bitmap.
-            Bitmap bmpScreenshot = new Bitmap(width, height, PixelFormat.Format32bppArgb);
-
-            // Create a graphics object from the bitmap.
-            Graphics gfxScreenshot = Graphics.FromImage(bmpScreenshot);
-            gfxScreenshot.CopyFromScreen(Managers.Configuration.DisplaySettings.X, Managers.Configuration.DisplaySettings.Y, 0, 0, new Size(width, height), CopyPixelOperation.SourceCopy);
-            bmpScreenshot.Save(destination.FullName, ImageFormat.Png);
+            using (Bitmap bmpScreenshot = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+            {
+                // Create a graphics object from the bitmap.
+                using (Graphics gfxScreenshot = Graphics.FromImage(bmpScreenshot))
+                {
+                    gfxScreenshot.CopyFromScreen(Managers.Configuration.DisplaySettings.X, Managers.Configuration.DisplaySettings.Y, 0, 0, new Size(width, height), CopyPixelOperation.SourceCopy);
+                }
+                bmpScreenshot.Save(destination.FullName, ImageFormat.Png);
+            }
         }
     }
 }
