@@ -99,7 +99,9 @@ namespace Tests.Import
             LayerProfileDTO primary = new LayerProfileDTO(9, "Primary", LayerProfileTypes.Primary, new List<MediaTypeDTO>(), true);
             LayerDetailDTO layer = new LayerDetailDTO { ID = 31, Name = "Main", IsGlobal = true, LayerProfile = primary, BaseDetail = new BaseDetailDTO { Identifier = "l-main" } };
             ScreenLayoutDetailDTO layout = new ScreenLayoutDetailDTO { ID = 41, Name = "Full screen", ScreenType = new ScreenTypeDTO(1, "Landscape", 4, "LANDSCAPE"), BaseDetail = new BaseDetailDTO { Identifier = "s-full" } };
-            layout.ScreenLayoutLayers.Add(new ScreenLayoutLayerDTO { Layer = new LayerItemDTO(31) { BaseItem = new BaseItemDTO { Identifier = "l-main" } }, LayerProfile = primary, RenderProperties = new RenderPropertiesDTO() });
+            // Its default layer was left out of the export
+            layout.ScreenLayoutLayers.Add(new ScreenLayoutLayerDTO { Layer = new LayerItemDTO(31) { BaseItem = new BaseItemDTO { Identifier = "l-main" } }, LayerProfile = primary, RenderProperties = new RenderPropertiesDTO(),
+                DefaultLayer = new LayerItemDTO(39) });
             BookingDTO booking = new BookingDTO { BookingId = 51, Name = "Morning", GlobalLayers = new List<int> { 31 }, BaseDetail = new BaseDetailDTO { Identifier = "b-morning" },
                 MediaBookings = new List<MediaBookingDTO> { new MediaBookingDTO(0, "logo.png", TimeSpan.FromSeconds(10), new List<MediaBookingElementDTO> { new MediaBookingElementDTO(false, TimeSpan.FromSeconds(10), logo) }, 1, Png.Length) } };
             XmlDocument export = Export(settings, folder, logo, site, layer, layout, booking);
@@ -119,6 +121,7 @@ namespace Tests.Import
             Assert.Equal(Png, File.ReadAllBytes(Directory.GetFiles(Path.Combine(root, "data", "state", "media"), "*.png").Single()));
             LayerDetailDTO newLayer = stored.Stored<LayerDetailDTO>().Single();
             Assert.Equal(newLayer.ID, stored.Stored<ScreenLayoutDetailDTO>().Single().ScreenLayoutLayers.Single().Layer.ID);
+            Assert.Null(stored.Stored<ScreenLayoutDetailDTO>().Single().ScreenLayoutLayers.Single().DefaultLayer);
             BookingDTO newBooking = stored.Stored<BookingDTO>().Single();
             Assert.Equal(new[] { newLayer.ID }, newBooking.GlobalLayers);
             Assert.Equal(newMedia[0].ID, newBooking.MediaBookings.Single().MediaBookingElements.Single().MediaItem.ID);
@@ -193,6 +196,33 @@ namespace Tests.Import
                 bookings.Select(a => a.Name + " " + a.CronLimit));
             Assert.Equal(localLayer.ID, bookings[2].Layers.Single());
             Assert.All(bookings, a => Assert.Equal(new[] { newLayer.ID, newPoster.ID }, new[] { a.GlobalLayers.Single(), a.MediaBookings.Single().MediaBookingElements.Single().MediaItem.ID }));
+        }
+
+        [Fact]
+        public void Version7ExportWithAnUnknownProfileALayerWithoutProfileAndAMissingMediaFileIsImported()
+        {
+            V7.GroupDetailDTO sites = Group(1, "sites", V7.GroupTypes.SITEROOT, null), acme = Group(2, "Acme", V7.GroupTypes.GROUP, sites);
+            V7.GroupItemDTO acmeItem = new V7.GroupItemDTO { ID = 2, Type = V7.GroupTypes.GROUP, Path = acme.Path };
+            V7.UserDetailDTO bob = new V7.UserDetailDTO { ID = 62, Name = "Bob", Username = "bob", UserType = V7.UserTypes.SITEADMIN,
+                Groups = { acmeItem, new V7.GroupItemDTO { ID = 5, Name = "Kiosk operators", Type = V7.GroupTypes.USERPROFILE } } };
+            V7.MediaItemDTO lost = new V7.MediaItemDTO(21) { Name = "lost.png", IsOriginal = true, Extension = ".png", MediaType = new V7.MediaTypeDTO { Id = 1, MediaCode = "IMAGE" } };
+            V7.LayerDetailDTO ticker = new V7.LayerDetailDTO { ID = 31, Name = "Ticker", IsGlobal = true, Templates = { new V7.TemplateDetailDTO { ID = 41 } }, LayerAccess = { acmeItem } };
+            V7.TemplateDetailDTO template = new V7.TemplateDetailDTO { ID = 41, Name = "Ticker only", ScreenType = new V7.ScreenTypeDTO { TypeCode = "LANDSCAPE" }, RenderProperties = new V7.RenderPropertiesDTO(),
+                TemplateLayers = { new V7.TemplateLayerDTO { Layer = new V7.LayerDetailDTO { ID = 31 }, RenderProperties = new V7.RenderPropertiesDTO() } } };
+            XmlDocument export = Export(sites, acme, bob, lost, ticker, template, Weekly(51, "Weekdays", false, false));
+            string[] failedMediaLists = Directory.GetFiles(".", "failed_media_*.txt");
+
+            new Valvavel7Importer(token, export, Configuration()).Import();
+            // The importer lists the media it could not upload in the working folder
+            Directory.GetFiles(".", "failed_media_*.txt").Except(failedMediaLists).ToList().ForEach(File.Delete);
+
+            Assert.Equal("bob", stored.Stored<UserDetailDTO>().Single().Username);
+            LayerDetailDTO newTicker = stored.Stored<LayerDetailDTO>().Single();
+            Assert.Equal(LayerProfileTypes.None, newTicker.LayerProfile.GetProfileType());
+            Assert.Equal(newTicker.ID, stored.Stored<ScreenLayoutDetailDTO>().Single().ScreenLayoutLayers.Single().Layer.ID);
+            Assert.Empty(stored.Stored<MediaItemDTO>());
+            // The booking keeps its media booking, but no element points at the media that never arrived
+            Assert.Empty(stored.Stored<BookingDTO>().Single().MediaBookings.Single().MediaBookingElements);
         }
     }
 }

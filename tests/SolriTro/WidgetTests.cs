@@ -149,6 +149,24 @@ namespace Tests.SolriTro
         }
 
         [Theory]
+        [InlineData("<?xml version='1.0'?><data><title>Grüße</title><item color='red'/></data>", "")]
+        [InlineData(EditXml, "<param name='S' xpath='data/item@size'>1</param><param name='M' xpath='data/missing@color'>1</param>")]
+        public void Zwf1PlaybackWritesTheParamsItCanPlace(string editXml, string unplaceable)
+        {
+            IZwfHandler handler = Open(".zwf", "settings.xml", Zwf1Settings, "data.xml", editXml, "t.xsl", Xslt);
+            FileInfo sxml = new FileInfo(Path.Combine(root.FullName, "edited.sxml"));
+            File.WriteAllText(sxml.FullName, "<slides introlength='0' outrolength='0'><slide>" + unplaceable + "<param name='C' xpath='data/item@color'>BLUE</param></slide></slides>");
+
+            handler.PrepareForStartup(sxml);
+
+            XmlDocument played = new XmlDocument();
+            played.Load(Path.Combine(Extracted.FullName, "data.xml"));
+            Assert.Equal("blue", played.SelectSingleNode("data/item/@color").Value);
+            Assert.Null(played.SelectSingleNode("data/item/@size"));
+            Assert.Equal(editXml.Contains("Grüße") ? "Grüße" : "Old", played.SelectSingleNode("data/title").InnerText);
+        }
+
+        [Theory]
         [InlineData("index.html", "edit.html")]
         [InlineData("play/start.html", "tpl.html", "settings.xml",
             "<content><player><startup>play/start.html</startup></player><publisher><edit templateFile='tpl.html'>edit.html</edit></publisher></content>")]

@@ -3,8 +3,8 @@
  * binding, server connection and log sections read from it. Load opens or creates the file, then
  * LoadSection fetches each section by name, adding an empty one when the file lacks it, and
  * records it in a per-instance dictionary. Save runs SaveAll on every recorded section so property
- * defaults become stored settings, then writes the file and gives the built-in Users group full
- * control of it. Load must run before Save, Refresh or LoadSection do any work.
+ * defaults become stored settings, then writes the file and gives the built-in Users group the
+ * right to modify it. Load must run before Save, Refresh or LoadSection do any work.
  */
 using System;
 using System.Collections.Generic;
@@ -102,7 +102,8 @@ namespace SolriTro.Configuration
                 // user account in that group, despite the variable name.
                 SecurityIdentifier everybodyID = new SecurityIdentifier("BU");
 
-                FileSystemAccessRule rule = new FileSystemAccessRule(everybodyID, FileSystemRights.FullControl, AccessControlType.Allow);
+                // Modify lets every player user save the file, but not change its permissions or owner.
+                FileSystemAccessRule rule = new FileSystemAccessRule(everybodyID, FileSystemRights.Modify, AccessControlType.Allow);
 
                 // SetAccessRule replaces an existing allow rule for the same group instead of
                 // adding a second one.

@@ -47,7 +47,7 @@ namespace SolriTro.Connection
         {
             // Logs only; the fault message is left as it was, so the reply to the client is
             // unchanged.
-            log.Warn("WCF fault error " + version + fault.State);
+            log.Warn("WCF fault error " + version + fault?.State);
             log.Warn("WC error", error);
         }
     }

@@ -177,10 +177,11 @@ namespace SolriTro.Connection
                 if (element2 != null)
                 {
                     element2.ApplyConfiguration(binding);
+                    return binding;
                 }
-                return binding;
             }
-            return null;
+            // No configured binding of that name: the binding type with its defaults
+            return (Binding)Activator.CreateInstance(element.BindingType);
         }
 
         private Binding GetBinding(IBindingConfigurationElement configurationElement)

@@ -202,7 +202,11 @@ namespace SolriTro.Zwf
             if (flashXmlDocument.FirstChild != null && flashXmlDocument.FirstChild.NodeType == XmlNodeType.XmlDeclaration)
             {// flashXmlDocument contains a XmlDeclaration
                 XmlDeclaration decl = (XmlDeclaration)flashXmlDocument.FirstChild;
-                encodingStr = decl.Encoding;
+                // A declaration without an encoding keeps utf-8, the encoding XML then means
+                if (decl.Encoding.Length > 0)
+                {
+                    encodingStr = decl.Encoding;
+                }
             }
 
             
@@ -225,8 +229,15 @@ namespace SolriTro.Zwf
                             string[] split = xpathstr.Split('@');
                             log.Debug("ZWF: Load: Will select node with name: " + split[0]);
                             XmlNode xmlNode = flashXmlDocument.SelectSingleNode(split[0]);
-                            xmlNode.Attributes[split[1]].Value = paramNode.InnerText.ToLower();
-                            log.Debug("ZWF: Load: Updated attribute with xpath \"" + xpathstr + "\" with innertext: \"" + paramNode.InnerText + "\".");
+                            if (xmlNode == null || xmlNode.Attributes[split[1]] == null)
+                            {
+                                log.Debug("ZWF: Load: Could not find attribute with following xpath:" + xpathstr);
+                            }
+                            else
+                            {
+                                xmlNode.Attributes[split[1]].Value = paramNode.InnerText.ToLower();
+                                log.Debug("ZWF: Load: Updated attribute with xpath \"" + xpathstr + "\" with innertext: \"" + paramNode.InnerText + "\".");
+                            }
                         }
                         else
                         {

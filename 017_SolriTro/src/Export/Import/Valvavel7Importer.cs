@@ -47,7 +47,7 @@ namespace SolriTro.Export.Import
         private Dictionary<int, LayerMappingDTO> layerMappings = new Dictionary<int, LayerMappingDTO>();
         private Dictionary<int, MediaItemDTO> mediaItems = new Dictionary<int, MediaItemDTO>();
         private List<int> detectedSiteIds = new List<int>(); //Will contain all id's for the detected site roots
-        private static List<int> failedMediaItemIds = new List<int>();
+        private List<int> failedMediaItemIds = new List<int>();
 
         // will contain : [original id, List of child media items] 
         private Dictionary<int, List<LorvoDex.Entities.MediaItemDTO>> childMediaItems = new Dictionary<int, List<LorvoDex.Entities.MediaItemDTO>>();
@@ -890,7 +890,7 @@ namespace SolriTro.Export.Import
                         //Saving middle item
                         foreach (MediaBookingElementDTO mediaBookingElement in mediaBooking.MediaBookingElements.Where(a => a.MediaItem.IsOriginal))
                         {
-                            if (mediaItems.ContainsKey(mediaBookingElement.MediaItem.ID))
+                            if (mediaItems.ContainsKey(mediaBookingElement.MediaItem.ID) && !failedMediaItemIds.Contains(mediaBookingElement.MediaItem.ID))
                             {
                                 mediaBookingElement.MediaItem = mediaItems[mediaBookingElement.MediaItem.ID];
                                 mediaBookingItem.MediaBookingElements.Add(new LorvoDex.Entities.MediaBookingElementDTO(0, new LorvoDex.Entities.MediaItemDTO(mediaBookingElement.MediaItem.ID), mediaBookingElement.Settings, DateTime.MinValue));
@@ -1237,7 +1237,7 @@ namespace SolriTro.Export.Import
                     conv.ScreenLayoutLayers.Add(layerProfile);
                 }
 
-                if (!conv.ScreenLayoutLayers.Any(a => a.LayerProfile.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.Primary))
+                if (!conv.ScreenLayoutLayers.Any(a => a.LayerProfile != null && a.LayerProfile.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.Primary))
                 {
                     log.Debug("No primary layer in screen layout " + template.Name + " will set largest non-channel layer as primary.");
                     var newPrimarylayerProfile = conv.ScreenLayoutLayers.Where(a => !a.Layer.IsGlobal && a.TriggerAction != TriggerActions.Show).OrderByDescending(a => ApproximateArea(a.RenderProperties)).FirstOrDefault();
@@ -1338,8 +1338,8 @@ namespace SolriTro.Export.Import
 
                 var layerProfiles = ImportConfiguration.PublisherAdminServices.GetAllLayerProfiles(userToken);
                 conv.LayerProfile = layerProfiles.Find(a => a.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.None);
-                // bugfix 9.1 
-                if (layer.Templates.Count > 0)
+                // bugfix 9.1 (a layer entry without a layer profile keeps the default above)
+                if (layer.Templates.Count > 0 && templates[layer.Templates.First().ID].TemplateLayers.Find(a => a.Layer.ID == savedId).LayerProfile != null)
                 {
                     conv.LayerProfile = layerProfiles.Find(xd => xd.ProfileType == templates[layer.Templates.First().ID].TemplateLayers.Find(a => a.Layer.ID == savedId).LayerProfile.ProfileType);
                 }
@@ -1405,7 +1405,10 @@ namespace SolriTro.Export.Import
                             log.Warn("Could not find userprofile with name " + group.Name + " for user " + user.Username + ". Will try text search instead.");
                             matchingUserprofile = userprofiles.FirstOrDefault(a => group.Name.Contains(a.Name));
                         }
-                        group.ID = matchingUserprofile.ID;
+                        if (matchingUserprofile != null)
+                        {
+                            group.ID = matchingUserprofile.ID;
+                        }
                     }
 
                     var site = treeImportHelper.FindSiteOwner(user.Groups.Where(a => a.Type == GroupTypes.GROUP).OrderBy(a => a.Path.Count(b => b == '.')).FirstOrDefault());

@@ -619,10 +619,10 @@ namespace SolriTro.Export.Import
                     }
                 }
 
-                //DefaultLayer
+                //DefaultLayer, dropped when the import file does not hold it
                 if (templateLayer.DefaultLayer != null)
                 {
-                    templateLayer.DefaultLayer = new LayerItemDTO(this.layers[templateLayer.DefaultLayer.ID].ID);
+                    templateLayer.DefaultLayer = this.layers.ContainsKey(templateLayer.DefaultLayer.ID) ? new LayerItemDTO(this.layers[templateLayer.DefaultLayer.ID].ID) : null;
                 }
 
                 //Layer mappings

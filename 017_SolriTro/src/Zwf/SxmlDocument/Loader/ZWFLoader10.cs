@@ -25,7 +25,10 @@ namespace SolriTro.Zwf.SxmlDocument.Loader
                 else
                 {
                     attr = node.Attributes["introLength"];
-                    duration += int.Parse(attr.Value);
+                    if (attr != null)
+                    {
+                        duration += int.Parse(attr.Value);
+                    }
                 }
 
                 attr = node.Attributes["outrolength"];
@@ -36,7 +39,10 @@ namespace SolriTro.Zwf.SxmlDocument.Loader
                 else
                 {
                     attr = node.Attributes["outroLength"];
-                    duration += int.Parse(attr.Value);
+                    if (attr != null)
+                    {
+                        duration += int.Parse(attr.Value);
+                    }
                 }
             }
             return duration;
