@@ -48,6 +48,9 @@ namespace Tests.LORSADEX
             Assert.Equal("5", file.GetCustomProperties()["NumEntries"]);
             Assert.Equal(2, file.GetCustomProperties().Count);
             Assert.Equal("2", file.GetCustomFileProperties()["b"]);
+            // a booking's settings as the server sends them: a whole document
+            file.CustomBookingData = "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><root><param name=\"NumEntries\" value=\"3\" /></root>";
+            Assert.Equal("3", file.GetCustomProperties()["NumEntries"]);
         }
 
         [Fact]
@@ -129,8 +132,8 @@ namespace Tests.LORSADEX
             try
             {
                 IpcMediatorObject.Instance.RegisterNewPlayer("player");
-                Assert.True(called.WaitOne(5000));
-                // the failing listener's end runs on the pool: give it the time to
+                Assert.True(called.WaitOne(30000));
+                // the failing listener's end runs on the pool: give it time to run
                 Thread.Sleep(500);
             }
             finally

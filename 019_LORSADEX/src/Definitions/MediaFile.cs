@@ -190,8 +190,9 @@ namespace LORSADEX.Definitions
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                // the inner XML may hold several param elements side by side: give them one root
-                doc.LoadXml("<root>" + CustomBookingData + "</root>");
+                // a booking's settings document is read as it is; inner XML read back from a playlist
+                // file may hold several param elements side by side: give them one root
+                doc.LoadXml(CustomBookingData.StartsWith("<?xml") ? CustomBookingData : "<root>" + CustomBookingData + "</root>");
 
                 XmlNodeList nodeList = doc.SelectNodes("//param");
 
@@ -217,7 +218,7 @@ namespace LORSADEX.Definitions
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.LoadXml("<root>" + CustomFileData + "</root>");
+                doc.LoadXml(CustomFileData.StartsWith("<?xml") ? CustomFileData : "<root>" + CustomFileData + "</root>");
 
                 XmlNodeList nodeList = doc.SelectNodes("//param");
 
