@@ -37,27 +37,33 @@ namespace CEFPlugin
                 DirectoryInfo baseDir = configuration.DirectorySettings.GetFolder(FOLDERS.Temp);
                 DirectoryInfo tempDir = new DirectoryInfo(System.IO.Path.Combine(baseDir.FullName, Guid.NewGuid().ToString()));
                 tempDir.Create();
-                using (SolriTro.Zwf.IZwfHandler wHandler = SolriTro.Zwf.WidgetFactory.CreateWidgetHandler(widgetFile, tempDir))
-                {
-                    List<IZwfFeed> widgetFeeds = wHandler.GetFeeds(wHandler.CreateSxmlFile());
-                    int i = 0;
-                    foreach (IZwfFeed feed in widgetFeeds)
-                    {
-                        string path = feed.Url;
-                        IFeed f = ObjFactory.CreateFeed(path);
-                        f.Name = mediaFile.Identifier + "_" + (++i) + ".rss";
-                        f.FeedType = feed.FeedType;
-                        f.Identifier = f.Name;
-                        f.RefreshInterval = feed.RefreshInterval;
-                        feeds.Add(f);
-                    }
-                }
                 try
                 {
-                    tempDir.Delete(true);
+                    using (SolriTro.Zwf.IZwfHandler wHandler = SolriTro.Zwf.WidgetFactory.CreateWidgetHandler(widgetFile, tempDir))
+                    {
+                        List<IZwfFeed> widgetFeeds = wHandler.GetFeeds(wHandler.CreateSxmlFile());
+                        int i = 0;
+                        foreach (IZwfFeed feed in widgetFeeds)
+                        {
+                            string path = feed.Url;
+                            IFeed f = ObjFactory.CreateFeed(path);
+                            f.Name = mediaFile.Identifier + "_" + (++i) + ".rss";
+                            f.FeedType = feed.FeedType;
+                            f.Identifier = f.Name;
+                            f.RefreshInterval = feed.RefreshInterval;
+                            feeds.Add(f);
+                        }
+                    }
                 }
-                catch
+                finally
                 {
+                    try
+                    {
+                        tempDir.Delete(true);
+                    }
+                    catch
+                    {
+                    }
                 }
                 if (feeds.Count == 0) return null;
                 return feeds.ToArray();
