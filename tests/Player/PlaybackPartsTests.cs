@@ -29,7 +29,7 @@ namespace Tests.Player
     public class PlayerParts : IDisposable
     {
         private static readonly string Backup = PlayerRun.Company + ".parts-backup";
-        private static readonly string PlayerFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "011_Playersrc", "bin", "Debug"));
+        private static readonly string PlayerFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "Player", "bin", "Debug"));
         public readonly PlayerConfiguration Conf;
 
         public PlayerParts()

@@ -23,7 +23,7 @@ namespace Tests.Player
         private static readonly string Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..");
         private static readonly string Sample = Path.Combine(Root, "stubs", "CentralServer", "sample");
         // The player's folder as the build lays it out, with its plug-ins, modules and viewers
-        public static readonly string Installed = Path.GetFullPath(Path.Combine(Root, "011_Playersrc", "bin", "Debug"));
+        public static readonly string Installed = Path.GetFullPath(Path.Combine(Root, "Player", "bin", "Debug"));
 
         public readonly string Data = Path.Combine(Path.GetTempPath(), "central-" + Guid.NewGuid());
         private CentralServerHost server;
