@@ -141,7 +141,7 @@ namespace Tests.Guardian
     public class GuardianInstallerTests : IDisposable
     {
         private const string Service = "Valvavel Player Guardian";
-        private static readonly string Built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "016_GuardianInstaller", "bin", "Debug"));
+        private static readonly string Built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "GuardianInstaller", "bin", "Debug"));
         private static readonly string Lock = Path.Combine(Path.GetTempPath(), Service + ".lock");
 
         private readonly string folder = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid());
