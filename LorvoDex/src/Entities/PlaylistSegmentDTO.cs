@@ -63,8 +63,7 @@ namespace LorvoDex.Entities
 
         public int CompareTo(PlaylistSegmentDTO other)
         {
-            var startComp = this.StartTime.CompareTo(other.StartTime);
-            return startComp;
+            return this.StartTime.CompareTo(other.StartTime);
         }
     }
 }
