@@ -50,7 +50,7 @@ namespace Valvavel.Contracts.Server.Definitions
         }
         public override string ToString()
         {
-            string js = "";
+            string suffix = "";
             try
             {
                 for (int i = 0; i < 3; i++)
@@ -59,18 +59,18 @@ namespace Valvavel.Contracts.Server.Definitions
                     if (UrlReplace != null && UrlReplace.TryGetValue("{UserData" + (i + 1) + "}", out ud) && ud != "unknown")
                     {
 
-                        js += "_" + ud;
+                        suffix += "_" + ud;
                     }
                 }
                 if (IsThubmnail)
-                    js += "_thumb";
+                    suffix += "_thumb";
                 if (UnpackOnServer)
-                    js += "_unpack";
+                    suffix += "_unpack";
                 if (ConvertToImage)
-                    js += "_toimg";
+                    suffix += "_toimg";
             }
             catch (Exception) { }
-            return Width + "x" + Height + "r" + Rotation + "s" + (MaxSize == int.MaxValue ? "MAX" : MaxSize + "") + "m" + FitMode + js;
+            return Width + "x" + Height + "r" + Rotation + "s" + (MaxSize == int.MaxValue ? "MAX" : MaxSize + "") + "m" + FitMode + suffix;
         }
 
         public ContentProperties Clone()
