@@ -116,7 +116,7 @@ namespace LorvoDex.Entities
                 {
                     // Text that is not an integer falls back to None. An integer with no named
                     // member is still cast and returned as is.
-                    int value = Int32.Parse(GetValue("BookingEffect", "", 0.ToString()));
+                    int value = Int32.Parse(GetValue("BookingEffect", "", ((int)BookingEffects.None).ToString()));
                     return (BookingEffects)value;
                 }
                 catch

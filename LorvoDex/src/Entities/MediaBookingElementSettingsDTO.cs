@@ -78,7 +78,7 @@ namespace LorvoDex.Entities
             {
                 try
                 {
-                    var playbackModeValue = int.Parse(GetValue("PlaybackMode", "", 0.ToString()));
+                    var playbackModeValue = int.Parse(GetValue("PlaybackMode", "", ((int) PlaybackModes.Auto).ToString()));
                     return (PlaybackModes) playbackModeValue;
                 }
                 catch
