@@ -825,7 +825,7 @@ namespace LORSADEX.Definitions
                 mf.FileTypes = FILE_TYPES.MEDIA;
                 mf.FileURL = CreateBackgroundFile(DisplaySettings.BackColor).FullName;
                 mf.LastWriteTime = DateTime.Now;
-                mf.Length = (long)10000;
+                mf.Length = 10000;
                 mf.MediaEncoding = "";
                 mf.MediaType = "IMAGE";
                 mf.IsOriginal = true;

@@ -155,7 +155,7 @@ namespace LORSADEX.IPComm
                                     log.Debug("INIT DONE");
                                     if (PlayListEntry != null)
                                     {
-                                        IIpcMessage m = (IIpcMessage)new IpcMessage(COMMAND_TYPE.LOAD);
+                                        IIpcMessage m = new IpcMessage(COMMAND_TYPE.LOAD);
                                         m.PlayList = PlayListEntry;
                                         Messages.Add(m);
                                     }
@@ -163,20 +163,20 @@ namespace LORSADEX.IPComm
                                     {
                                         // With no entry to show, the run ends right after
                                         // initialisation.
-                                        Messages.Add((IIpcMessage)new IpcMessage(COMMAND_TYPE.SHUTDOWN));    
+                                        Messages.Add(new IpcMessage(COMMAND_TYPE.SHUTDOWN));    
                                     }
                                     break;
                                 case EVENT_TYPE.INIT_FAILED:
                                     log.Debug("INIT FAILED");
-                                    Messages.Add((IIpcMessage)new IpcMessage(COMMAND_TYPE.SHUTDOWN));
+                                    Messages.Add(new IpcMessage(COMMAND_TYPE.SHUTDOWN));
                                     break;
                                 case EVENT_TYPE.LOAD_DONE:
                                     log.Debug("LOAD DONE");
-                                    this.Messages.Add((IIpcMessage)new IpcMessage(COMMAND_TYPE.PLAY));
+                                    this.Messages.Add(new IpcMessage(COMMAND_TYPE.PLAY));
                                     break;
                                 case EVENT_TYPE.LOAD_FAILED:
                                     log.Debug("LOAD FAILED");
-                                    this.Messages.Add((IIpcMessage)new IpcMessage(COMMAND_TYPE.SHUTDOWN));
+                                    this.Messages.Add(new IpcMessage(COMMAND_TYPE.SHUTDOWN));
                                     break;
                                 // PLAY_STARTED is only logged; the shutdown waits for PLAY_DONE.
                                 case EVENT_TYPE.PLAY_STARTED:

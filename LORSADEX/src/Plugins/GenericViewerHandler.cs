@@ -549,7 +549,7 @@ namespace LORSADEX.Plugins
                                 Process proc = null;
                                 try
                                 {
-                                    proc = Process.GetProcessById(((IntPtr)(node.Value)).ToInt32());
+                                    proc = Process.GetProcessById(node.Value.ToInt32());
                                 }
                                 catch
                                 {
@@ -618,7 +618,7 @@ namespace LORSADEX.Plugins
                                 Process proc = null;
                                 try
                                 {
-                                    proc = Process.GetProcessById(((IntPtr)(node.Value)).ToInt32());
+                                    proc = Process.GetProcessById(node.Value.ToInt32());
                                 }
                                 catch
                                 {

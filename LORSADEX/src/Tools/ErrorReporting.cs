@@ -6,7 +6,7 @@ namespace LORSADEX.Tools
 {
     public class ErrorReporting
     {
-        private const uint SYSTEM_DEFAULT = (uint)0;
+        private const uint SYSTEM_DEFAULT = 0;
         private const uint SEM_FAILCRITICALERRORS = 1;
         private const uint SEM_NOALIGNMENTFAULTEXCEPT = 4;
         private const uint SEM_NOGPFAULTERRORBOX = 2;
