@@ -40,8 +40,8 @@ namespace LORSADEX.Tools
 
             if (result)
             {
-                if ((cal.intervaltype == 2) ||
-                    (cal.intervaltype == 3))
+                if ((cal.intervaltype == Calendar.DAILY) ||
+                    (cal.intervaltype == Calendar.WEEKLY))
                 {
                     // Builds today's date at timestart's hour, minute and second, which is the
                     // start of today's window. The date part of timestart is ignored and now's
@@ -89,9 +89,9 @@ namespace LORSADEX.Tools
 
                     // The weekday is taken from the day the window began, so in the midnight
                     // example yesterday's flag decides.
-                    if (result && (cal.intervaltype == 3))
+                    if (result && (cal.intervaltype == Calendar.WEEKLY))
                     {
-                        if (((int) end.DayOfWeek == 0) && (cal.sunday == false))
+                        if ((end.DayOfWeek == DayOfWeek.Sunday) && (cal.sunday == false))
                         {
                             result = false;
                         }
