@@ -147,27 +147,27 @@ namespace LORSADEX.Configuration
 
             if (this.Maximize)
             {
-                int total_width = int.MaxValue;
-                int total_height = int.MaxValue;
-                int total_top = int.MinValue;
-                int total_height_end = int.MinValue;
+                int total_left = int.MaxValue;
+                int total_top = int.MaxValue;
+                int total_width = int.MinValue;
+                int total_height = int.MinValue;
                 
                 foreach (Screen s in Screen.AllScreens)
                 {
-                    if (s.Bounds.Left < total_width)
-                        total_width = s.Bounds.Left;
+                    if (s.Bounds.Left < total_left)
+                        total_left = s.Bounds.Left;
 
-                    if (s.Bounds.Top < total_height)
-                        total_height = s.Bounds.Top;
+                    if (s.Bounds.Top < total_top)
+                        total_top = s.Bounds.Top;
                 }
                 
                 foreach (Screen s in Screen.AllScreens)
                 {
-                    if ((s.Bounds.Left + s.Bounds.Width- total_width) > total_top)
-                        total_top = s.Bounds.Left + s.Bounds.Width - total_width;
+                    if ((s.Bounds.Left + s.Bounds.Width- total_left) > total_width)
+                        total_width = s.Bounds.Left + s.Bounds.Width - total_left;
 
-                    if ((s.Bounds.Top + s.Bounds.Height - total_height) > total_height_end)
-                        total_height_end = s.Bounds.Top + s.Bounds.Height - total_height;
+                    if ((s.Bounds.Top + s.Bounds.Height - total_top) > total_height)
+                        total_height = s.Bounds.Top + s.Bounds.Height - total_top;
                 }
 
                 if (this.AllDisplays == false)
@@ -181,10 +181,10 @@ namespace LORSADEX.Configuration
                 }
                 else if (this.AllDisplays == true)
                 {
-                    x = total_width;
-                    y = total_height;
-                    width = total_top;
-                    height = total_height_end;
+                    x = total_left;
+                    y = total_top;
+                    width = total_width;
+                    height = total_height;
                 }
             }
         }

@@ -487,30 +487,30 @@ namespace LORSADEX.Definitions
 
         public void AddMediaFile(IMediaFile mFile)
         {
-            bool mTypeExists = true;
+            bool mTypeMissing = true;
             foreach (string mType in mediaTypes)
             {
                 if (mType == mFile.MediaType)
                 {
-                    mTypeExists = false;
+                    mTypeMissing = false;
                     break;
                 }
             }
-            if (mTypeExists)
+            if (mTypeMissing)
             {
                 mediaTypes.Add(mFile.MediaType);
             }
 
-            bool extExists = true;
+            bool extMissing = true;
             foreach (IMediaExtension mExt in mediaExtensions)
             {
                 if (mExt.Extension == mFile.Extension)
                 {
-                    extExists = false;
+                    extMissing = false;
                     break;
                 }
             }
-            if (extExists)
+            if (extMissing)
             {
                 mediaExtensions.Add(new MediaExtension(mFile.Extension));
             }

@@ -680,19 +680,19 @@ namespace LORSADEX.Definitions
 
                         var end = effectiveEntries.SelectMany(a => a.Segments).Where(b => b.StartTime <= when && b.StopTime > when).OrderBy(c => c.StopTime).First();
 
-                        var vidString = LORSADEX.Core.ObjFactory.CopyPlayListEntry(effectiveEntries[0]);
-                        vidString.PlayUntil = end.StopTime.Ticks;
+                        var loopEntry = LORSADEX.Core.ObjFactory.CopyPlayListEntry(effectiveEntries[0]);
+                        loopEntry.PlayUntil = end.StopTime.Ticks;
 
                         if (print && log.IsDebugEnabled)
                         {
-                            log.Debug("The looping playlist contains " + effectiveEntries.Count + " videos and will play until " + vidString.PlayUntil);
+                            log.Debug("The looping playlist contains " + effectiveEntries.Count + " videos and will play until " + loopEntry.PlayUntil);
                         }
 
                         for (int i = 0; i < effectiveEntries.Count; i++)
                         {
-                            vidString.AddMediaFile(effectiveEntries[i].MediaFiles[0]);
+                            loopEntry.AddMediaFile(effectiveEntries[i].MediaFiles[0]);
                         }
-                        return vidString;
+                        return loopEntry;
                     }
                     else if (effectiveEntries.Count == 1 && effectiveEntries[0].MediaType.Equals("Image", StringComparison.CurrentCultureIgnoreCase))
                     {

@@ -767,10 +767,10 @@ namespace LORSADEX.Plugins
         public virtual void Run()
         {
             DateTime checkActions = DateTime.Now;
-            DateTime DisplayUpdate = checkActions.AddSeconds(10);
+            DateTime nextCheck = checkActions.AddSeconds(10);
             while (run)
             {
-                if (DateTime.Now >= DisplayUpdate)
+                if (DateTime.Now >= nextCheck)
                 {
                     Maintain();
 
@@ -791,7 +791,7 @@ namespace LORSADEX.Plugins
                     {
                         CheckRegisteredRemotes();
                     }
-                    DisplayUpdate = DateTime.Now.AddSeconds(1);
+                    nextCheck = DateTime.Now.AddSeconds(1);
                 }
                 if (run)
                 {
