@@ -79,7 +79,7 @@ namespace LORSADEX.Plugins
 
             this.ResumeLayout(true);
             // Created first: Mono raises Shown (and so Connect, which starts it) inside Visible = true
-            runThread = new Thread(d_work);
+            runThread = new Thread(DoWork);
             this.Visible = true;
         }
 
@@ -138,7 +138,7 @@ namespace LORSADEX.Plugins
             }
         }
 
-        private void d_work()
+        private void DoWork()
         {
             try
             {

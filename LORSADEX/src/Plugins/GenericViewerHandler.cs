@@ -288,8 +288,8 @@ namespace LORSADEX.Plugins
             }
             else
             {
-                string check4 = media.Replace(".", "").ToUpper();
-                return checkSupportedMedia.ContainsKey(check4);
+                string key = media.Replace(".", "").ToUpper();
+                return checkSupportedMedia.ContainsKey(key);
             }
         }
 
@@ -963,9 +963,9 @@ namespace LORSADEX.Plugins
             }
         }
 
-        protected virtual string BuildArguments(string p, bool topLayer)
+        protected virtual string BuildArguments(string arguments, bool topLayer)
         {
-            return p + " " + Core.Managers.Configuration.TriggerSettings.GetServiceUrl() + " " + Process.GetCurrentProcess().Id + " " + topLayer;
+            return arguments + " " + Core.Managers.Configuration.TriggerSettings.GetServiceUrl() + " " + Process.GetCurrentProcess().Id + " " + topLayer;
         }
 
         public virtual IFeed[] ExtractFeeds(IPlayListEntry entry)

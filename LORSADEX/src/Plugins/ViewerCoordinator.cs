@@ -109,11 +109,11 @@ namespace LORSADEX.Plugins
             if (state != STATE.SHUTDOWN)
                 SetState(STATE.LOADED);
 
-            runThread = new Thread(new ThreadStart(d_work));
+            runThread = new Thread(new ThreadStart(DoWork));
             runThread.Start();
         }
 
-        private void d_work()
+        private void DoWork()
         {
             try
             {
@@ -387,17 +387,17 @@ namespace LORSADEX.Plugins
         public Point GetTopLeft()
         {
             Screen[] screens = Screen.AllScreens;
-            int l = Int32.MaxValue;
-            int t = Int32.MaxValue;
+            int left = Int32.MaxValue;
+            int top = Int32.MaxValue;
 
             foreach (Screen screen in screens)
             {
-                if (screen.Bounds.Left < l)
-                    l = screen.Bounds.Left;
-                if (screen.Bounds.Top < t)
-                    t = screen.Bounds.Top;
+                if (screen.Bounds.Left < left)
+                    left = screen.Bounds.Left;
+                if (screen.Bounds.Top < top)
+                    top = screen.Bounds.Top;
             }
-            return new Point(l - 100, t - 100);
+            return new Point(left - 100, top - 100);
         }
 
         protected virtual void Clean()
