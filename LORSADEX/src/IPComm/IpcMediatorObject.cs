@@ -14,40 +14,8 @@ namespace LORSADEX.IPComm
     {
       private static IpcMediatorObject instance;
       private static log4net.ILog log = log4net.LogManager.GetLogger(typeof(IpcMediatorObject));
-      private LORSADEX.IPComm.Events.RegisterPlayer registerPlayerHandler;
 
-      public event LORSADEX.IPComm.Events.RegisterPlayer RegisterPlayerEvent
-      {
-        add
-        {
-          LORSADEX.IPComm.Events.RegisterPlayer registerPlayer1 = this.registerPlayerHandler;
-          LORSADEX.IPComm.Events.RegisterPlayer registerPlayer2;
-          // The combined list is published only if the field still holds the snapshot it was built
-          // from. Otherwise CompareExchange returns the newer value and the loop retries with it,
-          // so a concurrent subscription is never lost.
-          do
-          {
-            registerPlayer2 = registerPlayer1;
-            LORSADEX.IPComm.Events.RegisterPlayer registerPlayer3 = (LORSADEX.IPComm.Events.RegisterPlayer) Delegate.Combine(registerPlayer2, value);
-            registerPlayer1 = System.Threading.Interlocked.CompareExchange<LORSADEX.IPComm.Events.RegisterPlayer>(ref this.registerPlayerHandler, registerPlayer3, registerPlayer2);
-          }
-          while (registerPlayer1 != registerPlayer2);
-        }
-        remove
-        {
-          LORSADEX.IPComm.Events.RegisterPlayer registerPlayer1 = this.registerPlayerHandler;
-          LORSADEX.IPComm.Events.RegisterPlayer registerPlayer2;
-          // This is the same retry loop as add. Removing a delegate that was never added leaves
-          // the list unchanged.
-          do
-          {
-            registerPlayer2 = registerPlayer1;
-            LORSADEX.IPComm.Events.RegisterPlayer registerPlayer3 = (LORSADEX.IPComm.Events.RegisterPlayer) Delegate.Remove(registerPlayer2, value);
-            registerPlayer1 = System.Threading.Interlocked.CompareExchange<LORSADEX.IPComm.Events.RegisterPlayer>(ref this.registerPlayerHandler, registerPlayer3, registerPlayer2);
-          }
-          while (registerPlayer1 != registerPlayer2);
-        }
-      }
+      public event LORSADEX.IPComm.Events.RegisterPlayer RegisterPlayerEvent;
 
       private IpcMediatorObject()
       {
@@ -67,7 +35,7 @@ namespace LORSADEX.IPComm
       {
         // Reading the field once keeps a concurrent unsubscribe from making it null between the
         // check and the loop.
-        LORSADEX.IPComm.Events.RegisterPlayer handler = this.registerPlayerHandler;
+        LORSADEX.IPComm.Events.RegisterPlayer handler = this.RegisterPlayerEvent;
         if (handler == null)
           return;
         // BeginInvoke accepts only single-target delegates, so each listener is started separately
