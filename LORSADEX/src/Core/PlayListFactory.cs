@@ -91,11 +91,9 @@ namespace LORSADEX.Core
         {
             List<IMediaExtension> extensions = new List<IMediaExtension>();
 
-            IMediaExtension extension = null;
             foreach (XmlNode eNode in node.ChildNodes)
             {
-                extension = ObjFactory.CreateMediaExtension(eNode.InnerXml);
-                extensions.Add(extension);
+                extensions.Add(ObjFactory.CreateMediaExtension(eNode.InnerXml));
             }
 
             return extensions;
@@ -104,11 +102,9 @@ namespace LORSADEX.Core
         private static List<String> LoadMediaTypes(XmlNode node)
         {
             List<String> types = new List<String>();
-            String mediaType;
             foreach (XmlNode tNode in node.ChildNodes)
             {
-                mediaType = tNode.InnerXml;
-                types.Add(mediaType);
+                types.Add(tNode.InnerXml);
             }
 
             return types;
@@ -118,11 +114,9 @@ namespace LORSADEX.Core
         {
             List<IMediaFile> files = new List<IMediaFile>();
 
-            IMediaFile file = null;
             foreach (XmlNode fNode in node.ChildNodes)
             {
-                file = ObjFactory.CreateMediaFile(fNode);
-                files.Add(file);
+                files.Add(ObjFactory.CreateMediaFile(fNode));
             }
 
             files.Sort();

@@ -471,8 +471,7 @@ namespace LORSADEX.Definitions
         private IPlayListEntry FindEntryById(IPlayListEntry entry)
         {
             if (entry == null) return null;
-            var thisEntry = Entries.Find(a => a.Id == entry.Id);
-            return thisEntry;
+            return Entries.Find(a => a.Id == entry.Id);
         }
 
         /// <summary>
