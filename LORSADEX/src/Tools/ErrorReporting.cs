@@ -11,7 +11,7 @@ namespace LORSADEX.Tools
         private const uint SEM_NOALIGNMENTFAULTEXCEPT = 4;
         private const uint SEM_NOGPFAULTERRORBOX = 2;
         private const uint SEM_NOOPENFILEERRORBOX = 32768;
-        private static FilterDelegate cl;
+        private static FilterDelegate exceptionFilter;
         private static ILog log = LogManager.GetLogger(typeof(ErrorReporting));
 
         [DllImport("kernel32.dll", EntryPoint = "SetUnhandledExceptionFilter")]
@@ -25,8 +25,8 @@ namespace LORSADEX.Tools
             try
             {
                 // kept in a static field so that the collector does not free what native code calls
-                cl = (ex) => { return true; };
-                SetUnhandledExceptionFilter(cl);
+                exceptionFilter = (ex) => { return true; };
+                SetUnhandledExceptionFilter(exceptionFilter);
                 SetErrorMode(SEM_NOGPFAULTERRORBOX);
             }
             catch (Exception ex)
