@@ -29,7 +29,7 @@ namespace LORSADEX.Definitions
         /// <summary>
         /// Each call appends one more entry, so call it once after construction.
         /// </summary>
-        public void SetupBackgroundRegion(TimeSpan lockahead)
+        public void SetupBackgroundRegion(TimeSpan lookAhead)
         {
             try
             {
@@ -39,9 +39,9 @@ namespace LORSADEX.Definitions
                 item.Order = 1;
                 item.DefaultDisplayTime = 10;
                 item.DefaultBreakTime = 5 * 60;
-                // The booking runs from now until today's midnight plus lockahead; for example, a
-                // lockahead of 1.06:00:00 ends it at 06:00 tomorrow.
-                item.Segments.Add(new BookingSegment(DateTime.Now, DateTime.Today.Add(lockahead)));
+                // The booking runs from now until today's midnight plus lookAhead; for example, a
+                // lookAhead of 1.06:00:00 ends it at 06:00 tomorrow.
+                item.Segments.Add(new BookingSegment(DateTime.Now, DateTime.Today.Add(lookAhead)));
                 item.Duration = new TimeSpan(1, 0, 0);
 
                 MediaFile file = new MediaFile();
