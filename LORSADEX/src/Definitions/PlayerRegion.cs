@@ -471,8 +471,7 @@ namespace LORSADEX.Definitions
         private IPlayListEntry FindEntryById(IPlayListEntry entry)
         {
             if (entry == null) return null;
-            var thisEntry = Entries.Find(a => a.Id == entry.Id);
-            return thisEntry;
+            return Entries.Find(a => a.Id == entry.Id);
         }
 
         /// <summary>
@@ -680,19 +679,19 @@ namespace LORSADEX.Definitions
 
                         var end = effectiveEntries.SelectMany(a => a.Segments).Where(b => b.StartTime <= when && b.StopTime > when).OrderBy(c => c.StopTime).First();
 
-                        var vidString = LORSADEX.Core.ObjFactory.CopyPlayListEntry(effectiveEntries[0]);
-                        vidString.PlayUntil = end.StopTime.Ticks;
+                        var loopEntry = LORSADEX.Core.ObjFactory.CopyPlayListEntry(effectiveEntries[0]);
+                        loopEntry.PlayUntil = end.StopTime.Ticks;
 
                         if (print && log.IsDebugEnabled)
                         {
-                            log.Debug("The looping playlist contains " + effectiveEntries.Count + " videos and will play until " + vidString.PlayUntil);
+                            log.Debug("The looping playlist contains " + effectiveEntries.Count + " videos and will play until " + loopEntry.PlayUntil);
                         }
 
                         for (int i = 0; i < effectiveEntries.Count; i++)
                         {
-                            vidString.AddMediaFile(effectiveEntries[i].MediaFiles[0]);
+                            loopEntry.AddMediaFile(effectiveEntries[i].MediaFiles[0]);
                         }
-                        return vidString;
+                        return loopEntry;
                     }
                     else if (effectiveEntries.Count == 1 && effectiveEntries[0].MediaType.Equals("Image", StringComparison.CurrentCultureIgnoreCase))
                     {
@@ -825,7 +824,7 @@ namespace LORSADEX.Definitions
                 mf.FileTypes = FILE_TYPES.MEDIA;
                 mf.FileURL = CreateBackgroundFile(DisplaySettings.BackColor).FullName;
                 mf.LastWriteTime = DateTime.Now;
-                mf.Length = (long)10000;
+                mf.Length = 10000;
                 mf.MediaEncoding = "";
                 mf.MediaType = "IMAGE";
                 mf.IsOriginal = true;

@@ -288,8 +288,8 @@ namespace LORSADEX.Plugins
             }
             else
             {
-                string check4 = media.Replace(".", "").ToUpper();
-                return checkSupportedMedia.ContainsKey(check4);
+                string key = media.Replace(".", "").ToUpper();
+                return checkSupportedMedia.ContainsKey(key);
             }
         }
 
@@ -549,7 +549,7 @@ namespace LORSADEX.Plugins
                                 Process proc = null;
                                 try
                                 {
-                                    proc = Process.GetProcessById(((IntPtr)(node.Value)).ToInt32());
+                                    proc = Process.GetProcessById(node.Value.ToInt32());
                                 }
                                 catch
                                 {
@@ -618,7 +618,7 @@ namespace LORSADEX.Plugins
                                 Process proc = null;
                                 try
                                 {
-                                    proc = Process.GetProcessById(((IntPtr)(node.Value)).ToInt32());
+                                    proc = Process.GetProcessById(node.Value.ToInt32());
                                 }
                                 catch
                                 {
@@ -767,10 +767,10 @@ namespace LORSADEX.Plugins
         public virtual void Run()
         {
             DateTime checkActions = DateTime.Now;
-            DateTime DisplayUpdate = checkActions.AddSeconds(10);
+            DateTime nextCheck = checkActions.AddSeconds(10);
             while (run)
             {
-                if (DateTime.Now >= DisplayUpdate)
+                if (DateTime.Now >= nextCheck)
                 {
                     Maintain();
 
@@ -791,7 +791,7 @@ namespace LORSADEX.Plugins
                     {
                         CheckRegisteredRemotes();
                     }
-                    DisplayUpdate = DateTime.Now.AddSeconds(1);
+                    nextCheck = DateTime.Now.AddSeconds(1);
                 }
                 if (run)
                 {
@@ -963,9 +963,9 @@ namespace LORSADEX.Plugins
             }
         }
 
-        protected virtual string BuildArguments(string p, bool topLayer)
+        protected virtual string BuildArguments(string arguments, bool topLayer)
         {
-            return p + " " + Core.Managers.Configuration.TriggerSettings.GetServiceUrl() + " " + Process.GetCurrentProcess().Id + " " + topLayer;
+            return arguments + " " + Core.Managers.Configuration.TriggerSettings.GetServiceUrl() + " " + Process.GetCurrentProcess().Id + " " + topLayer;
         }
 
         public virtual IFeed[] ExtractFeeds(IPlayListEntry entry)
