@@ -1,5 +1,6 @@
 using LORSADEX.Definitions;
 using LORSADEX.Plugins;
+using Player.src.Definitions;
 using System;
 
 namespace Player.src.Core.Viewer
@@ -24,7 +25,7 @@ namespace Player.src.Core.Viewer
             }
             catch
             {
-                lastAction = DateTime.Now.AddSeconds(10);
+                lastAction = DateTime.Now.AddSeconds(Constants.VInit_Timeout);
             }
         }
         
@@ -37,7 +38,7 @@ namespace Player.src.Core.Viewer
             }
             catch
             {
-                lastAction = DateTime.Now.AddSeconds(20);
+                lastAction = DateTime.Now.AddSeconds(Constants.VLoad_Timeout);
             }
             State = InitState.LOAD;
         }
