@@ -81,8 +81,7 @@ namespace Player.src.Core
                 return null;
             }
 
-            List<IMediaFile> result = CreateMediaFiles(fInfo, source);
-            return result;
+            return CreateMediaFiles(fInfo, source);
         }
 
         private List<IMediaFile> ConvertPDF(IMediaFile source, IConvertInfo cInfo, IRegionDisplaySettings displaySettings)
@@ -99,8 +98,7 @@ namespace Player.src.Core
 
         private List<IMediaFile> GetMediaFiles(string result, IMediaFile source)
         {
-            List<IMediaFile> result2 = new List<IMediaFile>();
-            return result2;
+            return new List<IMediaFile>();
         }
 
         private List<IMediaFile> CreateMediaFiles(FileInfo fInfo, IMediaFile source)
@@ -165,8 +163,8 @@ namespace Player.src.Core
                                 log.Debug("Use fit options MEET for image transformation");
                                 var proportion_width = (double)originalWidth;
                                 var proportion_height = (double)originalHeight;
-                                proportion = ((double)(proportion_width / proportion_height));
-                                proportion_width = (double)(maxWidth);
+                                proportion = proportion_width / proportion_height;
+                                proportion_width = maxWidth;
                                 proportion_height = (proportion_width / proportion);
                                 if (proportion_height > maxHeight)
                                 {
@@ -180,18 +178,18 @@ namespace Player.src.Core
                             case FitModes.Crop:
                                 log.Debug("Use fit options CROP for image transformation");
                                 var mediaAspectRatio = (double)maxWidth / maxHeight;
-                                proportion_width = (double)originalWidth;
-                                proportion_height = (double)originalHeight;
-                                proportion = ((double)(proportion_width / proportion_height));
+                                proportion_width = originalWidth;
+                                proportion_height = originalHeight;
+                                proportion = proportion_width / proportion_height;
                                 
                                 if (proportion > mediaAspectRatio)
                                 {
-                                    proportion_width = (double)proportion_height * mediaAspectRatio;
+                                    proportion_width = proportion_height * mediaAspectRatio;
                                     shared_x = (int) Math.Round( (originalWidth - proportion_width ) / 2, 0);
                                     cropRect = new Rectangle(shared_x, 0, (int)Math.Round(proportion_width, 0), originalHeight);
                                 }
                                 else if (proportion < mediaAspectRatio) {
-                                    proportion_height = (double)proportion_width / mediaAspectRatio;
+                                    proportion_height = proportion_width / mediaAspectRatio;
                                     shared_y = (int)Math.Round((originalHeight - proportion_height) / 2, 0);
                                     cropRect = new Rectangle(0, shared_y, originalWidth, (int)Math.Round(proportion_height, 0));
                                 }

@@ -415,8 +415,7 @@ namespace Player.src.Core
         public Boolean Ready(MediaItemDTO item)
         {
             FileEntry fEntry = entries.Find(a => a.Identifier == item.BaseDetail.Identifier);
-            Boolean ready = fEntry != null && fEntry.FileInfo != null && fEntry.FileInfo.Exists;
-            return ready;
+            return fEntry != null && fEntry.FileInfo != null && fEntry.FileInfo.Exists;
         }
 
         /// <summary>

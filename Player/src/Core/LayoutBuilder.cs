@@ -212,9 +212,7 @@ namespace Player.src.Core
                 {
                     return ColorTranslator.FromHtml(stringColor);
                 }
-				Color c = ColorTranslator.FromHtml("#"+ stringColor);
-
-				return c;
+				return ColorTranslator.FromHtml("#"+ stringColor);
 			} catch {
 				return defaultColor;
 			}
@@ -225,7 +223,7 @@ namespace Player.src.Core
 			if (val.Contains("%")) 
 			{
 				double percent = double.Parse(val.Replace("%", ""));
-				double absVal = ((double)parrentVal * percent) / (double)100;
+				double absVal = (parrentVal * percent) / 100;
 				return (int)Math.Ceiling(absVal);
 			}
 			else 

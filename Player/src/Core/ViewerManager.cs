@@ -329,7 +329,7 @@ namespace Player.src.Core
 
         public IViewerPluginHandler GetHandlerByMediaType(string mediaType)
         {
-            return GetHandlerByIdentifier(mediaType.ToString(), SUPPORTED_MEDIA_IDENTIFIER.MediaType);
+            return GetHandlerByIdentifier(mediaType, SUPPORTED_MEDIA_IDENTIFIER.MediaType);
         }
 
         public IViewerPluginHandler GetHandlerByFileType(string fileType)
@@ -406,7 +406,7 @@ namespace Player.src.Core
             log.Debug("Load Viewer mappings from file");
             try
             {
-                activePlugins = (string)conf.PluginsSettings.Plugins;
+                activePlugins = conf.PluginsSettings.Plugins;
             }
             catch
             {
@@ -456,7 +456,7 @@ namespace Player.src.Core
                         if (plugins.Count > 0)
                         {
                             string viewer = plugins[0];
-                            ph = (IViewerPluginHandler)handlers[viewer];
+                            ph = handlers[viewer];
                         }
                     }
                     break;
@@ -485,7 +485,7 @@ namespace Player.src.Core
                         {
                             if (handlers[m.Viewer].AssemblyFileName == viewerPlugin)
                             {
-                                ph = (IViewerPluginHandler)handlers[m.Viewer];
+                                ph = handlers[m.Viewer];
                                 break;
                             }
                         }
@@ -493,10 +493,10 @@ namespace Player.src.Core
                     break;
                 case SUPPORTED_MEDIA_IDENTIFIER.ViewerType:
                     // every entry is the same viewer's
-                    ph = (IViewerPluginHandler)handlers[supportedMedia[0].Viewer];
+                    ph = handlers[supportedMedia[0].Viewer];
                     break;
                 default:
-                    ph = (IViewerPluginHandler)handlers[supportedMedia[0].Viewer];
+                    ph = handlers[supportedMedia[0].Viewer];
                     break;
             }
             return ph;
