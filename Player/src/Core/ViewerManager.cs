@@ -22,7 +22,7 @@ namespace Player.src.Core
 
         private SortedList<string, IViewerPluginHandler> handlers;
         private List<ISupportedMedia> supportedMedia;
-        private IServer s;
+        private IServer server;
         private PlayerConfiguration conf;
         private string activePlugins = "*";
         private List<PluginMapping> pluginMappings;
@@ -32,7 +32,7 @@ namespace Player.src.Core
             log.Debug("ViewerManager created");
             handlers = new SortedList<string, IViewerPluginHandler>();
             supportedMedia = new List<ISupportedMedia>();
-            s = server;
+            this.server = server;
             conf = configuration;
             LoadViewerMappings();
         }
@@ -133,10 +133,10 @@ namespace Player.src.Core
                                 else if (activePlugins == null || activePlugins.Contains("*"))
                                 {
                                     log.Debug("We have no mapping saved. Only load default activated viewers");
-                                    string constFilename = t.FullName.Substring(0, t.FullName.LastIndexOf(".")) + ".Constants";
-                                    Object ConstInst = a.CreateInstance(constFilename);
-                                    FieldInfo defaultActive = a.GetType(constFilename).GetField("DefaultActive");
-                                    load = (bool)defaultActive.GetValue(ConstInst);
+                                    string constantsTypeName = t.FullName.Substring(0, t.FullName.LastIndexOf(".")) + ".Constants";
+                                    Object constants = a.CreateInstance(constantsTypeName);
+                                    FieldInfo defaultActive = a.GetType(constantsTypeName).GetField("DefaultActive");
+                                    load = (bool)defaultActive.GetValue(constants);
                                 }
 
                                 if (load)
@@ -170,7 +170,7 @@ namespace Player.src.Core
                                     viewerHandler.WorkingDirectory = workingDirInfo;
 
                                     //Give the viewer plugin access to the server
-                                    viewerHandler.IpcServer(s);
+                                    viewerHandler.IpcServer(server);
 
                                     log.Debug("Add viewer " + vName + " handler to IPCServer");
                                     handlers.Add(viewerHandler.GetViewerType(), (GenericViewerHandler)viewerHandler);
@@ -192,12 +192,12 @@ namespace Player.src.Core
                 }
                 catch (ReflectionTypeLoadException ex)
                 {
-                    string exd = "";
+                    string loaderMessages = "";
                     foreach (Exception e in ex.LoaderExceptions)
                     {
-                        exd += e.Message + Environment.NewLine;
+                        loaderMessages += e.Message + Environment.NewLine;
                     }
-                    log.Error("could not load viewers " + exd + " " + ex.Message);
+                    log.Error("could not load viewers " + loaderMessages + " " + ex.Message);
                     log.Debug("", ex);
                 }
                 catch (Exception ex)
@@ -398,7 +398,7 @@ namespace Player.src.Core
                 return null;
             }
             log.Debug("Multiple handlers found. Resolve using mapping");
-            return ResolvHandlerMapping(identifier, mList, identifierType);
+            return ResolveHandlerMapping(identifier, mList, identifierType);
         }
 
         private void LoadViewerMappings()
@@ -425,7 +425,7 @@ namespace Player.src.Core
             }
         }
 
-        private IViewerPluginHandler ResolvHandlerMapping(string identifier, List<ISupportedMedia> supportedMedia, SUPPORTED_MEDIA_IDENTIFIER identifierType)
+        private IViewerPluginHandler ResolveHandlerMapping(string identifier, List<ISupportedMedia> supportedMedia, SUPPORTED_MEDIA_IDENTIFIER identifierType)
         {
             IViewerPluginHandler ph = null;
             switch (identifierType)
