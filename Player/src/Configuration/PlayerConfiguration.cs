@@ -151,10 +151,10 @@ namespace Player.src.Configuration
                 else
                 {
                     Program.Log("Found no template file in program folder. Will use default settings instead");
-                    var bytes = Player.Properties.Resources.player_exe;
+                    var defaultConfig = Player.Properties.Resources.player_exe;
                     using (var sw = new StreamWriter(conffile.Create()))
                     {
-                        sw.Write(bytes);
+                        sw.Write(defaultConfig);
                     }
                 }
                 conffile.Refresh();
@@ -310,21 +310,21 @@ namespace Player.src.Configuration
 
         void PrepConfigForVersion9(FileInfo configFile)
         {
-            string pPath = null;
+            string configText = null;
             using (var sr = new StreamReader(configFile.OpenRead()))
             {
-                pPath = sr.ReadToEnd();
+                configText = sr.ReadToEnd();
             }
-            pPath = pPath.Replace("SS7Utils.Configuration.", "SolriTro.Configuration.");
+            configText = configText.Replace("SS7Utils.Configuration.", "SolriTro.Configuration.");
             //replace servernamespace, old section is not autmatically added since this old version is no longer in use
-            pPath = pPath.Replace("ServerSection", "ServerConnectionSection");
+            configText = configText.Replace("ServerSection", "ServerConnectionSection");
             //replace type SS7Utils
-            pPath = pPath.Replace("SS7Utils,", "SolriTro,");
+            configText = configText.Replace("SS7Utils,", "SolriTro,");
 
 
             using (var sw = new StreamWriter(configFile.OpenWrite()))
             {
-                sw.Write(pPath);
+                sw.Write(configText);
             }
             configFile.Refresh();
         }

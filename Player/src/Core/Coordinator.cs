@@ -362,12 +362,12 @@ namespace Player.src.Core
 						{
 							byte[] buffer = new byte[4096];
 							int size = 0;
-							int num = 0;
+							int read = 0;
 							DateTime keepAliveTime = DateTime.MinValue;
-                            while ((num = msg.stream.Read(buffer, 0, 4096)) > 0)
+                            while ((read = msg.stream.Read(buffer, 0, 4096)) > 0)
                             {
-                                size += num;
-                                fileStream.Write(buffer, 0, num);
+                                size += read;
+                                fileStream.Write(buffer, 0, read);
 
                                 //Update Guardian alive check (every ten seconds), so Guardian is not killed while trying to download
                                 try

@@ -263,14 +263,14 @@ namespace Player.src.Core
 			}
 		}
 		
-		private void DownloadPodcastMedia(FeedEntry feed, FileInfo f)
+		private void DownloadPodcastMedia(FeedEntry feed, FileInfo tempFile)
 		{
 			log.Debug("Will update podcast media now for feed: " + feed.Feed.Uri);
 			
 			FileInfo file = feed.LocalFile;
-			if (f.Exists) 
+			if (tempFile.Exists) 
 			{
-				file = f;
+				file = tempFile;
 			}
 			
 			XmlDocument doc = new XmlDocument();
@@ -311,12 +311,12 @@ namespace Player.src.Core
 				enclosure.Attributes["url"].Value = localFile;
 			}				
 			
-			if (f.Exists) 
+			if (tempFile.Exists) 
 			{
 				doc.Save(file.FullName);
 			}
 			
-			log.Debug("Podcast media updated and an updated podcast is save at " + f.FullName);
+			log.Debug("Podcast media updated and an updated podcast is save at " + tempFile.FullName);
 		}
 		
 		public static Uri ReplaceUri(Uri uri)

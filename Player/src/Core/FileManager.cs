@@ -43,7 +43,7 @@ namespace Player.src.Core
 
         private bool run = true;
 
-        private int donwloadThreadPoolCount = 1;
+        private int downloadThreadPoolCount = 1;
 
         private List<LorvoDex.Entities.MediaBookingDTO> playListEntries;
 
@@ -263,7 +263,7 @@ namespace Player.src.Core
                     currentDownloads.Remove(fEntry.Identifier);
                 }
 
-                while ((currentDownloads.Count < donwloadThreadPoolCount) && downloadQueue.Count > 0 && connection.Status.OK)
+                while ((currentDownloads.Count < downloadThreadPoolCount) && downloadQueue.Count > 0 && connection.Status.OK)
                 {
                     FileEntry fEntry = downloadQueue.Find(a => a.NextTry <= DateTime.Now);
                     if(fEntry == null){
@@ -318,11 +318,11 @@ namespace Player.src.Core
                                 log.Debug("Download file " + fe.FileInfo.FullName + " size=" + (fe.MediaFile.Size / 1024).ToString("0"));
                                 int bufferSize = 4096;
                                 Byte[] byteBuffer = new Byte[bufferSize];
-                                int temp = 0;
-                                while ((temp = downloadResponse.stream.Read(byteBuffer, 0, bufferSize)) > 0 && status != Status.ABORT)
+                                int read = 0;
+                                while ((read = downloadResponse.stream.Read(byteBuffer, 0, bufferSize)) > 0 && status != Status.ABORT)
                                 {
-                                    bytesRead = bytesRead + temp;
-                                    fileStream.Write(byteBuffer, 0, temp);
+                                    bytesRead = bytesRead + read;
+                                    fileStream.Write(byteBuffer, 0, read);
                                     if (run && entries.Exists(a => a.Identifier == fe.Identifier))
                                     {
                                         continue;
@@ -498,12 +498,12 @@ namespace Player.src.Core
                     }
                 }
             }
-            foreach (DirectoryInfo stfi in tempDir.GetDirectories())
+            foreach (DirectoryInfo subDir in tempDir.GetDirectories())
             {
-                if (stfi.LastWriteTime < minAge || stfi.GetFiles().Length == 0)
+                if (subDir.LastWriteTime < minAge || subDir.GetFiles().Length == 0)
                 {
-                    log.Debug("Try and remove folder " + stfi.Name + " with LastAccessTime " + stfi.LastAccessTime);
-                    CleanDirectory(stfi, true, minAge);
+                    log.Debug("Try and remove folder " + subDir.Name + " with LastAccessTime " + subDir.LastAccessTime);
+                    CleanDirectory(subDir, true, minAge);
                 }
             }
             tempDir.Refresh();
@@ -555,12 +555,12 @@ namespace Player.src.Core
                             }
                         }
                     }
-                    foreach (FileInfo stfi in lRemove)
+                    foreach (FileInfo removeFile in lRemove)
                     {
                         //Step 2
                         //remove all files in cache directory with same name+_
-                        log.Info("Delete " + stfi.Name + " and check convcache for converted files to delete");
-                        String namePart = stfi.Name.Substring(0, stfi.Name.IndexOf(stfi.Extension)) + "_";
+                        log.Info("Delete " + removeFile.Name + " and check convcache for converted files to delete");
+                        String namePart = removeFile.Name.Substring(0, removeFile.Name.IndexOf(removeFile.Extension)) + "_";
 
                         foreach (FileInfo cfi in conf.DirectorySettings.GetFolder(FOLDERS.ConvCache).GetFiles(namePart + "*.*"))
                         {
@@ -569,7 +569,7 @@ namespace Player.src.Core
                             Files.DeleteFileSystemInfo(cfi, false);
                         }
                         //remove file
-                        Files.DeleteFileSystemInfo(stfi, false);
+                        Files.DeleteFileSystemInfo(removeFile, false);
                     }
                 }
 

@@ -218,12 +218,12 @@ namespace Player.src.Core
 			}
 		}
 		
-		private int GetValue(string val, int parrentVal)
+		private int GetValue(string val, int parentVal)
 		{
 			if (val.Contains("%")) 
 			{
 				double percent = double.Parse(val.Replace("%", ""));
-				double absVal = (parrentVal * percent) / 100;
+				double absVal = (parentVal * percent) / 100;
 				return (int)Math.Ceiling(absVal);
 			}
 			else 

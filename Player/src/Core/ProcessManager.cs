@@ -114,10 +114,10 @@ namespace Player.src.Core
                         string[] procs = LORSADEX.Constants.KillProcesses.Split(",".ToCharArray());
                         foreach (string s in procs)
                         {
-                            Diag.Process[] krocesses = Diag.Process.GetProcessesByName(s);
-                            if (krocesses != null && krocesses.Length > 0)
+                            Diag.Process[] processes = Diag.Process.GetProcessesByName(s);
+                            if (processes != null && processes.Length > 0)
                             {
-                                foreach (Diag.Process p in krocesses)
+                                foreach (Diag.Process p in processes)
                                 {
                                     log.Info("Kill " + s + " process " + p.Id);
                                     p.Kill();
@@ -136,9 +136,9 @@ namespace Player.src.Core
             }
         }
 
-        private void WaitUntil(int p)
+        private void WaitUntil(int milliseconds)
         {
-            DateTime time = DateTime.Now.AddMilliseconds(p);
+            DateTime time = DateTime.Now.AddMilliseconds(milliseconds);
             while (run && time > DateTime.Now)
             {
                 Thread.Sleep(10);

@@ -38,7 +38,7 @@ namespace Player.src.Core.Statistic
             var url = new Dictionary<string, string> { { "mediaIdentifier", nextItem.Remote.Entry.MediaIdentifier }, { "mediaName", nextItem.Remote.Entry.MediaName }, { "mediaType", "" + nextItem.Remote.Entry.MediaType2 }, { "identifier", configuration.PlayerSettings.Identifier }, { "gaUserId", configuration.PlayerSettings.StatisticGoogleAnalyticsUserID } }.Aggregate("?", (data, next) => string.Format("{0}&{1}={2}", data, next.Key, HttpUtility.UrlEncode(next.Value))).TrimEnd('&');
             var request = (HttpWebRequest)WebRequest.Create(configuration.ServerConnectionSection.Protocol + "://" + configuration.ServerConnectionSection.Host + ":" + configuration.ServerConnectionSection.Port + "/statistic/trackMedia" + url);
             request.Method = "GET";
-            ThreadPool.QueueUserWorkItem(param0 =>
+            ThreadPool.QueueUserWorkItem(state =>
             {
                 try
                 {
