@@ -357,8 +357,8 @@ namespace Player.src.Configuration
         public override void Load(FileInfo configFile)
         {
             base.Load(configFile);
-            this.DirectorySettings = base.LoadSection<DirectorySettings>("DirectorySection") as IDirectorySettings;
-            this.ConfigSettings = base.LoadSection<ConfigurationSettings>("ConfigSection") as IConfigSettings;
+            this.DirectorySettings = base.LoadSection<DirectorySettings>("DirectorySection");
+            this.ConfigSettings = base.LoadSection<ConfigurationSettings>("ConfigSection");
 
 
             Upgrade.UpgradeConfig(this);

@@ -110,8 +110,7 @@ namespace Player.src.Core
                                     log.Debug("Viewer is missing config file");
                                 }
 
-                                Object inst = Activator.CreateInstance(t);
-                                IViewerPluginHandler viewerHandler = (IViewerPluginHandler)inst;
+                                IViewerPluginHandler viewerHandler = (IViewerPluginHandler)Activator.CreateInstance(t);
                                 viewerHandler.AssemblyFileName = IO.Path.GetFileNameWithoutExtension(file.FullName);
 
                                 string vName = viewerHandler.AssemblyFileName;
