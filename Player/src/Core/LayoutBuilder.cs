@@ -212,20 +212,18 @@ namespace Player.src.Core
                 {
                     return ColorTranslator.FromHtml(stringColor);
                 }
-				Color c = ColorTranslator.FromHtml("#"+ stringColor);
-
-				return c;
+				return ColorTranslator.FromHtml("#"+ stringColor);
 			} catch {
 				return defaultColor;
 			}
 		}
 		
-		private int GetValue(string val, int parrentVal)
+		private int GetValue(string val, int parentVal)
 		{
 			if (val.Contains("%")) 
 			{
 				double percent = double.Parse(val.Replace("%", ""));
-				double absVal = ((double)parrentVal * percent) / (double)100;
+				double absVal = (parentVal * percent) / 100;
 				return (int)Math.Ceiling(absVal);
 			}
 			else 
