@@ -37,8 +37,8 @@ namespace ZWFPlugin
             if (widgetFile == null)
                 return null;
 
-            DirectoryInfo feedsDir = this.configuration.DirectorySettings.GetFolder(LORSADEX.Configuration.FOLDERS.Temp);
-            DirectoryInfo tmpDir = new DirectoryInfo(System.IO.Path.Combine(feedsDir.FullName, System.Guid.NewGuid().ToString())  );
+            DirectoryInfo baseDir = this.configuration.DirectorySettings.GetFolder(LORSADEX.Configuration.FOLDERS.Temp);
+            DirectoryInfo tmpDir = new DirectoryInfo(System.IO.Path.Combine(baseDir.FullName, System.Guid.NewGuid().ToString())  );
             tmpDir.Create();                       
             try
             {
