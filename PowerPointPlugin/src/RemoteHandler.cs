@@ -24,7 +24,7 @@ namespace PowerPointPlugin
 
             Constants.DefaultPowerPointLocation = GetDefaultInstallationLocation();
 
-            var ppt_viewer = ((SolriTro.Configuration.ConfigBaseSection)base.configSettings).GetValue("PPTViewer", Constants.DefaultPowerPointLocation);
+            base.configSettings.GetValue("PPTViewer", Constants.DefaultPowerPointLocation);
         }
 
         private string GetDefaultInstallationLocation()
@@ -43,8 +43,6 @@ namespace PowerPointPlugin
             // Iterate through all instances of the process and attempt to kill them.
             foreach (var process in processes)
             {
-                string name = process.ProcessName;
-
                 try
                 {
                     process.Kill();
