@@ -93,8 +93,8 @@ namespace WebbrowserPlugin
     {
       base.Configuration(conf);
 
-      ((SolriTro.Configuration.ConfigBaseSection)this.configSettings).GetValue("UseOldHideScrollbars", false.ToString());
-      ((SolriTro.Configuration.ConfigBaseSection)this.configSettings).GetValue("BrowserEmulationMode", "11000");
+      this.configSettings.GetValue("UseOldHideScrollbars", false.ToString());
+      this.configSettings.GetValue("BrowserEmulationMode", "11000");
     }
   }
 }
