@@ -138,7 +138,6 @@ namespace FlashViewer
                 // LOAD_FAILED.
                 IMediaFile mf = this.entry.MediaFiles[0];
                 this.serverCon.SendMessage("FLASH: Load: " + mf.FileURL);
-                string file = (mf).FileURL;
 
                 this.serverCon.SendMessage("FLASH: Load: Duration set. Asume movie mode.");
                 // Every entry is treated as a movie with a fixed duration, so StartPlayback always
@@ -169,7 +168,7 @@ namespace FlashViewer
                     IMediaFile mf = this.entry.MediaFiles[0];
                     this.serverCon.SendMessage("FLASH: Load: " + mf.ToString());
                     this.serverCon.SendMessage("FLASH: Load: Duration" + mf.Duration);
-                    String file = (mf).FileURL;
+                    String file = mf.FileURL;
                     // FileInfo turns a relative path into a full path from the current directory
                     // before it goes to the player.
                     FileInfo fi = new FileInfo(file);
