@@ -92,7 +92,7 @@ namespace ImageViewer
         /// </summary>
         /// <param name="bitmap">The bitmap to display as window</param>
 	    public void SetBitmap(Bitmap bitmap) {
-		    SetBitmap(bitmap, (byte)255);
+		    SetBitmap(bitmap, 255);
 	    }
 
         /// <summary>
