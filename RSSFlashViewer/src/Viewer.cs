@@ -112,7 +112,7 @@ namespace RSSFlashViewer
         /// <summary>
         /// Connects to the service
         /// </summary>
-        private void a_connect_to_player(object sender, EventArgs e)
+        private void Viewer_Shown(object sender, EventArgs e)
         {
             // Wired to the form's Shown event, so the connection is opened only once the window
             // has been displayed.
@@ -124,7 +124,7 @@ namespace RSSFlashViewer
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void a_form_load(object sender, EventArgs e)
+        private void Viewer_Load(object sender, EventArgs e)
         {
             // Wired to the Load event; the form starts behind other windows at (-100,-100).
             this.SendToBack();
@@ -133,7 +133,7 @@ namespace RSSFlashViewer
         /// <summary>
         /// Disconnects at formclosed
         /// </summary>
-        private void a_form_closed(object sender, FormClosedEventArgs e)
+        private void Viewer_FormClosed(object sender, FormClosedEventArgs e)
         {
             // Wired to FormClosed, so closing the window always ends the connection.
             Disconnect();
@@ -785,9 +785,9 @@ namespace RSSFlashViewer
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "Shockwave Flash ActiveX Object";
             this.TopMost = true;
-            this.Load += new System.EventHandler(this.a_form_load);
-            this.Shown += new System.EventHandler(this.a_connect_to_player);
-            this.FormClosed += new FormClosedEventHandler(a_form_closed);
+            this.Load += new System.EventHandler(this.Viewer_Load);
+            this.Shown += new System.EventHandler(this.Viewer_Shown);
+            this.FormClosed += new FormClosedEventHandler(Viewer_FormClosed);
             #endregion
         }
         #endregion
