@@ -475,7 +475,7 @@ namespace RSSFlashViewer
 
                 // Matches the control's background to the ticker background, from a booked
                 // BackgroundColor or else from the region.
-                this.swfPlayer.BGColor = "#" + ((int)(c.ToArgb()) & 0x00FFFFFF).ToString("X");
+                this.swfPlayer.BGColor = "#" + (c.ToArgb() & 0x00FFFFFF).ToString("X");
 
                 #endregion
 
@@ -738,7 +738,7 @@ namespace RSSFlashViewer
             {
                 // Alpha is dropped to give "#" plus hex RGB: an orange of 255,128,0 gives
                 // "#FF8000".
-                this.swfPlayer.BGColor = "#" + ((int)(this.regionDisplaySettings.BackColor.ToArgb()) & 0x00FFFFFF).ToString("X");
+                this.swfPlayer.BGColor = "#" + (this.regionDisplaySettings.BackColor.ToArgb() & 0x00FFFFFF).ToString("X");
             }            
 
             #endregion
