@@ -298,7 +298,7 @@ namespace RSSFlashViewer
                 // Kept for StartTimer, which adds it to the start time to get the finish time.
                 this.duration = mediaFile.Duration;
 
-                // Static type makes PlayDone end playback on the timer alone.
+                // The MOVIE type makes PlayDone end playback on the timer alone.
                 this.type = FLASH_TYPE.MOVIE;
                 // The movie is looked up relative to the working directory.
                 this.fInfo = new FileInfo("ticker.swf");
