@@ -221,8 +221,8 @@ namespace TouchTrigger
         private void TriggerAction(string[] actions, bool? active)
         {
             // Determine if we need to trigger
-            List<TriggerMapping> triggerName = new List<TriggerMapping>();
-            List<TriggerMapping> dontTriggerName = new List<TriggerMapping>();
+            List<TriggerMapping> triggers = new List<TriggerMapping>();
+            List<TriggerMapping> excludedTriggers = new List<TriggerMapping>();
             foreach (string action in actions)
             {
                 List<TriggerMapping> search = null;
@@ -245,27 +245,27 @@ namespace TouchTrigger
 
                 if (search != null && search.Count > 0)
                 {
-                    triggerName.AddRange(search);
+                    triggers.AddRange(search);
                 }
 
                 if (searchExclude != null && searchExclude.Count > 0)
                 {
-                    dontTriggerName.AddRange(searchExclude);
+                    excludedTriggers.AddRange(searchExclude);
                 }
             }
 
-            List<TriggerMapping> searchEx1 = this.mappings.FindAll(a => a.Mapping.Exists(b => b == "ALL"));
+            List<TriggerMapping> searchAll = this.mappings.FindAll(a => a.Mapping.Exists(b => b == "ALL"));
 
-            if (searchEx1 != null && searchEx1.Count > 0)
+            if (searchAll != null && searchAll.Count > 0)
             {
-                triggerName.AddRange(searchEx1);
+                triggers.AddRange(searchAll);
             }
 
             // Distinct the list
-            foreach (TriggerMapping trigger in triggerName.DistinctBy(a => a.TriggerName))
+            foreach (TriggerMapping trigger in triggers.DistinctBy(a => a.TriggerName))
             {
                 // Check for excludes
-                if (dontTriggerName != null && dontTriggerName.Count > 0 && dontTriggerName.Exists(a => a.TriggerName == trigger.TriggerName))
+                if (excludedTriggers != null && excludedTriggers.Count > 0 && excludedTriggers.Exists(a => a.TriggerName == trigger.TriggerName))
                 {
                     continue;
                 }
