@@ -127,12 +127,12 @@ namespace VideoViewer
             loading = true;
         }
 
-        private void a_connect_to_player(object sender, EventArgs e)
+        private void Viewer_Shown(object sender, EventArgs e)
         {
             Connect(VideoPlugin.Constants.Identifier);
         }
 
-        private void a_form_load(object sender, EventArgs e)
+        private void Viewer_Load(object sender, EventArgs e)
         {
             // Keeps the viewer under other windows until playback is arranged.
             this.SendToBack();
@@ -535,9 +535,9 @@ namespace VideoViewer
             ResumeLayout(true);
         }
 
-        private void a_form_closed(object sender, FormClosedEventArgs e)
+        private void Viewer_FormClosed(object sender, FormClosedEventArgs e)
         {
-            // Runs when the form closes and ends the connection opened in a_connect_to_player.
+            // Runs when the form closes and ends the connection opened in Viewer_Shown.
             Disconnect();
         }
 
@@ -590,9 +590,9 @@ namespace VideoViewer
             this.StartPosition = FormStartPosition.Manual;
             this.Text = "Viewer";
             this.TopMost = true;
-            this.Load += new EventHandler(a_form_load);
-            this.Shown += new EventHandler(a_connect_to_player);
-            this.FormClosed += new FormClosedEventHandler(a_form_closed);
+            this.Load += new EventHandler(Viewer_Load);
+            this.Shown += new EventHandler(Viewer_Shown);
+            this.FormClosed += new FormClosedEventHandler(Viewer_FormClosed);
             this.ResumeLayout(false);
         }
 
