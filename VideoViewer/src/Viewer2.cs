@@ -552,7 +552,7 @@ namespace VideoViewer
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
-            // components stays null in the shown code, so only base disposal runs. The player
+            // components is never set in this form, so only base disposal runs. The player
             // control is disposed as a child of panel1.
             if (disposing && (components != null))
             {
