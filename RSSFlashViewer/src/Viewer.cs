@@ -112,7 +112,7 @@ namespace RSSFlashViewer
         /// <summary>
         /// Connects to the service
         /// </summary>
-        private void a_connect_to_player(object sender, EventArgs e)
+        private void Viewer_Shown(object sender, EventArgs e)
         {
             // Wired to the form's Shown event, so the connection is opened only once the window
             // has been displayed.
@@ -124,7 +124,7 @@ namespace RSSFlashViewer
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void a_form_load(object sender, EventArgs e)
+        private void Viewer_Load(object sender, EventArgs e)
         {
             // Wired to the Load event; the form starts behind other windows at (-100,-100).
             this.SendToBack();
@@ -133,7 +133,7 @@ namespace RSSFlashViewer
         /// <summary>
         /// Disconnects at formclosed
         /// </summary>
-        private void a_form_closed(object sender, FormClosedEventArgs e)
+        private void Viewer_FormClosed(object sender, FormClosedEventArgs e)
         {
             // Wired to FormClosed, so closing the window always ends the connection.
             Disconnect();
@@ -298,7 +298,7 @@ namespace RSSFlashViewer
                 // Kept for StartTimer, which adds it to the start time to get the finish time.
                 this.duration = mediaFile.Duration;
 
-                // Static type makes PlayDone end playback on the timer alone.
+                // The MOVIE type makes PlayDone end playback on the timer alone.
                 this.type = FLASH_TYPE.MOVIE;
                 // The movie is looked up relative to the working directory.
                 this.fInfo = new FileInfo("ticker.swf");
@@ -475,7 +475,7 @@ namespace RSSFlashViewer
 
                 // Matches the control's background to the ticker background, from a booked
                 // BackgroundColor or else from the region.
-                this.swfPlayer.BGColor = "#" + ((int)(c.ToArgb()) & 0x00FFFFFF).ToString("X");
+                this.swfPlayer.BGColor = "#" + (c.ToArgb() & 0x00FFFFFF).ToString("X");
 
                 #endregion
 
@@ -738,7 +738,7 @@ namespace RSSFlashViewer
             {
                 // Alpha is dropped to give "#" plus hex RGB: an orange of 255,128,0 gives
                 // "#FF8000".
-                this.swfPlayer.BGColor = "#" + ((int)(this.regionDisplaySettings.BackColor.ToArgb()) & 0x00FFFFFF).ToString("X");
+                this.swfPlayer.BGColor = "#" + (this.regionDisplaySettings.BackColor.ToArgb() & 0x00FFFFFF).ToString("X");
             }            
 
             #endregion
@@ -785,9 +785,9 @@ namespace RSSFlashViewer
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "Shockwave Flash ActiveX Object";
             this.TopMost = true;
-            this.Load += new System.EventHandler(this.a_form_load);
-            this.Shown += new System.EventHandler(this.a_connect_to_player);
-            this.FormClosed += new FormClosedEventHandler(a_form_closed);
+            this.Load += new System.EventHandler(this.Viewer_Load);
+            this.Shown += new System.EventHandler(this.Viewer_Shown);
+            this.FormClosed += new FormClosedEventHandler(Viewer_FormClosed);
             #endregion
         }
         #endregion
