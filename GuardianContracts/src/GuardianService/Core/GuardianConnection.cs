@@ -52,11 +52,9 @@ namespace GuardianService.Core
                 {
                     try
                     {
-                        var remoteAddress = RemoteAddress;
-
-                        log.Info("Trying to connect to " + remoteAddress);
+                        log.Info("Trying to connect to " + RemoteAddress);
                         ChannelFactory<IPlayerGuardianServices> serviceProxy = 
-                            new ChannelFactory<IPlayerGuardianServices>(CreateBinding(), new EndpointAddress(remoteAddress));                            
+                            new ChannelFactory<IPlayerGuardianServices>(CreateBinding(), new EndpointAddress(RemoteAddress));                            
                         serviceProxy.Open();
                         serviceProxy.Faulted += serviceProxy_Faulted;
                         _playerGuardianServicesInstance = serviceProxy.CreateChannel();
@@ -78,7 +76,7 @@ namespace GuardianService.Core
 
                         if (success)
                         {
-                            log.Info("Connection succeeded at " + remoteAddress);
+                            log.Info("Connection succeeded at " + RemoteAddress);
                         }
                         else
                         {

@@ -45,7 +45,7 @@ namespace WatchGuard.Core
                         Path.Combine("Guardian", "WatchGuard.exe"));
                     log.Info("Starting WatchGuard: " + watchGuardFullPath);
 
-                    Process dummyProc = Process.Start(watchGuardFullPath);
+                    Process.Start(watchGuardFullPath);
 
                     //Wait a bit as it might take a while for service to come real
                     Thread.Sleep(500);
