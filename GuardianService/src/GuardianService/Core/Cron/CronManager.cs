@@ -36,10 +36,10 @@ namespace GuardianService.Core.Cron
                 string restartPlayerCronJob = playerSettings.GetValue("RestartPlayerCronJob", "Player");
                 string restartPlayerComputerCronJob = playerSettings.GetValue("RestartPlayerComputerCronJob", "Player");
 
-                TimeSpan? jobTimeRange = new TimeSpan?(TimeSpan.Zero);
+                TimeSpan? jobTimeRange = TimeSpan.Zero;
                 TimeSpan randomizer = TimeSpan.Zero;
                 TimeSpan.TryParse(playerSettings.GetValue("CronJobTimeRange", "Player"), out randomizer);
-                jobTimeRange = new TimeSpan?(randomizer);
+                jobTimeRange = randomizer;
 
                 if (!string.IsNullOrEmpty(restartPlayerCronJob))
                 {
