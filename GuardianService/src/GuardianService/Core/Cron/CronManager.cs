@@ -37,9 +37,9 @@ namespace GuardianService.Core.Cron
                 string restartPlayerComputerCronJob = playerSettings.GetValue("RestartPlayerComputerCronJob", "Player");
 
                 TimeSpan? jobTimeRange = TimeSpan.Zero;
-                TimeSpan randomizer = TimeSpan.Zero;
-                TimeSpan.TryParse(playerSettings.GetValue("CronJobTimeRange", "Player"), out randomizer);
-                jobTimeRange = randomizer;
+                TimeSpan timeRange = TimeSpan.Zero;
+                TimeSpan.TryParse(playerSettings.GetValue("CronJobTimeRange", "Player"), out timeRange);
+                jobTimeRange = timeRange;
 
                 if (!string.IsNullOrEmpty(restartPlayerCronJob))
                 {
@@ -63,7 +63,7 @@ namespace GuardianService.Core.Cron
                 }
                 if (!string.IsNullOrEmpty(restartPlayerComputerCronJob))
                 {
-                    IJobDetail restartPlayerJob = JobBuilder.Create<Jobs.RestartPlayerComputerJob>()
+                    IJobDetail restartPlayerComputerJob = JobBuilder.Create<Jobs.RestartPlayerComputerJob>()
                     .WithIdentity("RestartPlayerComputerJob", "group1")
                     .Build();
                     ITrigger secondTrigger = TriggerBuilder.Create()
@@ -71,8 +71,8 @@ namespace GuardianService.Core.Cron
                     .WithCronSchedule(restartPlayerComputerCronJob)
                     .Build();
 
-                    restartPlayerJob.JobDataMap.Add("TimeRange", jobTimeRange);
-                    scheduler.ScheduleJob(restartPlayerJob, secondTrigger);
+                    restartPlayerComputerJob.JobDataMap.Add("TimeRange", jobTimeRange);
+                    scheduler.ScheduleJob(restartPlayerComputerJob, secondTrigger);
 
                     log.Info("Scheduled a restart job for the player computer with following cron schedule: " + restartPlayerComputerCronJob);
                 }
