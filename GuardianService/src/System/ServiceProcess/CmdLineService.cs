@@ -313,7 +313,7 @@ namespace System.ServiceProcess
 
         static CmdLineService()
         {
-            m_refObject = (default(T) != null) ? default(T) : new T();
+            m_refObject = new T();
             log = LogManager.GetLogger(typeof(CmdLineServiceParameters));
         }
         #endregion
