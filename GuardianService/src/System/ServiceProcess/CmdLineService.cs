@@ -21,7 +21,7 @@ namespace System.ServiceProcess
 
         public static T RefObject
         {
-            get { return CmdLineService<T>.m_refObject; }
+            get { return m_refObject; }
         }
 
         private ServiceHost m_myServiceHost;
@@ -52,7 +52,7 @@ namespace System.ServiceProcess
                         switch (mcm)
                         {
                             case InstanceContextMode.Single:
-                                m_myServiceHost = new ServiceHost(CmdLineService<T>.m_refObject, new Uri[] { });
+                                m_myServiceHost = new ServiceHost(m_refObject, new Uri[] { });
                                 break;
                             default:
                                 m_myServiceHost = new ServiceHost(typeof(T), new Uri[] { });
@@ -114,7 +114,7 @@ namespace System.ServiceProcess
         /// </summary>
         private void m_myServiceHost_Faulted(object sender, EventArgs e)
         {
-            TraceInfo(System.Diagnostics.TraceLevel.Warning, String.Format("Object {0} enterred in Faulted status\r\nerrInfo : {1}", CmdLineService<T>.m_refObject, e));
+            TraceInfo(System.Diagnostics.TraceLevel.Warning, String.Format("Object {0} enterred in Faulted status\r\nerrInfo : {1}", m_refObject, e));
             // On tente de redémarrer le service WCF
             TryAutoRestart();
         }
@@ -125,19 +125,19 @@ namespace System.ServiceProcess
             switch (lvlTrace)
             {
                 case System.Diagnostics.TraceLevel.Error:
-                    CmdLineService<T>.log.Error(raisonDuBug);
+                    log.Error(raisonDuBug);
                     break;
 
                 case System.Diagnostics.TraceLevel.Info:
-                    CmdLineService<T>.log.Info(raisonDuBug);
+                    log.Info(raisonDuBug);
                     break;
 
                 case System.Diagnostics.TraceLevel.Verbose:
-                    CmdLineService<T>.log.Debug(raisonDuBug);
+                    log.Debug(raisonDuBug);
                     break;
 
                 case System.Diagnostics.TraceLevel.Warning:
-                    CmdLineService<T>.log.Warn(raisonDuBug);
+                    log.Warn(raisonDuBug);
                     break;
 
                 case System.Diagnostics.TraceLevel.Off:
