@@ -86,9 +86,8 @@ namespace System.ServiceProcess
                 sc.Start();
                 sc.Status.ToString();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string.Concat("FAILED\r\n", ex.Message);
                 // Rethrowing fails the whole install when the service cannot be started.
                 throw;
             }
