@@ -99,11 +99,11 @@ namespace SolriTro.Configuration
                 FileSecurity fileSecurity = File.GetAccessControl(path);
                 
                 // BU is the SDDL alias of the built-in Users group, so the rule covers every local
-                // user account in that group, despite the variable name.
-                SecurityIdentifier everybodyID = new SecurityIdentifier("BU");
+                // user account in that group.
+                SecurityIdentifier usersID = new SecurityIdentifier("BU");
 
                 // Modify lets every player user save the file, but not change its permissions or owner.
-                FileSystemAccessRule rule = new FileSystemAccessRule(everybodyID, FileSystemRights.Modify, AccessControlType.Allow);
+                FileSystemAccessRule rule = new FileSystemAccessRule(usersID, FileSystemRights.Modify, AccessControlType.Allow);
 
                 // SetAccessRule replaces an existing allow rule for the same group instead of
                 // adding a second one.
@@ -246,7 +246,7 @@ namespace SolriTro.Configuration
                 {
                     // A section type not derived from ConfigBaseSection fails this cast silently
                     // and is not recorded for SaveAll, but is still returned below.
-                    ConfigBaseSection section = (ConfigBaseSection)(object)conf.GetSection(name);
+                    ConfigBaseSection section = (ConfigBaseSection)conf.GetSection(name);
                     if (!sections.ContainsKey(name))
                     {
                         sections.Add(name, section);
@@ -282,7 +282,7 @@ namespace SolriTro.Configuration
             {
                 conf.Sections.Add(name, (ConfigurationSection)T.GetConstructor(Type.EmptyTypes).Invoke(null));
             }
-            ConfigBaseSection section = (ConfigBaseSection)(object)conf.GetSection(name);
+            ConfigBaseSection section = (ConfigBaseSection)conf.GetSection(name);
             if (!sections.ContainsKey(name))
             {
                 sections.Add(name, section);
