@@ -164,19 +164,19 @@ namespace SolriTro.Connection
             BindingCollectionElement element = group.Bindings[bindingName];
             if (element.ConfiguredBindings.Count > 0)
             {
-                IBindingConfigurationElement element2 = null;
-                foreach (IBindingConfigurationElement element3 in element.ConfiguredBindings)
+                IBindingConfigurationElement configuredBinding = null;
+                foreach (IBindingConfigurationElement candidate in element.ConfiguredBindings)
                 {
-                    if (element3.Name == bindingConfiguration)
+                    if (candidate.Name == bindingConfiguration)
                     {
-                        element2 = element3;
+                        configuredBinding = candidate;
                         break;
                     }
                 }
-                Binding binding = this.GetBinding(element2);
-                if (element2 != null)
+                Binding binding = this.GetBinding(configuredBinding);
+                if (configuredBinding != null)
                 {
-                    element2.ApplyConfiguration(binding);
+                    configuredBinding.ApplyConfiguration(binding);
                     return binding;
                 }
             }
@@ -235,18 +235,17 @@ namespace SolriTro.Connection
             catch { }
             for (int i = 0; (element != null) && (i < element.Count); i++)
             {
-                BehaviorExtensionElement element2 = element[i];
-                object obj2 = element2.GetType().InvokeMember("CreateBehavior", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance, null, element2, null);
-                if (obj2 != null)
+                BehaviorExtensionElement extension = element[i];
+                object behavior = extension.GetType().InvokeMember("CreateBehavior", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance, null, extension, null);
+                if (behavior != null)
                 {
-                    serviceEndpoint.Behaviors.Add((IEndpointBehavior)obj2);
+                    serviceEndpoint.Behaviors.Add((IEndpointBehavior)behavior);
                 }
             }
         }
 
         private EndpointIdentity GetIdentity(IdentityElement element)
         {
-            EndpointIdentity identity = null;
             PropertyInformationCollection properties = element.ElementInformation.Properties;
             if (properties["userPrincipalName"].ValueOrigin != PropertyValueOrigin.Default)
             {
@@ -276,7 +275,7 @@ namespace SolriTro.Connection
                 certificates.RemoveAt(0);
                 return EndpointIdentity.CreateX509CertificateIdentity(primaryCertificate, certificates);
             }
-            return identity;
+            return null;
         }
 
         protected override void ApplyConfiguration(string configurationName)
