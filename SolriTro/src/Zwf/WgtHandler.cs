@@ -170,9 +170,9 @@ namespace SolriTro.Zwf
                 XmlNode node = SettingsDocument.SelectSingleNode("content/time/userEditableTime");
                 if (node != null)
                 {
-                    bool m;
-                    Boolean.TryParse(node.InnerText, out m);
-                    return m;
+                    bool editable;
+                    Boolean.TryParse(node.InnerText, out editable);
+                    return editable;
                 }
             }
             return false;
@@ -352,9 +352,9 @@ namespace SolriTro.Zwf
                 node.InnerText = url;
 
             }
-            FileInfo settingsName = new FileInfo(Path.Combine(TempDir.FullName, SettingsFileName));
+            FileInfo settingsFile = new FileInfo(Path.Combine(TempDir.FullName, SettingsFileName));
                 // Now update the settings file
-                SettingsDocument.Save(settingsName.FullName);
+                SettingsDocument.Save(settingsFile.FullName);
         }
 
         private XmlNode FindNodeByFilename(string xpath, string filename)

@@ -210,14 +210,14 @@ namespace SolriTro.Zwf
             }
 
             
-            XmlNodeList paramsNodeList = valvavelXmlDocument.SelectNodes("contentpackage/slides/slide");
-            if (paramsNodeList == null || paramsNodeList.Count == 0)
+            XmlNodeList slideNodeList = valvavelXmlDocument.SelectNodes("contentpackage/slides/slide");
+            if (slideNodeList == null || slideNodeList.Count == 0)
             {
-                paramsNodeList = valvavelXmlDocument.SelectNodes("slides/slide");
+                slideNodeList = valvavelXmlDocument.SelectNodes("slides/slide");
             }
-            if (paramsNodeList != null)
+            if (slideNodeList != null)
             {
-                foreach (XmlNode slideNode in paramsNodeList)
+                foreach (XmlNode slideNode in slideNodeList)
                 {
                     foreach (XmlNode paramNode in slideNode.ChildNodes)
                     {

@@ -96,9 +96,9 @@ namespace SolriTro.Zwf
             XmlNode node = SettingsDocument.SelectSingleNode("content/time/userEditableTime");
             if (node != null)
             {
-                bool m;
-                Boolean.TryParse(node.InnerText, out m);
-                return m;
+                bool editable;
+                Boolean.TryParse(node.InnerText, out editable);
+                return editable;
             }
             return false;
         }
@@ -132,11 +132,11 @@ namespace SolriTro.Zwf
 
         public override bool IsPreloadEnabled()
         {
-            XmlNode previewNode = SettingsDocument.SelectSingleNode("content/player/preload");
-            if (previewNode != null && previewNode.Attributes["enabled"] != null)
+            XmlNode preloadNode = SettingsDocument.SelectSingleNode("content/player/preload");
+            if (preloadNode != null && preloadNode.Attributes["enabled"] != null)
             {
                 bool ret = false;
-                Boolean.TryParse(previewNode.Attributes["enabled"].Value, out ret);
+                Boolean.TryParse(preloadNode.Attributes["enabled"].Value, out ret);
                 return ret;
             }
             return false;

@@ -36,12 +36,12 @@ namespace SolriTro.Zwf.SxmlDocument
             }
             Value = val;
             IsVisible = true;
-            XmlAttribute identifier = node.Attributes["textLines"];
-            if (identifier != null && !string.IsNullOrEmpty(identifier.Value))
+            XmlAttribute textLinesAttribute = node.Attributes["textLines"];
+            if (textLinesAttribute != null && !string.IsNullOrEmpty(textLinesAttribute.Value))
             {
                 try
                 {
-                    TextLines = int.Parse(identifier.Value);
+                    TextLines = int.Parse(textLinesAttribute.Value);
                 }
                 catch
                 {
