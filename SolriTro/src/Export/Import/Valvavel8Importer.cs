@@ -354,11 +354,11 @@ namespace SolriTro.Export.Import
             log.Info("*** Importing media \"" + detail.Name + "\" " + (++mediaCounter) + " of " + totalMediaCount);
             log.Info("************************************************");
 
-            byte[] imgBytes = new byte[1];
+            byte[] placeholderBytes = new byte[1];
             if (mi.MediaType.MediaCode == "URL")
             {
                 
-                using (System.IO.Stream stream = new MemoryStream(imgBytes))
+                using (System.IO.Stream stream = new MemoryStream(placeholderBytes))
                 {
                     res = ImportConfiguration.FileServices.AddMediaItem(
                         new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.URL, stream));
@@ -367,7 +367,7 @@ namespace SolriTro.Export.Import
             else if (mi.MediaType.MediaCode == "RSS")
             {
                 
-                using (System.IO.Stream stream = new MemoryStream(imgBytes))
+                using (System.IO.Stream stream = new MemoryStream(placeholderBytes))
                 {
                     res = ImportConfiguration.FileServices.AddMediaItem(
                         new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.RSS, stream));
@@ -376,7 +376,7 @@ namespace SolriTro.Export.Import
             else if (mi.MediaType.MediaCode == "VIDEO_STREAMING")
             {
                 
-                using (System.IO.Stream stream = new MemoryStream(imgBytes))
+                using (System.IO.Stream stream = new MemoryStream(placeholderBytes))
                 {
                     res = ImportConfiguration.FileServices.AddMediaItem(
                         new UploadStreamMessage(userToken, mi.Name, MediaBookingModules.VIDEO_STREAM, stream));
@@ -516,24 +516,24 @@ namespace SolriTro.Export.Import
             foreach (MediaBookingDTO mediaBooking in booking.MediaBookings)
             {
                 mediaBooking.ID = 0;
-                int tmpOriginalMediaItem = 0;
+                int originalMediaId = 0;
                 foreach (MediaBookingElementDTO mediaItem in mediaBooking.MediaBookingElements.Where(a => a.MediaItem.IsOriginal))
                 {
                     if (mediaItems.ContainsKey(mediaItem.MediaItem.ID))
                     {
                         mediaItem.MediaItem = mediaItems[mediaItem.MediaItem.ID];
-                        tmpOriginalMediaItem = mediaItem.MediaItem.ID;
+                        originalMediaId = mediaItem.MediaItem.ID;
                     }
                 }
 
-                int tmpChildIndex = 0;
+                int childIndex = 0;
                 foreach (MediaBookingElementDTO mediaItem in mediaBooking.MediaBookingElements.Where(a => !a.MediaItem.IsOriginal))
                 {
-                    if (childMediaItems.ContainsKey(tmpOriginalMediaItem))
+                    if (childMediaItems.ContainsKey(originalMediaId))
                     {
-                        List<MediaItemDTO> children = childMediaItems[tmpOriginalMediaItem];
-                        mediaItem.MediaItem = children[Math.Min(tmpChildIndex, children.Count - 1)];
-                        tmpChildIndex++;
+                        List<MediaItemDTO> children = childMediaItems[originalMediaId];
+                        mediaItem.MediaItem = children[Math.Min(childIndex, children.Count - 1)];
+                        childIndex++;
                     }
                     else
                     {

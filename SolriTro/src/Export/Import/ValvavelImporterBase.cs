@@ -23,8 +23,8 @@ namespace SolriTro.Export.Import
         public object ImportDTOFromXmlString(string xmlString, string typeName)
         {
             Assembly[] currentAssemblies = AppDomain.CurrentDomain.GetAssemblies();
-            Assembly currentAssembly = currentAssemblies.First(a => a.GetName().Name == ContractsNameSpace);
-            DataContractSerializer serializer = new DataContractSerializer(currentAssembly.GetType(typeName));
+            Assembly contractsAssembly = currentAssemblies.First(a => a.GetName().Name == ContractsNameSpace);
+            DataContractSerializer serializer = new DataContractSerializer(contractsAssembly.GetType(typeName));
             using (StringReader stringReader = new StringReader(xmlString))
             {
                 using (XmlTextReader xmlTextReader = new XmlTextReader(stringReader))
