@@ -685,7 +685,7 @@ namespace SolriTro.Export.Import
                     }
                     else
                     {
-                        if (media.MediaType.Id == 5 || media.MediaType.Id == 6)
+                        if (media.MediaType.Id == (int)MediaTypes.PowerPoint || media.MediaType.Id == (int)MediaTypes.Pdf)
                         {
                             log.Warn("Got no child files when importing file " + media.Name);
                         }
@@ -929,7 +929,7 @@ namespace SolriTro.Export.Import
                         {
                             log.Info("This media does not have any child media items.");
                         }
-                        if (mediaBookingItem.MediaBookingElements.Count != mediaBooking.MediaBookingElements.Count && mediaBooking.MediaType != 12)
+                        if (mediaBookingItem.MediaBookingElements.Count != mediaBooking.MediaBookingElements.Count && mediaBooking.MediaType != (int)MediaTypes.ContentPackage)
                         {
                             log.Warn("Problem with booking \"" + booking.Name + "\"" + "The number of media booking (" + mediaBooking.Name + ") elements differ, version 7 had: " + mediaBooking.MediaBookingElements.Count + " and version 8 now have " + mediaBookingItem.MediaBookingElements.Count);
                             failedBookings.Add("Failed to import booking " + booking.Name + "since media booking elements are missing. Import of media failed?");

@@ -411,8 +411,8 @@ namespace SolriTro.Export.Import
                 mi.ID = res.mediaItemDTOs.First().ID;
 
                 if (res.mediaItemDTOs.Count <= 1 &&
-                    (mi.MediaType.Id == 5 ||
-                    mi.MediaType.Id == 6))
+                    (mi.MediaType.Id == (int)MediaTypes.PowerPoint ||
+                    mi.MediaType.Id == (int)MediaTypes.Pdf))
                 {
                     log.Warn("Got no child files when importing file " + mi.Name);
                 }
