@@ -226,27 +226,27 @@ namespace SolriTro.Export.Import
             }
 
             //Save site profile settings for all site profiles
-            var allSiteIds = ImportConfiguration.PublisherAdminServices.GetAllSiteProfiles(userToken);
+            var siteProfiles = ImportConfiguration.PublisherAdminServices.GetAllSiteProfiles(userToken);
 
             var detailSite = ImportConfiguration.PublisherAdminServices.GetSiteDetail(userToken, ImportConfiguration.PublisherAdminServices.GetSiteTree(userToken).ID);
-            if (allSiteIds.Count == 1)
+            if (siteProfiles.Count == 1)
             {
-                var eachSiteProfile = ImportConfiguration.PublisherAdminServices.GetSiteProfileDetail(userToken, allSiteIds[0].ID);
+                var siteProfile = ImportConfiguration.PublisherAdminServices.GetSiteProfileDetail(userToken, siteProfiles[0].ID);
                 var siteSettings = new LorvoDex.Entities.BaseSettings(detailSite.Settings);
 
                 foreach (var key in oldSettings.InternalSettings.Keys)
                 {
-                    var newKey = eachSiteProfile.Settings.InternalSettings.Keys.FirstOrDefault(a => a.ToLower().Replace(" ", "").Contains(key.ToLower().Replace(" ", "")));
+                    var newKey = siteProfile.Settings.InternalSettings.Keys.FirstOrDefault(a => a.ToLower().Replace(" ", "").Contains(key.ToLower().Replace(" ", "")));
                     if (newKey != null)
                     {
                         var moduleCode = newKey.Split(new char[] { '#' })[0];
                         var name = newKey.Split(new char[] { '#' })[1];
-                        eachSiteProfile.Settings.SetValue(name, oldSettings.InternalSettings[key], moduleCode);
+                        siteProfile.Settings.SetValue(name, oldSettings.InternalSettings[key], moduleCode);
                         siteSettings.SetValue(name, oldSettings.InternalSettings[key], moduleCode);
                     }
                 }
 
-                var siteprofileResult = ImportConfiguration.PublisherAdminServices.SaveSiteProfile(userToken, eachSiteProfile);
+                var siteprofileResult = ImportConfiguration.PublisherAdminServices.SaveSiteProfile(userToken, siteProfile);
                 if (!siteprofileResult.Success)
                 {
                     log.Warn("Failed to save site profile with new settings");
@@ -262,7 +262,7 @@ namespace SolriTro.Export.Import
             }
             else
             {
-                log.Warn("Number of site profiles should be one, but was " + allSiteIds.Count);
+                log.Warn("Number of site profiles should be one, but was " + siteProfiles.Count);
             }
         }
 
@@ -368,9 +368,9 @@ namespace SolriTro.Export.Import
                         siteDetailObject.ID = 0;
                         siteDetailObject.Parent = new SiteItemDTO(currentNode.OldParent.NewOwnerSite.ID);
                         //Link user profiles
-                        var UserProfiles = ImportConfiguration.PublisherAdminServices.GetAllUserProfiles(userToken);
-                        UserProfiles.ForEach(a => a.BaseItem.Reference = true);
-                        siteDetailObject.UserProfiles.AddRange(UserProfiles);
+                        var userProfiles = ImportConfiguration.PublisherAdminServices.GetAllUserProfiles(userToken);
+                        userProfiles.ForEach(a => a.BaseItem.Reference = true);
+                        siteDetailObject.UserProfiles.AddRange(userProfiles);
                         //Link player profiles
                         siteDetailObject.PlayerProfiles.AddRange(ImportConfiguration.PublisherAdminServices.GetAllPlayerProfiles(userToken));
                         siteDetailObject.PlayerProfiles.ForEach(a => a.BaseItem.Reference = true);
@@ -490,8 +490,8 @@ namespace SolriTro.Export.Import
             List<GroupItemDTO> usersSites = new List<GroupItemDTO>();
 
             //Get the root site id from Valvavel 8 installation!!
-            SiteItemDTO allSites8 = ImportConfiguration.PublisherAdminServices.GetAllSites(userToken).FirstOrDefault(a => a.Type == LorvoDex.Entities.GroupTypes.Root);
-            if (allSites8 == null)
+            SiteItemDTO rootSiteValvavel8 = ImportConfiguration.PublisherAdminServices.GetAllSites(userToken).FirstOrDefault(a => a.Type == LorvoDex.Entities.GroupTypes.Root);
+            if (rootSiteValvavel8 == null)
             {
                 log.Warn("Could not find root site in this installation, it must be corrupt!");
             }
@@ -506,9 +506,9 @@ namespace SolriTro.Export.Import
                 log.Info("Found the old \"sites\" group");
             }
 
-            SiteDetailDTO valvaVel8RootSite = ImportConfiguration.PublisherAdminServices.GetSiteDetail(userToken, allSites8.ID);
-            log.Debug("The root site " + valvaVel8RootSite.Name + " found in system, will be matched against imported sites folder");
-            ImportConfiguration.PublisherServices.SetActiveSite(userToken, valvaVel8RootSite.ID);
+            SiteDetailDTO rootSiteDetail = ImportConfiguration.PublisherAdminServices.GetSiteDetail(userToken, rootSiteValvavel8.ID);
+            log.Debug("The root site " + rootSiteDetail.Name + " found in system, will be matched against imported sites folder");
+            ImportConfiguration.PublisherServices.SetActiveSite(userToken, rootSiteDetail.ID);
             detectedSiteIds.Add(oldSitesGroup.ID);
 
             foreach (UserDetailDTO eachSiteAdmin in siteAdmins)
@@ -539,17 +539,17 @@ namespace SolriTro.Export.Import
 
             //second way of detecting roots
             List<GroupItemDTO> qpsOrRealUsergroupFolders = new List<GroupItemDTO>();
-            foreach (GroupDetailDTO rootGroups in groups.Values.Where(a => a.Parent != null && a.Parent.ID == oldSitesGroup.ID))
+            foreach (GroupDetailDTO rootGroup in groups.Values.Where(a => a.Parent != null && a.Parent.ID == oldSitesGroup.ID))
             {
-                GroupItemDTO gID = new GroupItemDTO();
-                gID.ID = rootGroups.ID;
-                gID.IsQuickPublishTemplateGroup = rootGroups.IsQuickPublishTemplateGroup;
-                gID.LDAPName = rootGroups.LDAPName;
-                gID.Name = rootGroups.Name;
-                gID.Path = rootGroups.Path;
-                gID.ShowInMediaLibrary = rootGroups.ShowInMediaLibrary;
-                gID.Type = rootGroups.Type;
-                qpsOrRealUsergroupFolders.Add(gID);
+                GroupItemDTO groupItem = new GroupItemDTO();
+                groupItem.ID = rootGroup.ID;
+                groupItem.IsQuickPublishTemplateGroup = rootGroup.IsQuickPublishTemplateGroup;
+                groupItem.LDAPName = rootGroup.LDAPName;
+                groupItem.Name = rootGroup.Name;
+                groupItem.Path = rootGroup.Path;
+                groupItem.ShowInMediaLibrary = rootGroup.ShowInMediaLibrary;
+                groupItem.Type = rootGroup.Type;
+                qpsOrRealUsergroupFolders.Add(groupItem);
 
             }
             if (qpsOrRealUsergroupFolders.Count > 1) usersSites.AddRange(qpsOrRealUsergroupFolders); //Adding the top site roots (normal said sites fodlers)
@@ -573,12 +573,12 @@ namespace SolriTro.Export.Import
             else
             {
                 log.Info("No detected sites, will import everything to root site.");
-                IEnumerable<GroupDetailDTO> root2 = groups.Values.Where(a => a.Parent != null && a.Parent.ID == oldSitesGroup.ID);
-                if (root2.Count() > 1)
+                IEnumerable<GroupDetailDTO> rootGroups = groups.Values.Where(a => a.Parent != null && a.Parent.ID == oldSitesGroup.ID);
+                if (rootGroups.Count() > 1)
                 {
                     log.Warn("Found more than one group with \"sites\" as parent. Will use the first one as the root.");
                 }
-                else if (root2.Count() == 0)
+                else if (rootGroups.Count() == 0)
                 {
                     log.Warn("Found no group with \"sites\" as parent. Something must be corrupt in the exported file.");
                 }
@@ -834,12 +834,12 @@ namespace SolriTro.Export.Import
 
                     //filter away global layers that have been deleted (they are not matched and we dont want to lose them all anyways if one of them does not exist)
                     var convertedGlobalLayers = new List<int>();
-                    var c = booking.GlobalLayers.Count;
+                    var noOfOldGlobalLayers = booking.GlobalLayers.Count;
                     booking.GlobalLayers.Where(a => layers.ContainsKey(a)).ToList().ForEach(a => convertedGlobalLayers.Add(layers[a].ID));
                     newBooking.GlobalLayers = convertedGlobalLayers;
-                    if (newBooking.GlobalLayers.Count != c)
+                    if (newBooking.GlobalLayers.Count != noOfOldGlobalLayers)
                     {
-                        log.Warn("SaveBooking: Number of global layers for this booking has decreased from " + c + " to " + newBooking.GlobalLayers.Count);
+                        log.Warn("SaveBooking: Number of global layers for this booking has decreased from " + noOfOldGlobalLayers + " to " + newBooking.GlobalLayers.Count);
                     }
 
                     //Create new list, old one will not be correct and might cause errors
@@ -910,13 +910,13 @@ namespace SolriTro.Export.Import
                         {
                             if (childMediaItems.ContainsKey(originalMediaId))
                             {
-                                List<LorvoDex.Entities.MediaItemDTO> childMediaItems2 = childMediaItems[originalMediaId];
+                                List<LorvoDex.Entities.MediaItemDTO> children = childMediaItems[originalMediaId];
                                 int i = 0;
                                 foreach (MediaBookingElementDTO mediaBookingElement in mediaBooking.MediaBookingElements.Where(a => !a.MediaItem.IsOriginal))
                                 {
                                     //Replace each media item in this media booking element, we know that the old media item has the same amout of child media items as the original
-                                    mediaBookingElement.MediaItem = new MediaItemDTO(childMediaItems2[Math.Min(i, childMediaItems2.Count - 1)].ID);
-                                    mediaBookingItem.MediaBookingElements.Add(new LorvoDex.Entities.MediaBookingElementDTO(0, childMediaItems2[Math.Min(i, childMediaItems2.Count - 1)], mediaBookingElement.Settings, DateTime.MinValue));
+                                    mediaBookingElement.MediaItem = new MediaItemDTO(children[Math.Min(i, children.Count - 1)].ID);
+                                    mediaBookingItem.MediaBookingElements.Add(new LorvoDex.Entities.MediaBookingElementDTO(0, children[Math.Min(i, children.Count - 1)], mediaBookingElement.Settings, DateTime.MinValue));
                                     i++;
                                 }
                             }
@@ -940,14 +940,14 @@ namespace SolriTro.Export.Import
                     //Convert recurring to crons
                     ConvertRecurringToCron(booking, newBooking);
 
-                    var resultOK = ImportConfiguration.PublisherServices.SaveBooking(userToken, newBooking);
-                    if (!resultOK.Success)
+                    var result = ImportConfiguration.PublisherServices.SaveBooking(userToken, newBooking);
+                    if (!result.Success)
                     {
-                        log.Warn("SaveBooking: Failed to save booking with error message " + resultOK.Name + " and error code: " + resultOK.ErrorCode);
-                        failedBookings.Add("Failed to import booking " + booking.Name + " with error: " + resultOK.Name);
+                        log.Warn("SaveBooking: Failed to save booking with error message " + result.Name + " and error code: " + result.ErrorCode);
+                        failedBookings.Add("Failed to import booking " + booking.Name + " with error: " + result.Name);
                     }
 
-                    booking.BookingId = resultOK.ObjectId;
+                    booking.BookingId = result.ObjectId;
                 }
                 catch (Exception e)
                 {
@@ -1212,39 +1212,39 @@ namespace SolriTro.Export.Import
                 conv.ScreenLayoutLayers = new List<ScreenLayoutLayerDTO>(template.TemplateLayers.Count);
                 foreach (TemplateLayerDTO templateLayer in template.TemplateLayers)
                 {
-                    var layerProfile = new ScreenLayoutLayerDTO();
-                    layerProfile.Layer = new LayerItemDTO(layers[templateLayer.Layer.ID].ID, layers[templateLayer.Layer.ID].Name, "", layers[templateLayer.Layer.ID].IsGlobal, null);
-                    layerProfile.RenderProperties = ConvertRenderProperties(templateLayer.RenderProperties);
+                    var screenLayoutLayer = new ScreenLayoutLayerDTO();
+                    screenLayoutLayer.Layer = new LayerItemDTO(layers[templateLayer.Layer.ID].ID, layers[templateLayer.Layer.ID].Name, "", layers[templateLayer.Layer.ID].IsGlobal, null);
+                    screenLayoutLayer.RenderProperties = ConvertRenderProperties(templateLayer.RenderProperties);
                     if (templateLayer.LayerProfile != null)
                     {
-                        layerProfile.LayerProfile = new LayerProfileDTO(layerProfiles.Find(b => b.ProfileType == templateLayer.LayerProfile.ProfileType).ID);
+                        screenLayoutLayer.LayerProfile = new LayerProfileDTO(layerProfiles.Find(b => b.ProfileType == templateLayer.LayerProfile.ProfileType).ID);
                     }
                     if (containsTouch)
                     {
                         LayerDetailDTO l = layers[templateLayer.Layer.ID];
-                        var newlvl = ImportConfiguration.PublisherAdminServices.GetLayerDetail(userToken, l.ID);
-                        if (newlvl.Trigger != null && newlvl.Trigger.Name == "DEFAULT_PLAYER_TOUCH_TRIGGER")
+                        var layerDetail = ImportConfiguration.PublisherAdminServices.GetLayerDetail(userToken, l.ID);
+                        if (layerDetail.Trigger != null && layerDetail.Trigger.Name == "DEFAULT_PLAYER_TOUCH_TRIGGER")
                         {
-                            layerProfile.Trigger = trigger;
-                            layerProfile.TriggerAction = LorvoDex.Entities.TriggerActions.Show;
+                            screenLayoutLayer.Trigger = trigger;
+                            screenLayoutLayer.TriggerAction = LorvoDex.Entities.TriggerActions.Show;
                         }
                         else
                         {
-                            layerProfile.Trigger = trigger;
-                            layerProfile.TriggerAction = LorvoDex.Entities.TriggerActions.Hide;
+                            screenLayoutLayer.Trigger = trigger;
+                            screenLayoutLayer.TriggerAction = LorvoDex.Entities.TriggerActions.Hide;
                         }
                     }
-                    conv.ScreenLayoutLayers.Add(layerProfile);
+                    conv.ScreenLayoutLayers.Add(screenLayoutLayer);
                 }
 
                 if (!conv.ScreenLayoutLayers.Any(a => a.LayerProfile != null && a.LayerProfile.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.Primary))
                 {
                     log.Debug("No primary layer in screen layout " + template.Name + " will set largest non-channel layer as primary.");
-                    var newPrimarylayerProfile = conv.ScreenLayoutLayers.Where(a => !a.Layer.IsGlobal && a.TriggerAction != TriggerActions.Show).OrderByDescending(a => ApproximateArea(a.RenderProperties)).FirstOrDefault();
-                    if (newPrimarylayerProfile != null)
+                    var newPrimaryLayer = conv.ScreenLayoutLayers.Where(a => !a.Layer.IsGlobal && a.TriggerAction != TriggerActions.Show).OrderByDescending(a => ApproximateArea(a.RenderProperties)).FirstOrDefault();
+                    if (newPrimaryLayer != null)
                     {
-                        log.Info("Will set layer " + newPrimarylayerProfile.Layer.Name + " as primary layer for screen layout " + template.Name);
-                        newPrimarylayerProfile.LayerProfile = layerProfiles.First(a => a.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.Primary);
+                        log.Info("Will set layer " + newPrimaryLayer.Layer.Name + " as primary layer for screen layout " + template.Name);
+                        newPrimaryLayer.LayerProfile = layerProfiles.First(a => a.GetProfileType() == LorvoDex.Entities.LayerProfileTypes.Primary);
                     }
                     else
                     {
