@@ -350,13 +350,13 @@ namespace SolriTro.Export.Import
                         matchingUserGroup.Name = currentNode.OldGroupData.Name;
                         matchingUserGroup.LDAPName = currentNode.OldGroupData.LDAPName;
                         matchingUserGroup.Description = currentNode.OldGroupData.Description;
-                        var result2 = ImportConfiguration.PublisherAdminServices.SaveGroup(userToken, matchingUserGroup);
+                        ImportConfiguration.PublisherAdminServices.SaveGroup(userToken, matchingUserGroup);
 
                         FolderItemDTO mediaFolderRoot = ImportConfiguration.PublisherServices.GetMediaLibraryFolderTree(userToken).Children.First(a => a.Description != "#users" && a.Description != "#private"); //There will only be one, so can get it like this
                         FolderDetailDTO siteMediaFolder = ImportConfiguration.PublisherAdminServices.GetFolderDetail(userToken, mediaFolderRoot.ID);
                         siteMediaFolder.Name = currentNode.OldGroupData.Name;
                         siteMediaFolder.Description = currentNode.OldGroupData.Description;
-                        var result = ImportConfiguration.PublisherAdminServices.SaveFolder(userToken, siteMediaFolder);
+                        ImportConfiguration.PublisherAdminServices.SaveFolder(userToken, siteMediaFolder);
                     }
                     else
                     {
